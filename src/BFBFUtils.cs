@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class BFBFUtils
+{
+    /// <summary>
+    /// Clears all motion; kinematic is only ever switched on here, never switched off.
+    /// </summary>
+    public static void Freeze(this Rigidbody rigidbody, bool SetKinematic = false) {
+        rigidbody.linearVelocity = Vector3.zero;
+        rigidbody.angularVelocity = Vector3.zero;
+        rigidbody.isKinematic = rigidbody.isKinematic || SetKinematic;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Progression is the zero value, the default milestone type.
+/// </summary>
+public enum MilestoneType
+{
+    Progression,
+    Mission,
+    TrailPass
+}

@@ -1,0 +1,83 @@
+using Fusion;
+using UnityEngine;
+
+using TMPro;
+
+
+public class NetworkStatusVisual : MonoBehaviour
+{
+    [SerializeField] private TMP_Text text;
+    [SerializeField] private string printFormat = "Status: {0}";
+
+
+    private NetworkRunner runnerRef;
+    private NetworkEvents events;
+    
+    private void Awake()
+    {
+        // Replaces any text set in the Inspector with the TMP_Text on this same object.
+        text = GetComponent<TMP_Text>();
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    /// <summary>
+    /// Connects the label to the runner's NetworkEvents, which must be on the runner object. Each
+    /// call adds new listeners without removing the old ones.
+    /// </summary>
+    public void SetNetworkRunnerReference(NetworkRunner value)
+    {
+        runnerRef = value;
+        Debug.Log($"[{GetType()}] Recieving Network runner ref", this);
+        
+        if (runnerRef != null)
+        {
+            events = runnerRef.GetComponent<NetworkEvents>();
+            
+            events.OnConnectedToServer.AddListener(HandleStatusUpdated);
+            events.OnShutdown.AddListener(HandleDisconnect);
+
+        }
+        else
+        {
+            events = null;
+        }
+
+    }
+
+    private void HandleDisconnect(NetworkRunner arg0, ShutdownReason arg1)
+    {
+        UpdateText("Disconnect " + arg1.ToString());
+    }
+
+    public void HandleStatusUpdated(NetworkRunner runner)
+    {
+
+        // A client is labelled before the shared-mode master check is made, so only a peer that is
+        // not a client can show "Shared - Master".
+        if (runner.IsClient)
+        {
+            UpdateText("Client");
+            return;
+        }
+
+        if (runner.IsSharedModeMasterClient)
+        {
+            UpdateText("Shared - Master");
+            return;
+        }
+
+        UpdateText("Connected " + runner.Config.PeerMode);
+
+    }
+
+    private void UpdateText(string status)
+    {
+        // printFormat must contain {0}, otherwise the status is not shown.
+        text.text = string.Format(printFormat, status);
+    }
+}

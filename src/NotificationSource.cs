@@ -1,0 +1,10 @@
+/// <summary>
+/// any is the zero value, the default source for an unset field.
+/// </summary>
+public enum NotificationSource
+{
+    any,
+    journal,
+    headset,
+    camera
+}

@@ -1,0 +1,63 @@
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One album row: loads a saved photo from disk into a sprite and reports clicks to the album
+/// manager.
+/// </summary>
+public class PhotoAlbumEntry : MonoBehaviour
+{
+    [SerializeField]
+    private Image m_PhotoImage;
+    [SerializeField]
+    private TMP_Text m_PhotoDate;
+    [SerializeField]
+    private TMP_Text m_PhotoBirdName;
+
+    private PhotoData mPhotoData;
+
+
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+
+    public void Init(PhotoData photoData)
+    {
+        mPhotoData = photoData;
+        LoadImage();
+    }
+
+    /// <summary>
+    /// Reads the file synchronously, so a missing path throws and the row keeps no image or date.
+    /// </summary>
+    private void LoadImage()
+    {
+        // The width and height are placeholders; LoadImage resizes the texture to the decoded
+        // image.
+        Texture2D temp = new Texture2D(mPhotoData.PhotoWidth, mPhotoData.PhotoHeight);
+        byte[] bytes = File.ReadAllBytes(mPhotoData.FilePath);
+        temp.LoadImage(bytes);
+        m_PhotoImage.sprite = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
+
+        m_PhotoDate.text = mPhotoData.Date_Taken;
+
+        // Caches the texture on the shared PhotoData so the main view can build its sprite without
+        // reading the file again.
+        mPhotoData.PhotoTexture = temp;
+    }
+
+    public void PhotoSelected()
+    {
+        // Requires PhotoAlbumManager.Start to have created the static event first, otherwise this
+        // throws.
+        PhotoAlbumManager.PhotoSelectedEvent.Invoke(mPhotoData);
+    }
+}
