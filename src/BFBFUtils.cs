@@ -10,4 +10,8 @@ public static class BFBFUtils
         rigidbody.angularVelocity = Vector3.zero;
         rigidbody.isKinematic = rigidbody.isKinematic || SetKinematic;
     }
+
+    public static Vector3 WithHeightOf(this Vector3 vector, Vector3 other) {
+        return new Vector3(vector.x, other.y, vector.z);
+    }
 }

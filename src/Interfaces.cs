@@ -69,3 +69,7 @@ public interface IUnlockable
     public void Unlock();
     public void Discover();
 }
+
+public interface IPublicFacingInterface
+{
+}

@@ -60,7 +60,7 @@ public class Menu_LifeList : MenuBase
             yield return null;
         }
 
-        m_list.PopulateList(asyncTask.Result, buttonPrefab.gameObject, HandleBirdSelected);
+        m_list.PopulateList<BirdDefinition, Button_LifeList>(asyncTask.Result, buttonPrefab.gameObject, HandleBirdSelected);
 
         // Auto-selects the first bird so the detail panel is never left blank; with an empty list
         // the previous details remain.

@@ -27,7 +27,7 @@ public class Menu_MilestoneDebug : MonoBehaviour
         if (!gameObject.activeSelf)
             return;
 
-        m_list_milestones.PopulateList(milestoneManager.PlayerProgressionPool.MilestoneList, buttonPrefab.gameObject, null);
+        m_list_milestones.PopulateList<Milestone, Button_MilestoneDebug>(milestoneManager.PlayerProgressionPool.MilestoneList, buttonPrefab.gameObject, null);
     }
 
 

@@ -39,7 +39,7 @@ public class Menu_PlayerProfiles : MonoBehaviour
             friendDisplayDataList.AddRange(testFriendsList.friendDisplayDatas);
         }
        
-        m_list_Friends.PopulateList(friendDisplayDataList, buttonPrefab.gameObject, null);
+        m_list_Friends.PopulateList<FriendDisplayData, Button_PlayerProfile_Simple>(friendDisplayDataList, buttonPrefab.gameObject, null);
         if (friendDisplayDataList.Count > 0)
         {
             // The first friend is preselected for the detail panel.

@@ -93,7 +93,7 @@ public class Menu_Store : MenuBase
             {
                 // Throws KeyNotFoundException if a class in storeLists has no entry in
                 // buttonPrefabs.
-                kvp.Value.PopulateList(asyncTask.Result, buttonPrefabs[kvp.Key], SeeObjectDetailView);
+                kvp.Value.PopulateList<UnlockableItem, Button_Store>(asyncTask.Result, buttonPrefabs[kvp.Key], SeeObjectDetailView);
             }
         }
     }

@@ -90,7 +90,7 @@ public class Menu_Store_Premium : MenuBase
     IEnumerator FillStoreRoutine()
     {
         // Synchronous; the yield only makes this a coroutine to match the other menus.
-        m_list.PopulateList(InAppPurchasesManager.Instance.GetAvaliableProducts(), button.gameObject, ShowDetailedView);
+        m_list.PopulateList<IAP_Unlockable, Button_PremiumStore>(InAppPurchasesManager.Instance.GetAvaliableProducts(), button.gameObject, ShowDetailedView);
         yield return null;
     }
 

@@ -5,5 +5,6 @@ public enum MilestoneType
 {
     Progression,
     Mission,
-    TrailPass
+    TrailPass,
+    Daily = Mission
 }

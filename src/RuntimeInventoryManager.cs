@@ -333,4 +333,10 @@ public class RuntimeInventoryManager : NetworkBehaviour
         
         return unlockedSkins;
     }
+
+    // Handing out the skin swaps it in for the item's equipped object, as GetInventoryItem does for cameras and lenses.
+    public void SetSkinFor(UnlockableItem item, UnlockableItem skin)
+    {
+        _ = GetInventoryItem(PlayerDataManager.Instance.GetLocalPlayerRef(), skin);
+    }
 }

@@ -14,6 +14,10 @@ public class View_Atribute : MonoBehaviour, IUIListElement<UnlockableItemDescrip
     {
     }
 
+    public void UpdateVisuals()
+    {
+    }
+
     /// <summary>
     /// The click callback is ignored; this element only shows text.
     /// </summary>

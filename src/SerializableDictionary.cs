@@ -1,0 +1,7 @@
+using System;
+using AYellowpaper.SerializedCollections;
+
+[Serializable]
+public class SerializableDictionary<TKey, TValue> : SerializedDictionary<TKey, TValue>
+{
+}

@@ -1,0 +1,6 @@
+[System.Flags]
+public enum TutorialStepButtonOptions
+{
+    Next = 1 << 0,
+    Back = 1 << 1
+}

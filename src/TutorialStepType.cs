@@ -1,0 +1,5 @@
+public enum TutorialStepType
+{
+    Screen,
+    Interactive
+}
