@@ -15,7 +15,6 @@ public class NotificationSystem : MonoBehaviour
     private void Awake()
     {
         Instance = this;
-        display.SetText("");
     }
 
     public static void Show(NotificationData notification)

@@ -101,7 +101,12 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+        public static void LogException(Exception e)
+        {
+            if (e is AggregateException a && a.InnerException != null) e = a.InnerException;
+            string stack = e.StackTrace ?? "";
+            Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + stack, stack);
+        }
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));

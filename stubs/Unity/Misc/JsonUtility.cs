@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -12,7 +13,9 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => obj == null ? "" : Write(obj, obj.GetType(), 0).ToJsonString();
+        static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        public static string ToJson(object obj) => obj == null ? "" : Write(obj, obj.GetType(), 0).ToJsonString(plain);
 
         public static T FromJson<T>(string json) => (T)Read(JsonNode.Parse(json), typeof(T), 0);
 
@@ -24,7 +27,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     if (typeof(Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (IsValue(f.FieldType) || f.FieldType.IsValueType || ElementType(f.FieldType) != null || f.FieldType.IsDefined(typeof(SerializableAttribute), false)) yield return f;
                 }

@@ -189,7 +189,7 @@ namespace UnityEngine
     // OnTriggerEnter/OnTriggerExit(Collider). A pair counts while both colliders are enabled on active objects, at least one
     // is a trigger and their boxes overlap (unlike the engine, no Rigidbody is required). The message goes to every
     // component on the collider's object and on its Rigidbody's object. A pair that ends because a collider was disabled,
-    // deactivated or destroyed also gets OnTriggerExit, on the side still there.
+    // deactivated or destroyed also gets OnTriggerExit, on the side still active.
     internal class PhysicsWorld : MonoBehaviour
     {
         static PhysicsWorld instance;
@@ -247,6 +247,7 @@ namespace UnityEngine
             if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
             foreach (var go in targets)
             {
+                if (!go.activeInHierarchy) continue;
                 foreach (var c in go.GetComponents<Component>()) if (c != null) Engine.Send(c, message, other);
             }
         }
