@@ -40,7 +40,7 @@ public class ConsoleInput
     {
         switch (verb)
         {
-            case "click": Click(Find(a[0])); break;
+            case "click": if (GameObject.Find(a[0]) != null || !GUI.Click(line.Substring(5).Trim())) Click(Find(a[0])); break;
             case "type": Type(Find(a[0]), line.Substring(line.IndexOf(a[0], 4) + a[0].Length).Trim()); break;
             case "press": Press(a); break;
             case "point": EventSystem.current.Point(Find(a[0])); break;
@@ -48,8 +48,8 @@ public class ConsoleInput
             case "release": Release(Find(a[0])); break;
             case "snap": Snap(Find(a[0]), Find(a[1])); break;
             case "unsnap": Unsnap(Find(a[0])); break;
-            case "move": Find(a[0]).transform.position = Find(a[1]).transform.position; break;
-            case "aim": Find(a[0]).transform.LookAt(Find(a[1]).transform); break;
+            case "move": Find(a[0]).transform.position = Find(string.Join(" ", a.Skip(1))).transform.position; break;
+            case "aim": Find(a[0]).transform.LookAt(Find(string.Join(" ", a.Skip(1))).transform); break;
             case "wait": waitUntil = Time.realtimeSinceStartup + float.Parse(a[0], CultureInfo.InvariantCulture); break;
             case "look": Look(); break;
             case "quit": Application.Quit(); break;
@@ -59,10 +59,14 @@ public class ConsoleInput
 
     static GameObject Find(string name)
     {
-        var go = GameObject.Find(name);
+        var go = GameObject.Find(name) ?? Labelled(name);
         if (go == null) throw new ArgumentException($"nothing active named '{name}'");
         return go;
     }
+
+    // A control picked by the text it shows, as list entries cloned from one prefab share their name.
+    static GameObject Labelled(string text) => UnityEngine.Object.FindObjectsByType<TMP_Text>(FindObjectsSortMode.None)
+        .FirstOrDefault(t => t.text == text && t.GetComponentInParent<Selectable>() != null)?.gameObject;
 
     void Click(GameObject go)
     {
@@ -86,7 +90,12 @@ public class ConsoleInput
     {
         var input = UnityEngine.Object.FindFirstObjectByType<PlayerInput>();
         var action = input?.actions?.FindAction(a[0]);
-        if (action == null) throw new ArgumentException($"no input action named '{a[0]}'");
+        if (action == null && Enum.TryParse(a[0], true, out KeyCode key) && key != KeyCode.None && Enum.IsDefined(key))
+        {
+            UnityEngine.Input.Press(key.ToString());
+            return;
+        }
+        if (action == null) throw new ArgumentException($"no input action or key named '{a[0]}'");
         if (a.Length >= 3) action.Perform(new Vector2(float.Parse(a[1], CultureInfo.InvariantCulture), float.Parse(a[2], CultureInfo.InvariantCulture)));
         else action.Perform();
     }
@@ -140,6 +149,11 @@ public class ConsoleInput
         {
             if (!Hidden(field.transform)) Output($"{field.name} [field]: {field.text}");
         }
+        foreach (var mesh in UnityEngine.Object.FindObjectsByType<TextMesh>(FindObjectsSortMode.None))
+        {
+            if (!string.IsNullOrWhiteSpace(mesh.text)) Output($"{mesh.transform.parent?.name}/{mesh.name}: {mesh.text.Replace("\n", " / ")}");
+        }
+        foreach (var control in GUI.Controls()) Output($"[gui] {control}");
     }
 
     static bool Hidden(Transform t)

@@ -41,6 +41,7 @@ public partial class MainScene
         BuildBirds();
         BuildCatalogue();
         BuildManagers();
+        BuildCameraWiring();
         BuildUI();
         BuildTutorial();
         BuildMissions();
@@ -48,6 +49,7 @@ public partial class MainScene
         BuildStores();
         BuildSocial();
         BuildExtras();
+        BuildTutorialTargets();
     }
 
     public InputActionReference Action(string name)

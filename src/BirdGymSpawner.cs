@@ -343,8 +343,7 @@ public class BirdGymSpawner : MonoBehaviour
 
     List<BirdDefinition> LoadBirdDefinitions()
     {
-        Debug.LogWarning("[BirdGymSpawner] BirdGymSpawner loading is Editor-only right now (AssetDatabase).", this);
-        return new List<BirdDefinition>();
+        return Resources.FindObjectsOfTypeAll<BirdDefinition>().ToList();
     }
 
     /// <summary>

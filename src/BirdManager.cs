@@ -154,7 +154,7 @@ public class BirdManager : MonoBehaviour
         return (UnlockStatus) await SaveManager.Instance.GetStatusOfBird(birdDefinition.itemID);
     }
     #endregion
-    private async Task LoadDailyPoolTask(DateTime poolDate)
+    public async Task LoadDailyPoolTask(DateTime poolDate)
     {
         string le_myDate = DateTime.Now.ToString(BirdseedDBDataProvider.shortDateFormat);
         string le_poolDate = poolDate.ToString(BirdseedDBDataProvider.shortDateFormat);

@@ -233,7 +233,7 @@ public class BirdSeedGameManager : MonoBehaviour
 
     private void OnShowPatchnotesCompleted()
     {
-        StartCoroutine(InitializeGameSystemsRoutine(BirdseedConnectionService.Mode.None,BirdseedConnectionService.Mode.Single));
+        StartCoroutine(InitializeGameSystemsRoutine(BirdseedConnectionService.Mode.Single,BirdseedConnectionService.Mode.Single));
     }
 
     private void HandleDataLoaded()
@@ -273,9 +273,9 @@ public class BirdSeedGameManager : MonoBehaviour
 
         var le_lastLoginDate = lastLoginTask.Result;
         
-        // The stored pool date is passed in for logging only; LoadDailyPoolFromDB itself decides
-        // whether to reuse or generate.
-        var loadDailyPoolTask = BirdManager.Instance.LoadDailyPoolFromDB(le_lastLoginDate);
+        // LoadDailyPoolTask reuses the stored pool when it was rolled today and makes a new one
+        // otherwise.
+        var loadDailyPoolTask = BirdManager.Instance.LoadDailyPoolTask(le_lastLoginDate);
 
         while (!loadDailyPoolTask.IsCompleted)
         {

@@ -127,11 +127,13 @@ public class BirdSpawnManager : NetworkBehaviour
         // Lastly Set the mSplineGroup to follow by bird
         bird.SetSplineGroup(splineGroup);
 
-        // BirdID is networked; GameplayBird.SetupBird returns early while it is still empty.
+        // BirdID is networked; AfterSpawned ran GameplayBird.SetupBird while it was still empty, so
+        // the bird is set up here once it is set.
         bird.BirdID = birdDefinition.itemID;
         bird.TrackLifespan = BirdManager.Instance.birdsExpire;
         bird.transform.name = $"Bird {birdDefinition.DisplayName}";
         bird.TargetBehaviour = splineGroup.GetComponent<BirdBehavior>();
+        bird.SetupBird();
 
         return bird;
     }

@@ -589,6 +589,9 @@ public class HandheldCamera : PhotoCamera
     {
         // Record the number of birds
         photoScore.NumBirds = birdsInFrame.Count;
+        // Every bird's total is 0, so the score added last becomes PhotoScore's main: the main bird goes last.
+        birdsInFrame.Remove(mainBird);
+        birdsInFrame.Add(mainBird);
         
         // for each bird in the picture 
         foreach (var bird in birdsInFrame)

@@ -43,7 +43,8 @@ public class InAppPurchasesManager : MonoBehaviour
     }
     void Start()
     {
-        InitializeProducts();
+        // Restored bundles unlock into the player's inventory, so they wait for the save to load.
+        SaveManager.Instance.OnDataLoaded.AddListener(InitializeProducts);
     }
 
     /// <summary>

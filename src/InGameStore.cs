@@ -36,8 +36,8 @@ public class InGameStore : MonoBehaviour
             item.Unlock(inventory);
 
         OnItemPurchased.Invoke(item);
-        // Saved after both the spend and the grant, so they go into the same inventory save.
-        SaveManager.Instance.SaveInventoryData();
+        // Saved after both the spend and the grant, so they go into the same save.
+        SaveManager.Instance.SaveAllData(inventory.GetDataToSave());
 
         return true;
     }

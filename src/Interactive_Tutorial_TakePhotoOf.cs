@@ -32,4 +32,11 @@ public class Interactive_Tutorial_TakePhotoOf : TutorialRuntimeController
         if (allowedFailedAttempts <= 0)
             FailPlayerAction();
     }
+
+    public override void OnStepEnded()
+    {
+        // Removes the listener before destroying, so a later photo cannot complete another step.
+        PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnPhotoTaken.RemoveListener(EvaluatePhoto);
+        Destroy(gameObject);
+    }
 }

@@ -381,11 +381,11 @@ public class SaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads the same date as GetMissionCreationDate.
+    /// Reads the date the stored pool was rolled.
     /// </summary>
     public async Task<DateTime> GetBirdPoolDate()
     {
-        return await dataProvider.GetDateMissionCreation();
+        return await dataProvider.GetDateBirdPool();
     }
 
     public void SaveDailyPool(SerializedDictionary<BirdDefinition, int> birds, DateTime dateCreated)

@@ -58,10 +58,10 @@ public class Menu_Journal_DetailView : MenuBase
         }
     }
 
-    public void ShowStoreDetailView(UnlockableItem item)
+    public void ShowStoreDetailView(UnlockableItem item, System.Action<UnlockableItem> callback)
     {
         HideAllDetailViews();
-        view_Unlockable_Store.SetData(item, null);
+        view_Unlockable_Store.SetData(item, callback);
         view_Unlockable_Store.gameObject.SetActive(true);
         Show();
     }

@@ -107,7 +107,7 @@ public class Menu_Store : MenuBase
     public void SeeObjectDetailView(UnlockableItem target)
     {
         // ShowStoreDetailView already calls Show, so the second call repeats it.
-        detailView.ShowStoreDetailView(target);
+        detailView.ShowStoreDetailView(target, HandlePurchaseItem);
         detailView.Show();
     }
 

@@ -68,10 +68,8 @@ public class MilestoneCondition_PhotographBehaviour : MilestoneCondition
 
     public override void LoadAdditionalInfo(string info)
     {
-        int.TryParse(info, out int result);
-        // Zero or text that does not parse is handled like an error and falls back to
-        // Soaring_Idle, so a behaviour whose value is 0 can never be restored from a save.
-        if (result > 0)
+        // Text that does not parse is handled like an error and falls back to Soaring_Idle.
+        if (int.TryParse(info, out int result))
         {
             TargetBehaviour = (BirdBehaviorType)result;
         }

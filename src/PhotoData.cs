@@ -303,10 +303,11 @@ public class PhotoData
     }
 
     /// <summary>
-    /// Uses the private DateTaken, which nothing shown assigns, not the Date_Taken string.
+    /// Reads the Date_Taken string (month/day/year) into DateTaken; a photo without one shows the default date.
     /// </summary>
     public string GetDisplayDate()
     {
+        DateTime.TryParseExact(Date_Taken, "MM/dd/yyyy", null, System.Globalization.DateTimeStyles.None, out DateTaken);
         return DateTaken.ToString(BirdseedDBDataProvider.displayDateFormat);
     }
 

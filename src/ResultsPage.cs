@@ -53,6 +53,10 @@ public class ResultsPage : MonoBehaviour
 
     public void DisplayPhoto(BirdPictureInfo info)
     {
-
+        m_HighlightPhoto.texture = info.Photo.texture;
+        m_BirdName.text = info.BirdName;
+        m_Description.text = info.Description;
+        BirdScore score = info.MainBird;
+        m_ScoreBreakdown.text = score == null ? "" : $"Visibility: {score.NumPointsInFrameScore}\nDirection: {score.Direction}\nDistance from center: {score.DistFromCenter}\nTotal: {score.TotalScore}";
     }
 }

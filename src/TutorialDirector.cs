@@ -225,6 +225,8 @@ public class TutorialDirector : MonoBehaviour
     public void EndTutorial()
     {
         // After this, NextStep restarts from stepToStartFrom because currentStep is null.
+        if (currentController != null)
+            currentController.OnStepEnded();
         onTutorialCompleted.Invoke();
         currentStep = null;
         stepCorroutine = null;

@@ -20,7 +20,7 @@ public class UI_NameTag : NetworkBehaviour
 
             // Only the owning player fetches its user, since each peer would otherwise report its
             // own name.
-            if (HasInputAuthority)
+            if (HasStateAuthority)
             {
                 Users.GetLoggedInUser().OnComplete(HandleLoggedUser);
             }
@@ -28,7 +28,7 @@ public class UI_NameTag : NetworkBehaviour
         else
         {
             Debug.Log(">>>>No core", this);
-            // When Core starts here, the lookup runs without the input authority check, so any
+            // When Core starts here, the lookup runs without the authority check, so any
             // peer may send its own name.
             Core.Initialize(null);
             Users.GetLoggedInUser().OnComplete(HandleLoggedUser);          

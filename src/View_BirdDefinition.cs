@@ -48,8 +48,10 @@ public class View_BirdDefinition : MonoBehaviour, IView<BirdDefinition>
         {
             // Stopping first keeps calls from overlapping when the button is pressed repeatedly.
             audioSource.Stop();
-            // GetRandomCall returns an index into Calls.
-            audioSource.PlayOneShot(displayDefinition.Calls[displayDefinition.GetRandomCall()]);
+            // GetRandomCall returns an index into Calls, or -1 for a bird with no calls.
+            int call = displayDefinition.GetRandomCall();
+            if (call != -1)
+                audioSource.PlayOneShot(displayDefinition.Calls[call]);
         }
     }
 

@@ -166,7 +166,7 @@ namespace Fusion
             if (remote.Players.Count == 0) sessions.Remove(sessionName);
         }
 
-        // Spawned objects are destroyed; scene objects are let go, to be taken over by the next runner that loads the scene.
+        // Spawned objects are gone once the shutdown is done; scene objects are let go, to be taken over by the next runner that loads the scene.
         private void Stop(ShutdownReason reason)
         {
             IsRunning = false;
@@ -175,7 +175,7 @@ namespace Fusion
             {
                 if (networkObject == null) continue;
                 networkObject.Runner = null;
-                if (!networkObject.IsSceneObject) Destroy(networkObject.gameObject);
+                if (!networkObject.IsSceneObject) DestroyImmediate(networkObject.gameObject);
             }
             objects.Clear();
             session.Players.Remove(LocalPlayer);

@@ -1,5 +1,5 @@
 // Stand-in for the Oculus Platform SDK: no sign-in or store service here. Core only marks the SDK ready; Users answers with a
-// local stand-in user and no friends; IAP answers unpaid. Each request's answer comes as a Message on a later frame, on the main thread.
+// local stand-in user and the friends the host added; IAP answers unpaid. Each request's answer comes as a Message on a later frame, on the main thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -84,7 +84,22 @@ namespace Oculus.Platform
         private static readonly User LoggedIn = CreateLocalUser();
 
         public static Request<User> GetLoggedInUser() => new Request<User>(() => new Message<User>(LoggedIn));
-        public static Request<UserArray> GetLoggedInUserFriends() => new Request<UserArray>(() => new Message<UserArray>(new UserArray()));
+        private static readonly UserArray Friends = new UserArray();
+
+        public static Request<UserArray> GetLoggedInUserFriends() => new Request<UserArray>(() =>
+        {
+            var copy = new UserArray();
+            copy.AddRange(Friends);
+            return new Message<UserArray>(copy);
+        });
+
+        // Host-facing: stands in for a friend on the signed-in account (the platform's friends list is not rebuilt); the same
+        // id again replaces that friend.
+        public static void AddFriend(ulong id, string oculusID, string displayName)
+        {
+            Friends.RemoveAll(f => f.ID == id);
+            Friends.Add(new User(id, oculusID, displayName, "", UserPresenceStatus.Online, ""));
+        }
 
         // This machine's user name, with a stable id hashed from it.
         private static User CreateLocalUser()
@@ -97,7 +112,7 @@ namespace Oculus.Platform
     }
 
     // A billing stand-in that answers unpaid: it knows only the products and purchases a test's own AddProduct / RecordPurchase
-    // calls put there (nothing in the game calls them), and every checkout fails.
+    // calls put there (nothing in the game calls them; Clear forgets them), and a checkout fails unless its purchase was so recorded.
     public static class IAP
     {
         private static readonly Dictionary<string, Product> Products = new Dictionary<string, Product>();
@@ -106,12 +121,19 @@ namespace Oculus.Platform
         public static void AddProduct(string sku, string formattedPrice) => Products[sku] = new Product(sku, formattedPrice);
         public static void RecordPurchase(string sku) => Purchases[sku] = new Purchase(sku);
 
+        public static void Clear()
+        {
+            Products.Clear();
+            Purchases.Clear();
+        }
+
         public static Request<ProductList> GetProductsBySKU(string[] skus) =>
             new Request<ProductList>(() => new Message<ProductList>(new ProductList(skus.Distinct().Where(Products.ContainsKey).Select(s => Products[s]))));
 
         public static Request<PurchaseList> GetViewerPurchases() =>
             new Request<PurchaseList>(() => new Message<PurchaseList>(new PurchaseList(Purchases.Values)));
 
-        public static Request<Purchase> LaunchCheckoutFlow(string sku) => new Request<Purchase>(() => new Message<Purchase>(null, true));
+        public static Request<Purchase> LaunchCheckoutFlow(string sku) =>
+            new Request<Purchase>(() => Purchases.TryGetValue(sku, out var p) ? new Message<Purchase>(p) : new Message<Purchase>(null, true));
     }
 }

@@ -438,6 +438,8 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var copy = (Component)CreateInstance(c.GetType());
                 copy.go = go;
+                // A behaviour keeps its enabled state, as the engine serializes it.
+                if (c is Behaviour b) ((Behaviour)copy).isEnabled = b.isEnabled;
                 go.components.Add(copy);
                 map[c] = copy;
             }

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Linq;
+using SQLite;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+    // A started game past the tutorial, with the given number of daily missions rolled (6: the whole pool).
+    static TestGame Playing(int missions = 3, string folder = null)
+    {
+        var game = new TestGame(dataFolder: folder);
+        if (folder == null)
+        {
+            game.Started();
+            if (missions != 3) Editor.Set(game.Main.Milestones, "targetDailyMissions", missions);
+            game.Do("press SkipTutorial");
+        }
+        game.WaitFor("Milestones active:");
+        game.Run(0.5f);
+        return game;
+    }
+
+    static SQLiteConnection Db(TestGame game) => new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
+
+    static DB_Milestone Row(TestGame game, string id)
+    {
+        using var db = Db(game);
+        return db.Find<DB_Milestone>(id);
+    }
+
+    static T Condition<T>(TestGame game) where T : MilestoneCondition =>
+        game.Main.MissionsPool.MilestoneList.Select(m => m.MilestoneCondition).OfType<T>().First();
+
+    // A photo as the camera builds it: the main bird (scoring) with its behaviour, the other birds in frame, the stars.
+    static PhotoData Photo(BirdDefinition main, int stars = 1, BirdBehaviorType behaviour = default, params BirdDefinition[] others)
+    {
+        var photo = new PhotoData { PhotoScore = new PhotoScore { NumBirds = others.Length + (main ? 1 : 0) }, Stars = stars, MainBirdBehavior = behaviour };
+        photo.Birds.AddRange(others);
+        if (main == null) return photo;
+        photo.PhotoScore.MainBirdScore = new BirdScore { Bird = main, DistanceMultiplier = 1 };
+        photo.MainBird = new GameObject("Bird").AddComponent<GameplayBird>();
+        photo.Birds.Add(main);
+        return photo;
+    }
+
+    static void Shoot(TestGame game, PhotoData photo)
+    {
+        game.Main.Player.GetComponent<PlayerCallbackManager>().BroadcastPhotoTaken(photo);
+        game.Run(1);
+    }
+
+    static int Progress(TestGame game, string id) => Row(game, id)?.CurrentProgress ?? -1;
+
+    [Fact]
+    public void DailyMissionsAreRolledSavedAndRestoredTheSameDay()
+    {
+        var game = Playing();
+        Assert.True(game.Saw("new milestones incoming"));
+        using (var db = Db(game))
+        {
+            var rows = db.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
+            Assert.Equal(3, rows.Count);
+            Assert.All(rows, r => Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), r.DateCreated));
+        }
+        var bird = Condition<MilestoneCondition_PhotographSpecificBird>(game);
+        var target = bird.m_Milestone.GetAdditionalData();
+
+        var again = Playing(folder: game.DataFolder);
+        Assert.True(again.Saw("User already logged in today"));
+        Assert.Equal(0, again.Errors());
+        Assert.Equal(target, Condition<MilestoneCondition_PhotographSpecificBird>(again).m_Milestone.GetAdditionalData());
+    }
+
+    [Fact]
+    public void APhotoThatMeetsAMissionAddsSavedProgressAndOneThatMissesDoesNot()
+    {
+        var game = Playing(6);
+        var bird = Condition<MilestoneCondition_PhotographSpecificBird>(game).TargetBird;
+        var other = game.Main.Birds.First(b => b != bird);
+        Shoot(game, Photo(other, 1));
+        Assert.Equal(0, Progress(game, "mission_bird"));
+        Shoot(game, Photo(bird, 1));
+        Assert.Equal(1, Progress(game, "mission_bird"));
+        Assert.Equal(2, Progress(game, "mission_photos"));
+    }
+
+    [Fact]
+    public void ACompletedMissionGrantsItsRewardOnce()
+    {
+        var game = Playing(6);
+        int caps = game.Main.Inventory.GetBottleCaps();
+        for (int i = 0; i < 4; i++) Shoot(game, Photo(null));
+        Assert.Equal(3, Progress(game, "mission_photos"));
+        Assert.Equal(1, Row(game, "mission_photos").RewardObtained);
+        Assert.Equal(caps + 25, game.Main.Inventory.GetBottleCaps());
+    }
+
+    [Fact]
+    public void TheMissionsPageListsTodaysMissionsAndFollowsProgress()
+    {
+        var game = Playing(6);
+        game.Do("click Tab_Missions");
+        game.Do("look");
+        Assert.True(game.Saw("MissionDescription: Take 3 photos"));
+        Assert.True(game.Saw("MissionReward: 100"));
+        Shoot(game, Photo(null));
+        game.WaitFor("[MissionProgress] 1/3");
+    }
+
+    [Fact]
+    public void TheDebugMenuCompletesAMilestoneAndGrantsItsRewardOnce()
+    {
+        var game = Playing();
+        int caps = game.Main.Inventory.GetBottleCaps();
+        game.Do("click Milestone_Take10photos");
+        game.WaitFor("[DebugProgress] 10/10");
+        Assert.True(game.Main.Inventory.DoesPLayerOwnItem(game.Main.StrapItem));
+        Assert.Equal(caps + 50, game.Main.Inventory.GetBottleCaps());
+        game.Do("click Milestone_Take10photos");
+        Assert.True(game.Saw("'Milestone_Take10photos' has no button that can be pressed"));
+        Assert.Equal(caps + 50, game.Main.Inventory.GetBottleCaps());
+    }
+
+    [Fact]
+    public void EachConditionCountsOnlyThePhotosThatMeetItAndEachRewardIsGivenOnce()
+    {
+        var game = Playing(6);
+        var bird = Condition<MilestoneCondition_PhotographSpecificBird>(game).TargetBird;
+        var rarity = Condition<MilestoneCondition_PhotographRarity>(game).TargetRarity;
+        var behaviour = Condition<MilestoneCondition_PhotographBehaviour>(game).TargetBehaviour;
+        var ofRarity = game.Main.Birds.First(b => b.rarity == rarity && b != bird);
+        var other = game.Main.Birds.First(b => b.rarity != rarity && b != bird);
+        var otherBehaviour = behaviour == BirdBehaviorType.Ground_Idle ? BirdBehaviorType.Branch_Sing : BirdBehaviorType.Ground_Idle;
+        int caps = game.Main.Inventory.GetBottleCaps();
+        string[] ids = { "mission_photos", "mission_stars", "mission_behaviour", "mission_photobomb", "mission_rarity", "mission_bird" };
+        void Expect(params int[] progress) => Assert.Equal(progress, ids.Select(id => Math.Max(0, Progress(game, id))).ToArray());
+
+        Shoot(game, Photo(null, 3, behaviour, ofRarity, bird));          // no main bird: only the photo count
+        Shoot(game, Photo(other, 1, otherBehaviour));                     // one star, one bird, wrong behaviour, rarity, species
+        Expect(2, 0, 0, 0, 0, 0);
+        Shoot(game, Photo(other, 2, behaviour, ofRarity));                // two stars, two birds, right behaviour, right rarity beside
+        Expect(3, 1, 1, 1, 1, 0);
+        Shoot(game, Photo(ofRarity, 3, otherBehaviour, ofRarity));        // two of the rarity count once
+        Shoot(game, Photo(bird, 1, otherBehaviour));
+        Shoot(game, Photo(bird, 3, behaviour, ofRarity));                 // all done: nothing more is counted or given
+        Expect(3, 2, 1, 1, 2, 1);
+        Assert.Equal(caps + 25 + 100 + 50 + 100 + 50 + 25, game.Main.Inventory.GetBottleCaps());
+        Assert.All(ids, id => Assert.Equal(1, Row(game, id).RewardObtained));
+    }
+
+    [Fact]
+    public void MissionsSavedTodayAreRestoredWithTheirTargetsAndCompletedOnesAreNotTrackedAgain()
+    {
+        var game = Playing(6);
+        for (int i = 0; i < 3; i++) Shoot(game, Photo(null));
+        int caps = game.Main.Inventory.GetBottleCaps();
+        using (var db = Db(game)) db.Execute("UPDATE DB_Milestone SET AdditionalData = ? WHERE ID_Milestone = ?", "0", "mission_behaviour");
+        string bird = Row(game, "mission_bird").AdditionalData;
+
+        var again = Playing(folder: game.DataFolder);
+        Assert.True(again.Saw("Initializing with 5 milestones"));
+        Assert.Equal(BirdBehaviorType.Branch_Perch, Condition<MilestoneCondition_PhotographBehaviour>(again).TargetBehaviour);
+        Assert.Equal(bird, Condition<MilestoneCondition_PhotographSpecificBird>(again).TargetBird.itemID);
+        Shoot(again, Photo(null));
+        Assert.Equal(3, Progress(again, "mission_photos"));
+        Assert.Equal(caps, again.Main.Inventory.GetBottleCaps());
+    }
+
+    [Fact]
+    public void MissionsFromAnEarlierDayAreReplacedByNewOnes()
+    {
+        var game = Playing();
+        using (var db = Db(game)) db.Execute("UPDATE DB_Milestone SET DateCreated = ?, CurrentProgress = 1 WHERE MilestoneType = ?",
+            DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), (int)MilestoneType.Mission);
+
+        var again = Playing(folder: game.DataFolder);
+        Assert.True(again.Saw("new milestones incoming"));
+        using var check = Db(again);
+        var rows = check.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
+        Assert.Equal(3, rows.Count);
+        Assert.All(rows, r => Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), 0), (r.DateCreated, r.CurrentProgress)));
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using Oculus.Platform;
+using SQLite;
+using Xunit;
+
+public class StoreTests : IDisposable
+{
+    // The store stand-in forgets what a test recorded, so no purchase leaks into another test.
+    public void Dispose() { IAP.Clear(); if (last != null) lock (last.Lines) File.WriteAllLines("/tmp/h11/" + GetHashCode() + ".log", last.Lines); }
+    static TestGame last;
+
+    // A started game past the tutorial, its starter gift of 250 bottle caps in hand, the journal open on Home.
+    static TestGame Playing(string folder = null)
+    {
+        var game = new TestGame(dataFolder: folder);
+        last = game;
+        if (folder == null)
+        {
+            game.Started();
+            game.Do("press SkipTutorial");
+            game.WaitFor("250 Bottlecaps Earned!");
+        }
+        Assert.True(game.Until(() => Inventory(game).GetBottleCaps() > 0 && game.Main.Home.IsVisible));
+        game.Run(0.5f);
+        return game;
+    }
+
+    static PlayerInventory Inventory(TestGame game) => game.Main.Inventory;
+
+    static DB_ItemInventory Row(TestGame game, string id)
+    {
+        using var db = new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
+        return db.Find<DB_ItemInventory>(id);
+    }
+
+    static void Buy(TestGame game, string row)
+    {
+        Assert.True(game.Until(() => UnityEngine.GameObject.Find($"Store_{row}") != null));
+        game.Do($"click Store_{row}");
+        game.Do("click Buy");
+        game.Run(0.3f);
+    }
+
+    [Fact]
+    public void BottleCapStoreBuysWithEnoughCapsSavesThemAndRefusesWithTooFew()
+    {
+        var game = Playing();
+        game.Do("click Tab_Store");
+        game.Do("look");
+        Assert.True(game.Saw("StoreItemName: Tele Lens"));
+        Assert.True(game.Saw("StorePrice: $150"));
+
+        Buy(game, "TeleLens");
+        game.WaitFor("Purchased: Tele Lens");
+        Assert.Equal(100, Inventory(game).GetBottleCaps());
+        Assert.True(Inventory(game).Contains(game.Main.TeleLensItem));
+        Buy(game, "BirdSeed");
+        Assert.Equal(1, Inventory(game).GetAmmountFor(game.Main.BirdSeed));
+        game.Do("click Store_ProCamera");
+        game.Do("look");
+        Assert.True(game.Saw("DetailPrice: $300"));
+        game.Do("click Buy");
+        game.WaitFor("Not enough bottlecaps!");
+        Assert.Equal(85, Inventory(game).GetBottleCaps());
+        Assert.False(Inventory(game).Contains(game.Main.ProCameraItem));
+        game.Do("look");
+        Assert.True(game.Saw("StorePrice: Owned"));
+        Assert.Equal(3, Row(game, "lens_tele").Item_Status);
+        //ERR
+
+        // What was spent stays spent on the next start.
+        var again = Playing(game.DataFolder);
+        Assert.Equal(85, Inventory(again).GetBottleCaps());
+        Assert.True(Inventory(again).Contains(again.Main.TeleLensItem));
+    }
+
+    [Fact]
+    public void PremiumStoreListsBundlesByPriorityWithTheStorePricesAndChecksOutThroughTheStore()
+    {
+        IAP.AddProduct("pack_gold", "$4.99");
+        var game = Playing();
+        game.Do("click Tab_Store");
+        Buy(game, "PremiumPass");
+        game.Do("click Tab_Premium");
+        game.Run(0.3f);
+        game.Do("look");
+        lock (game.Lines)
+        {
+            int explorer = game.Lines.FindIndex(l => l == "BundleTitle: Explorer Pack"), gold = game.Lines.FindIndex(l => l == "BundleTitle: Gold Pack");
+            Assert.True(explorer >= 0 && explorer < gold);
+            Assert.Equal("BundlePrice: ???", game.Lines[explorer + 2]);
+            Assert.Equal("BundlePrice: $4.99", game.Lines[gold + 2]);
+        }
+
+        // Unpaid: the checkout fails and nothing is unlocked.
+        game.Do("click Bundle_GoldPack");
+        game.Do("click ConfirmPurchase");
+        game.WaitFor("Error with purchase");
+        Assert.False(Inventory(game).Contains(game.Main.GoldSkin));
+
+        // The store reports the bundle as bought: its items are unlocked and saved.
+        IAP.RecordPurchase("pack_gold");
+        game.Do("click Bundle_GoldPack");
+        game.Do("click ConfirmPurchase");
+        game.WaitFor("New items added to inventory!", 20);
+        Assert.True(Inventory(game).Contains(game.Main.GoldSkin));
+        Assert.True(Inventory(game).Contains(game.Main.FilterItem));
+        Assert.True(game.Main.GoldPack.IsOwned);
+        game.Run(0.3f);
+        Assert.Equal(3, Row(game, "lens_tele_gold").Item_Status);
+        //ERR
+    }
+
+    [Fact]
+    public void BundlesTheStoreReportsAsBoughtAreRestoredAtStartAndOnTheRestoreButton()
+    {
+        IAP.RecordPurchase("pack_explorer");
+        var game = Playing();
+        Assert.True(game.Saw("Purchases found: 1"));
+        Assert.True(game.Main.ExplorerPack.IsOwned);
+        Assert.True(Inventory(game).Contains(game.Main.NaturalistGuide));
+        Assert.True(Inventory(game).Contains(game.Main.StrapItem));
+
+        IAP.RecordPurchase("pack_gold");
+        Inventory(game).AddBottleCaps(0);
+        game.Do("click Tab_Store");
+        Buy(game, "PremiumPass");
+        game.Do("click Tab_Premium");
+        game.Do("click RestorePurchases");
+        game.WaitFor("Restoring purchases");
+        game.WaitFor("Purchases found: 2", 20);
+        game.Run(0.3f);
+        Assert.True(Inventory(game).Contains(game.Main.GoldSkin));
+        //ERR
+    }
+
+    [Fact]
+    public void PurchaseRules()
+    {
+        var game = Playing();
+        var store = game.Main.CapStore;
+        var inventory = Inventory(game);
+        int failures = 0;
+        store.OnPurchaseFailed.AddListener(() => failures++);
+
+        // The charge is the price times the quantity; the exact amount is enough.
+        inventory.Spend(inventory.GetBottleCaps() - 45);
+        Assert.True(store.AttemptPurchaseItem(game.Main.BirdSeed, 3));
+        Assert.Equal(0, inventory.GetBottleCaps());
+        Assert.Equal(3, inventory.GetAmmountFor(game.Main.BirdSeed));
+
+        // A consumable's count stops at its maximum.
+        inventory.AddBottleCaps(100);
+        Assert.True(store.AttemptPurchaseItem(game.Main.BirdSeed, 4));
+        Assert.Equal(5, inventory.GetAmmountFor(game.Main.BirdSeed));
+        Assert.Equal(40, inventory.GetBottleCaps());
+
+        // One cap short: nothing is spent or added, and the failure is raised.
+        inventory.Spend(1);
+        Assert.False(store.AttemptPurchaseItem(game.Main.PremiumPass));
+        Assert.Equal(39, inventory.GetBottleCaps());
+        Assert.False(inventory.Contains(game.Main.PremiumPass));
+        Assert.Equal(1, failures);
+    }
+}
