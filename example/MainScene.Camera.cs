@@ -13,14 +13,12 @@ using static Editor;
 
 public partial class MainScene
 {
-    public const int BirdLayer = 8;
     public GameObject CameraPrefab, ProCameraPrefab, LensPrefab, TeleLensPrefab, PhotoPrefab, RefillPrefab, Refill, TeleLens;
     public UnlockableItem ProCameraItem, TeleLensItem, RefillItem;
     public LensModifierDataObject KitLensData, TeleLensData;
 
     void BuildCameraItems()
     {
-        LayerMask.SetLayerName(BirdLayer, "Birds");
         PhotoPrefab = MakePrint();
         CameraPrefab = MakeCamera("HandheldCamera", typeof(CameraZoomOnRenderTexture));
         ProCameraPrefab = MakeCamera("ProCamera", typeof(CameraZoomMixed));
@@ -146,7 +144,7 @@ public partial class MainScene
         Set(cam, "m_MaxZoom", 1f);
         Set(cam, "m_MinZoom", 0f);
         Set(cam, "ColliderOverlaps", new Collider[0]);
-        cam.birdsAndZoomInteraction = LayerMask.GetMask("Default", "Birds");
+        cam.birdsAndZoomInteraction = LayerMask.GetMask("Default");
         return prefab;
     }
 
@@ -218,6 +216,7 @@ public partial class MainScene
 public class CameraEcho : MonoBehaviour
 {
     string last;
+    bool isPrint;
 
     void LateUpdate()
     {
@@ -230,7 +229,7 @@ public class CameraEcho : MonoBehaviour
 
     void OnDestroy()
     {
-        if (GetComponent<PhotoObject>() != null && !Engine.QuitRequested) ConsoleInput.Output($"[{name}] gone to the album");
+        if (isPrint && !Engine.QuitRequested) ConsoleInput.Output($"[{name}] gone to the album");
     }
 
     string Describe()
@@ -242,8 +241,8 @@ public class CameraEcho : MonoBehaviour
             foreach (var star in GetComponentsInChildren<Image>()) if (star.enabled) shown++;
             return $"{shown} stars";
         }
-        if (TryGetComponent<PhotoObject>(out var print))
-            return (bool)Editor.Get(print, "_isPrinting") ? "printing" : print.IsHeld() ? "held" : transform.parent != null ? "hangs from the camera" : "loose";
+        if (isPrint = TryGetComponent<PhotoObject>(out var photo))
+            return (bool)Editor.Get(photo, "_isPrinting") ? "printing" : photo.IsHeld() ? "held" : transform.parent != null ? "hangs from the camera" : "loose";
         if (!TryGetComponent<HandheldCamera>(out var cam)) return "";
         var feed = (ThrottledRTCamera)Editor.Get(cam, "slowCameraComponent");
         string text = (cam.IsGrabbed ? "held" : "not held") + ((ThrottledRTCamera.UpdateMode)Editor.Get(feed, "mode") == ThrottledRTCamera.UpdateMode.EveryNFrames

@@ -3,7 +3,7 @@
 // Life List (bird rows with rarity frames, View_BirdDefinition with its bird-call AudioSource, best photo), Inventory (filter
 // tabs, item rows, detail with attributes and skins), Credits (View_Credits over a CSV) and the missions page; the
 // open-journal action. The tutorial-completed milestone gives the journal, page keys and a starter gift of bottle caps.
-// LookEcho and RowName are the renderer's stand-ins for what the player sees of a graphic and of a list row.
+// LookEcho, RowName and AudioEcho are the renderer's and speakers' stand-ins for a graphic, a list row and an audio source.
 using System.Collections.Generic;
 using AYellowpaper.SerializedCollections;
 using CyviVel.UIUtils;
@@ -131,6 +131,7 @@ public partial class MainScene
         Set(Journal, "tabGroup", JournalTabs);
         journalTabBar = Obj("Tabs", Journal.transform).transform;
         journalPages = Obj("Pages", Journal.transform).transform;
+        // The open-journal action calls HandleOpenInput, as the PlayerInput's events wired in the editor do.
         var open = Action("OpenJournal").action;
         open.Enable();
         open.performed += _ => Journal.HandleOpenInput();
@@ -158,7 +159,7 @@ public partial class MainScene
         LifeList = Add<Menu_LifeList>("Menu_LifeList", UI.transform);
         Set(LifeList, "m_list", JournalList("BirdList", LifeList.transform));
         var birdRow = JournalRow<Button>("BirdRow", "Bird_");
-        var birdRowView = JournalBirdView(birdRow.gameObject, "Row", false);
+        var birdRowView = JournalBirdView(birdRow.gameObject, "Listed", false);
         birdRow.GetComponent<RowName>().Label = (TMP_Text)Get(birdRowView, "t_title");
         var lifeButton = birdRow.gameObject.AddComponent<Button_LifeList>();
         Set(lifeButton, "view", birdRowView);
@@ -212,6 +213,7 @@ public partial class MainScene
         {
             var tab = Obj(name, filters);
             tab.AddComponent<Button>();
+            ButtonStates(tab);
             Set(tab.AddComponent<FilterInventoryTab>(), "targetClass", itemClass);
         }
         Set(InventoryMenu, "filterButtonsParent", filters);
@@ -245,7 +247,7 @@ public partial class MainScene
         ProCameraItem.attributes.Add(Asset<UnlockableItemDescriptor>("Zoom Mix", ("attributeName", "Zoom"), ("attributeDesc", "Optical and digital.")));
     }
 
-    public UnlockableItem JournalSkin(string id, string name)
+    UnlockableItem JournalSkin(string id, string name)
     {
         var skin = Asset<UnlockableItem>(name, ("itemID", id), ("DisplayName", name), ("GameplayTarget", TeleLensPrefab), ("isStoreItem", true),
             ("isCosmetic", true), ("unlockableItemClass", UnlockableItemClass.Cosmetic));
@@ -264,6 +266,31 @@ public partial class MainScene
         return row;
     }
 
+    static UIStateController.UIElementTransition Transition(GameObject target, UIStateController.UIEventTrigger trigger,
+        UIStateController.TransitionType type, Color color = default) => new UIStateController.UIElementTransition
+    {
+        name = trigger.ToString(), targetGameObjects = new List<GameObject> { target }, triggers = { trigger }, transitionType = type,
+        targetSizeDelta = new Vector2(20, 0), targetColor = color,
+    };
+
+    // A button's look (a 120x40 "Graphic" and a "Flash") and the UIStateController that moves it: hover widens the graphic,
+    // select tints it yellow, not interactable greys it, a click flashes white.
+    static Image ButtonStates(GameObject button)
+    {
+        var graphic = Add<Image>("Graphic", button.transform);
+        graphic.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(120, 40);
+        graphic.gameObject.AddComponent<LookEcho>();
+        var flash = Add<Image>("Flash", button.transform);
+        flash.color = Color.clear;
+        flash.gameObject.AddComponent<LookEcho>();
+        var states = button.AddComponent<UIStateController>();
+        states.transitions.Add(Transition(graphic.gameObject, UIStateController.UIEventTrigger.Hover, UIStateController.TransitionType.Scale));
+        states.transitions.Add(Transition(graphic.gameObject, UIStateController.UIEventTrigger.Select, UIStateController.TransitionType.ColorTint, Color.yellow));
+        states.transitions.Add(Transition(graphic.gameObject, UIStateController.UIEventTrigger.NonInteractable, UIStateController.TransitionType.ColorTint, Color.gray));
+        states.transitions.Add(Transition(flash.gameObject, UIStateController.UIEventTrigger.Clicked, UIStateController.TransitionType.ColorTint, Color.white));
+        return graphic;
+    }
+
     // A page under the journal as a new tab, locked or hidden by its key (for this part and later ones: BuildSocial, BuildExtras).
     public TabHeader AddJournalTab(string title, MenuBase page, MenuKey key)
     {
@@ -274,9 +301,7 @@ public partial class MainScene
         var tabs = (List<TabGroup.Tab>)Get(JournalTabs, "tabs");
         var button = tab.AddComponent<Button>();
         button.onClick.AddPersistentListener(Journal, "SetTabSelected", tabs.Count);
-        var graphic = Add<Image>("Graphic", tab.transform);
-        graphic.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(120, 40);
-        graphic.gameObject.AddComponent<LookEcho>();
+        var graphic = ButtonStates(tab);
         var icon = Add<Image>("Icon", tab.transform);
         icon.sprite = JournalPic(title.Replace(" ", "").ToLowerInvariant() + "-icon");
         icon.gameObject.AddComponent<LookEcho>();
@@ -285,18 +310,6 @@ public partial class MainScene
         Set(look, "icon", icon);
         Set(look, "tabTitle", JournalText("TabTitle", tab.transform, title));
         Set(look, "selectable", button);
-        var states = tab.AddComponent<UIStateController>();
-        states.transitions.Add(new UIStateController.UIElementTransition { name = "Hover", targetGameObjects = new List<GameObject> { graphic.gameObject },
-            triggers = { UIStateController.UIEventTrigger.Hover }, transitionType = UIStateController.TransitionType.Scale, targetSizeDelta = new Vector2(20, 0) });
-        states.transitions.Add(new UIStateController.UIElementTransition { name = "Select", targetGameObjects = new List<GameObject> { graphic.gameObject },
-            triggers = { UIStateController.UIEventTrigger.Select }, transitionType = UIStateController.TransitionType.ColorTint, targetColor = Color.yellow });
-        states.transitions.Add(new UIStateController.UIElementTransition { name = "Disabled", targetGameObjects = new List<GameObject> { graphic.gameObject },
-            triggers = { UIStateController.UIEventTrigger.NonInteractable }, transitionType = UIStateController.TransitionType.ColorTint, targetColor = Color.gray });
-        var flash = Add<Image>("Flash", tab.transform);
-        flash.color = Color.clear;
-        flash.gameObject.AddComponent<LookEcho>();
-        states.transitions.Add(new UIStateController.UIElementTransition { name = "Pressed", targetGameObjects = new List<GameObject> { flash.gameObject },
-            triggers = { UIStateController.UIEventTrigger.Clicked }, transitionType = UIStateController.TransitionType.ColorTint, targetColor = Color.white });
         tabs.Add(new TabGroup.Tab { Header = header, Menu = page });
         ((SerializedDictionary<MenuKey, TabHeader>)Get(Journal, "keysToTabs"))[key] = header;
         return header;
@@ -307,14 +320,14 @@ public partial class MainScene
 public class LookEcho : MonoBehaviour
 {
     string shown, seen;
+    int still;
 
     static string ColorName(Color c)
     {
-        if (c == Color.white) return "white";
-        if (c == Color.gray) return "grey";
-        if (c == Color.black) return "black";
-        if (c == Color.yellow) return "yellow";
-        if (c == Color.clear) return "clear";
+        foreach (var (name, named) in new[] { ("white", Color.white), ("grey", Color.gray), ("black", Color.black), ("yellow", Color.yellow), ("clear", Color.clear) })
+        {
+            if (c.ToString() == named.ToString()) return name;
+        }
         return c.ToString();
     }
 
@@ -334,15 +347,17 @@ public class LookEcho : MonoBehaviour
         shown ??= Describe();
     }
 
+    // Settled: the same for ten frames, so a tween's overshoot is not reported.
     void LateUpdate()
     {
         string now = Describe();
-        if (now == seen && now != shown)
+        still = now == seen ? still + 1 : 0;
+        seen = now;
+        if (still == 10 && now != shown)
         {
             ConsoleInput.Output($"[look] {transform.parent?.name}/{name}: {now}");
             shown = now;
         }
-        seen = now;
     }
 }
 

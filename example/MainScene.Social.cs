@@ -19,10 +19,9 @@ public partial class MainScene
     public NetworkManagerFusionVR NetworkManager;
     public TestFriendsList TestFriends;
 
-    static TMP_Text SocialText(string name, Transform parent, bool echo = false, string text = "")
+    static TMP_Text SocialText(string name, Transform parent, bool echo = false)
     {
         var t = Add<TextMeshProUGUI>(name, parent);
-        t.text = text;
         if (echo) t.gameObject.AddComponent<ConsoleEcho>();
         return t;
     }
@@ -47,7 +46,7 @@ public partial class MainScene
         var social = Obj("Social", UI.transform);
 
         // The room menu and its sections.
-        SocialMenu = Obj("Menu_Social", social.transform, false).AddComponent<Menu_Social>();
+        SocialMenu = Add<Menu_Social>("Menu_Social", social.transform);
         var m = SocialMenu.transform;
         var join = SocialSection("JoinRoomSection", m, "The join-room section is shown.");
         var create = SocialSection("CreateRoomSection", m, null);
@@ -72,25 +71,21 @@ public partial class MainScene
             new Menu_Social.SectionEntry { Key = Menu_Social.SocialSection.Loading, Root = loading },
             new Menu_Social.SectionEntry { Key = Menu_Social.SocialSection.ErrorSection, Root = error },
         });
-        SocialMenu.gameObject.SetActive(true);
 
         // Where a session puts the player: the n-th player of a room at the n-th target.
-        var spawner = Obj("PlayerSpawner", null, false);
+        var spawner = Add<PlayerSpawner>("PlayerSpawner");
         for (int i = 0; i < 4; i++)
         {
             var target = Add<PlayerSpawnerTarget>("SpawnTarget" + i, spawner.transform);
             target.transform.position = new Vector3(i * 2f, 0f, 5f);
             target.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         }
-        Set(spawner.AddComponent<PlayerSpawner>(), "localPlayerRig", Player);
-        Set(spawner.GetComponent<PlayerSpawner>(), "localPlayerUI", UI);
-        spawner.SetActive(true);
+        Set(spawner, "localPlayerRig", Player);
+        Set(spawner, "localPlayerUI", UI);
 
         // The avatar, spawned on each session, and a name tag spawned with the session's objects.
         var avatars = Add<AvatarSpawnerFusion>("AvatarSpawner", Managers.transform);
-        var avatarHandler = Obj("AvatarHandler", Managers.transform, false);
-        Set(avatarHandler.AddComponent<AvatarHandler>(), "avatarSpawner", avatars);
-        avatarHandler.SetActive(true);
+        Set(Add<AvatarHandler>("AvatarHandler", Managers.transform), "avatarSpawner", avatars);
         var tag = Prefab("NameTag");
         var tagObject = tag.AddComponent<NetworkObject>();
         Set(tag.AddComponent<UI_NameTag>(), "nameText", SocialText("NameTagText", tag.transform, true));
@@ -165,23 +160,21 @@ public partial class MainScene
         var sceneRunner = Obj("SceneRunner", managerGo.transform);
         sceneRunner.AddComponent<NetworkRunner>();
         sceneRunner.AddComponent<NetworkSceneManagerDefault>();
-        var connectionMenu = Obj("UI_ConnectionMenu", social.transform, false);
+        var connectionMenu = Obj("UI_ConnectionMenu", social.transform);
         var menu = connectionMenu.AddComponent<UI_ConnectionMenu>();
         menu.networkManager = NetworkManager;
         menu.roomIdText = SocialText("RoomId", connectionMenu.transform, true);
         menu.statusText = SocialText("ConnectionStatus", connectionMenu.transform, true);
         menu.toggle_TestRoom = Add<Toggle>("TestRoomToggle", connectionMenu.transform);
         SocialButton("ConnectOnline", connectionMenu.transform, NetworkManager, "StartOnlineProcess");
-        connectionMenu.SetActive(true);
 
         // The session coordinator and the matchmaking it runs rooms through.
-        var coordinatorGo = Obj("SessionCoordinator", Managers.transform, false);
+        var coordinatorGo = Obj("SessionCoordinator", Managers.transform);
         var matchmaking = coordinatorGo.AddComponent<CustomMatchmakingFusion>();
         Coordinator = coordinatorGo.AddComponent<NetworkSessionCoordinator>();
         Set(Coordinator, "dontDestroyOnLoad", false);
         Set(Coordinator, "singleRunnerPrefab", runner);
         Set(Coordinator, "customMatchmaking", matchmaking);
-        coordinatorGo.SetActive(true);
         Set(GameManager, "sessionCoordinator", Coordinator);
         Coordinator.OnSessionStarted += (kind, r, token) => ConsoleInput.Output($"[coordinator] {kind} session started ({token})");
         Coordinator.OnSessionStopped += () => ConsoleInput.Output("[coordinator] session stopped");

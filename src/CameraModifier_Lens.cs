@@ -41,6 +41,8 @@ public class CameraModifier_Lens : CameraMod
                 // Passing null removes the lens upgrade from the camera.
                 cameraCachedRef.ApplyLensUpgrade(null);
             }
+            // Detached: destroying the part later leaves the camera and its next lens alone.
+            cachedInteractable = null;
         }  
     }
 }

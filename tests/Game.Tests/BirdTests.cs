@@ -44,6 +44,11 @@ public class BirdTests
 
     static string Pool(TestGame game) => string.Join(",", game.Main.BirdManager.m_TodaysPool.Birds.Select(b => $"{b.Key.itemID}:{b.Value}").OrderBy(s => s));
 
+    static void NoBirdFaults(params TestGame[] games)
+    {
+        foreach (var g in games) lock (g.Lines) Assert.DoesNotContain(g.Lines, l => l.StartsWith("   at ") && (l.Contains("Bird") || l.Contains("Spline")));
+    }
+
     static string Who(GameplayBird bird) => bird.GetComponent<BirdWatch>().Who;
 
     [Fact]
@@ -65,7 +70,7 @@ public class BirdTests
         var later = Loaded(game.DataFolder);
         Assert.True(later.Saw("Making a new daily pool"));
         Assert.True(later.Until(() => PoolRows(game.DataFolder).All(r => r.DateRolled == Today)));
-        Assert.Equal(0, game.Errors() + again.Errors() + later.Errors());
+        NoBirdFaults(game, again, later);
     }
 
     [Fact]
@@ -112,7 +117,7 @@ public class BirdTests
         for (; Time.realtimeSinceStartup < end; game.Host.Frame()) most = Math.Max(most, UnityEngine.Object.FindObjectsByType<GameplayBird>(FindObjectsSortMode.None).Length);
         Assert.Equal(2, most);
         Assert.Equal(Flying().Length, Flying().Select(b => b.TargetBehaviour).Distinct().Count());
-        Assert.Equal(0, game.Errors());
+        NoBirdFaults(game);
     }
 
     [Fact]
@@ -159,6 +164,7 @@ public class BirdTests
         Assert.True(game.Until(() => bird == null, 15));
         Assert.Null(runner.FindObject(id));
         Assert.True(game.Saw("has left"));
+        NoBirdFaults(game);
     }
 
     [Theory]

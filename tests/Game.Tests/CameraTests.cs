@@ -6,7 +6,7 @@ using static Editor;
 
 public class CameraTests
 {
-    // Past the tutorial, the camera and kit lens handed out; the camera is put where no bird flies, facing -z.
+    // Past the tutorial with camera and kit lens; the camera faces -z, where no bird flies.
     static TestGame Playing(out HandheldCamera cam)
     {
         var game = new TestGame().Started();
@@ -20,7 +20,7 @@ public class CameraTests
 
     static PlayerInventory Player => PlayerDataManager.Instance.GetLocalPlayer();
 
-    // A bird set up as BirdSpawnManager does, without a flight path or lifespan: it stays where it is put.
+    // A bird set up as BirdSpawnManager does, without a path or lifespan: it stays put.
     static GameplayBird Bird(TestGame game, string id, Vector3 at, Vector3 facing)
     {
         var bird = FusionUtils.GetGameplayRunner().SpawnAsync(game.Main.BirdPrefab, at, Quaternion.LookRotation(facing)).Object.GetComponent<GameplayBird>();
@@ -31,7 +31,7 @@ public class CameraTests
         return bird;
     }
 
-    // Presses the shutter and waits for the photo's row; the shutter's cooldown is over when this returns.
+    // Waits for the photo's row and the shutter's cooldown.
     static PhotoData Shoot(TestGame game)
     {
         int before = Player.GetPlayerAlbumData().Count;
@@ -41,25 +41,22 @@ public class CameraTests
         return Player.GetPlayerAlbumData().Last();
     }
 
-    static ThrottledRTCamera Feed(HandheldCamera cam) => (ThrottledRTCamera)Get(cam, "slowCameraComponent");
-
     [Fact]
-    public void GrabbingAndReleasingTheCameraTellsThePlayerAndChangesTheRenderRate()
+    public void GrabAndReleaseTellThePlayerAndSetTheRenderRate()
     {
         var game = Playing(out var cam);
         int grabbed = 0, released = 0;
         Player.GetCallbackManager().OnCameraGrabbed.AddListener(() => grabbed++);
         Player.GetCallbackManager().OnCameraReleased.AddListener(() => released++);
         game.Do("grab HandheldCamera(Clone)");
-        Assert.True(cam.IsGrabbed && grabbed > 0 && released == 0);
-        Assert.Equal(2, Get(Feed(cam), "nFrames"));
+        var feed = Get(cam, "slowCameraComponent");
+        Assert.True(cam.IsGrabbed && grabbed > 0 && released == 0 && (int)Get(feed, "nFrames") == 2);
         game.Do("release HandheldCamera(Clone)");
-        Assert.True(!cam.IsGrabbed && released > 0);
-        Assert.Equal(8, Get(Feed(cam), "nFrames"));
+        Assert.True(!cam.IsGrabbed && released > 0 && (int)Get(feed, "nFrames") == 8);
     }
 
     [Fact]
-    public void APhotoOfABirdUsesAShotScoresItSavesItAndDiscoversTheBird()
+    public void APhotoUsesAShotScoresSavesAndDiscoversTheBird()
     {
         var game = Playing(out var cam);
         Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward);
@@ -70,21 +67,19 @@ public class CameraTests
         Assert.Empty(Player.GetPlayerAlbumData());
         game.Do("grab HandheldCamera(Clone)");
         var photo = Shoot(game);
-        Assert.Same(photo, told);
-        Assert.Equal(11, cam.GetRemainingPhotos());
-        Assert.True(game.Saw("[PhotosLeft] 11") && game.Saw("[PrintBird] Robin") && game.Saw("[PrintStars] 3 stars"));
-        Assert.Equal(("bird_robin", 3, "Kit Lens"), (photo.MainBirdID, photo.Stars, photo.ID_Lens));
-        Assert.Same(photo, Object.FindFirstObjectByType<PhotoObject>().mPhotoData);
+        Assert.True(photo == told && cam.GetRemainingPhotos() == 11 && game.Saw("[PhotosLeft] 11") && game.Saw("[PrintBird] Robin") && game.Saw("[PrintStars] 3 stars"));
+        Assert.Equal(("bird_robin", 3, "Kit Lens", true), (photo.MainBirdID, photo.Stars, photo.ID_Lens, game.Saw($"[PrintDate] {System.DateTime.Now:dd/MM/yyyy}")));
         Assert.True(File.Exists(photo.FilePath) && photo.FilePath.StartsWith(game.DataFolder));
         var rows = Object.FindFirstObjectByType<BirdseedDBDataProvider>().GetAllPhotos();
         Assert.True(game.Until(() => rows.IsCompleted));
-        Assert.Equal(("bird_robin", 3, photo.FilePath), (rows.Result.Single().FK_ID_MainBirdID, rows.Result.Single().DisplayStars, rows.Result.Single().Filepath));
+        var row = rows.Result.Single();
+        Assert.Equal(("bird_robin", 3, photo.FilePath), (row.FK_ID_MainBirdID, row.DisplayStars, row.Filepath));
         Assert.Contains(game.Main.Birds.Find(b => b.itemID == "bird_robin"), Player.GetLifelistEntries());
         game.WaitFor("[Notification] New Bird Discovered");
     }
 
     [Fact]
-    public void TheMainBirdIsTheNearestAndOnlyABirdWithinTheLensRangeScores()
+    public void TheNearestBirdIsMainAndScoresOnlyWithinTheLensRange()
     {
         var game = Playing(out var cam);
         var robin = Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward);
@@ -95,28 +90,25 @@ public class CameraTests
 
         robin.transform.position = new Vector3(40, 0, 40);
         var tooFar = Shoot(game);
-        Assert.Equal(("bird_owl", 0, 0f), (tooFar.MainBirdID, tooFar.Stars, tooFar.DistanceMultiplier));
-        Assert.Equal("???", tooFar.GetMainBirdName());
+        Assert.Equal(("bird_owl", 0, 0f, "???"), (tooFar.MainBirdID, tooFar.Stars, tooFar.DistanceMultiplier, tooFar.GetMainBirdName()));
         Assert.DoesNotContain(game.Main.Birds.Find(b => b.itemID == "bird_owl"), Player.GetLifelistEntries());
         game.WaitFor("[Notification] Too far");
 
         game.Do("snap TeleLens HandheldCamera(Clone)");
         var tele = Shoot(game);
-        Assert.Equal(("bird_owl", "Tele Lens", 1f), (tele.MainBirdID, tele.ID_Lens, tele.DistanceMultiplier));
-        Assert.True(tele.Stars > 0);
+        Assert.Equal(("bird_owl", "Tele Lens", 1f, true), (tele.MainBirdID, tele.ID_Lens, tele.DistanceMultiplier, tele.Stars > 0));
         Assert.Contains(game.Main.Birds.Find(b => b.itemID == "bird_owl"), Player.GetLifelistEntries());
     }
 
     [Fact]
-    public void TutorialPhotosAreFreeAnEmptyFrameScoresNothingAndNoShotsLeftIsNotified()
+    public void TutorialShotsAreFreeEmptyFramesScoreNothingAndNoShotsLeftIsNotified()
     {
         var game = new TestGame().Started();
         var cam = Object.FindFirstObjectByType<HandheldCamera>();
         cam.transform.rotation = Quaternion.LookRotation(Vector3.down);
         game.Do("grab HandheldCamera(Clone)");
         var empty = Shoot(game);
-        Assert.Equal(12, cam.GetRemainingPhotos());
-        Assert.Equal((null, 0, 0, ""), (empty.MainBirdID, empty.Stars, empty.PhotoScore.NumBirds, empty.GetMainBirdName()));
+        Assert.Equal((12, null, 0, 0, ""), (cam.GetRemainingPhotos(), empty.MainBirdID, empty.Stars, empty.PhotoScore.NumBirds, empty.GetMainBirdName()));
 
         game.Do("press SkipTutorial");
         game.Run(1f);
@@ -154,18 +146,18 @@ public class CameraTests
             if (cam.GetComponent(kind) == null) cam.gameObject.AddComponent(kind);
             game.Do("wait 0.05");
             game.Do("press Zoom 0 1");
-            float p = cam.ZoomPercent, crop = Mathf.Lerp(0, 0.3f, p), z = Mathf.Lerp(0, 3, p);
-            Assert.Equal(p, slider.value);
+            float p = cam.ZoomPercent, crop = 0.3f * p;
             var uv = cam.DisplayTextureImage.uvRect;
-            if (kind == typeof(CameraZoomOnRenderTexture) || kind == typeof(CameraZoomMixed)) Assert.True(Mathf.Abs(uv.width - (1 - crop)) + Mathf.Abs(uv.y - crop / 2) < 1e-4f);
-            if (kind == typeof(CameraZoomMixed)) Assert.Equal(0.05f, cam.CameraObject.transform.localPosition.z, 4);
-            if (kind == typeof(CameraZoomMove)) Assert.Equal(z, cam.CameraPivot.localPosition.z, 4);
-            if (kind == typeof(CameraZoomMoveWithRaycast)) Assert.Equal(z, cam.CameraObject.transform.localPosition.z, 4);
+            var moved = kind == typeof(CameraZoomMove) ? cam.CameraPivot : cam.CameraObject.transform;
+            Assert.Equal(p, slider.value);
+            if (kind.Name.EndsWith("Texture") || kind.Name.EndsWith("Mixed")) Assert.True(Mathf.Abs(uv.width - 1 + crop) + Mathf.Abs(uv.y - crop / 2) < 1e-4f);
+            else Assert.Equal(3 * p, moved.localPosition.z, 4);
+            if (kind == typeof(CameraZoomMixed)) Assert.Equal(0.05f, moved.localPosition.z, 4);
         }
     }
 
     [Fact]
-    public void ALensSnappedOnAppliesItsDataOffBlacksOutAndAHandedOutLensOrCameraSwapsIn()
+    public void SnappingALensAppliesItUnsnappingBlacksOutAndHandOutsSwapIn()
     {
         var game = Playing(out var cam);
         game.Do("snap TeleLens HandheldCamera(Clone)");
@@ -174,14 +166,75 @@ public class CameraTests
         Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] Tele Lens") && game.Saw("[LensName] None"));
         var me = PlayerDataManager.Instance.GetLocalPlayerRef();
         var lens = RuntimeInventoryManager.Instance.GetInventoryItem(me, game.Main.TeleLensItem);
-        Assert.True(game.Until(() => lens.IsCompleted && !(bool)Get(cam, "_isBlocked"), 3));
-        game.Run(0.5f);
-        System.Console.WriteLine($"lens fov {cam.CameraObject.fieldOfView} blocked {Get(cam, "_isBlocked")} kit {GameObject.Find("KitLens(Clone)")}");
+        game.Run(1f);
+        Assert.True(cam.CameraObject.fieldOfView == 20f && !(bool)Get(cam, "_isBlocked") && GameObject.Find("KitLens(Clone)") == null);
         var pro = RuntimeInventoryManager.Instance.GetInventoryItem(me, game.Main.ProCameraItem);
-        Assert.True(game.Until(() => pro.IsCompleted, 3));
         game.Run(1f);
         var next = pro.Result.GetComponent<HandheldCamera>();
-        System.Console.WriteLine($"pro fov {next.CameraObject.fieldOfView} blocked {Get(next, "_isBlocked")} old {cam == null} lens on {Object.FindFirstObjectByType<CameraModifier_Lens>()?.Selected?.transform.root.name}");
-        foreach (var l in game.Lines.Where(l => l.Contains("Exception") || l.Contains("  at ") || l.Contains("LensName") || l.Contains("Camera"))) System.Console.WriteLine(l);
+        Assert.True(cam == null && next.CameraObject.fieldOfView == 20f && lens.Result.GetComponent<CameraModifier_Lens>().Selected.transform.root == next.transform);
+        game.Do("grab ProCamera(Clone)");
+        Shoot(game);
+        Assert.Equal(11, next.GetRemainingPhotos());
+    }
+
+    [Fact]
+    public void StabilisersSmoothTheBodyAndPivotWhileAttached()
+    {
+        var game = Playing(out var cam);
+        game.Do("snap Stabiliser HandheldCamera(Clone)/ModSnapPoint");
+        game.Do("snap Gimbal HandheldCamera(Clone)/ModSnapPoint");
+        cam.transform.SetPositionAndRotation(Vector3.right, Quaternion.LookRotation(Vector3.left));
+        game.Host.Frame();
+        Assert.True(Vector3.Distance(cam.CameraBody.position, cam.transform.position) > 0.1f && Quaternion.Angle(cam.CameraPivot.rotation, cam.transform.rotation) > 1);
+        game.Run(1.5f);
+        Assert.True(Vector3.Distance(cam.CameraBody.position, cam.transform.position) < 0.01f && Quaternion.Angle(cam.CameraPivot.rotation, cam.transform.rotation) < 1);
+        game.Do("unsnap Stabiliser");
+        game.Do("unsnap Gimbal");
+        Assert.True(cam.CameraBody.parent == cam.transform && cam.CameraPivot.parent == cam.CameraBody && cam.CameraBody.localPosition == Vector3.zero);
+    }
+
+    [Fact]
+    public void ARefillTouchingACameraLowOnShotsRefillsItAndIsUsedUp()
+    {
+        var game = Playing(out var cam);
+        game.Do("move FilmRefill HandheldCamera(Clone)");
+        Assert.True(game.Saw("AttemptRefil") && game.Main.Refill != null);
+        game.Do("move FilmRefill TeleLens");
+        for (int i = 0; i < 3; i++) Player.TakePictureIfAble();
+        game.Do("move FilmRefill HandheldCamera(Clone)");
+        Assert.True(game.Until(() => game.Main.Refill == null));
+        Assert.Equal((12, 0), (cam.GetRemainingPhotos(), Player.GetAmmountFor(game.Main.RefillItem)));
+    }
+
+    [Fact]
+    public void TheScoreDebugToggleShowsWhatTheCameraGrades()
+    {
+        var game = Playing(out var cam);
+        var text = Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward).GetComponentInChildren<TMPro.TMP_Text>();
+        game.Do("click ScoreDebug");
+        Assert.True(game.Saw("[VisibleBirds] Colliders: 1") && game.Saw("[BirdsInView] GameplayBird(Clone)"));
+        Assert.StartsWith("Direction: [1] 1.000", text.text);
+        game.Do("click ScoreDebug");
+        Assert.Equal("", text.text);
+    }
+
+    [Fact]
+    public void APrintGrabbedMidPrintStopsAndReleasedOrCleanedUpGoesToTheAlbum()
+    {
+        var game = Playing(out var cam);
+        game.Do("grab HandheldCamera(Clone)");
+        game.Do("press Shutter");
+        PhotoObject print = null;
+        Assert.True(game.Until(() => (print = Object.FindFirstObjectByType<PhotoObject>()) != null && (bool)Get(print, "_isPrinting")));
+        game.Do("grab PhotoPrint(Clone)");
+        Assert.True(print.IsHeld() && !(bool)Get(print, "_isPrinting") && print.transform.parent == null);
+        game.Do("release PhotoPrint(Clone)");
+        Assert.True(game.Until(() => print == null, 4));
+        game.Do("grab HandheldCamera(Clone)");
+        Shoot(game);
+        print = Object.FindFirstObjectByType<PhotoObject>();
+        Assert.True(print.transform.parent != null && !(bool)Get(print, "_isPrinting"));
+        game.Do("click CleanupPhotos");
+        Assert.True(game.Until(() => print == null, 4));
     }
 }

@@ -32,7 +32,7 @@ public class ExtrasTests
     }
 
     [Fact]
-    public void TheRadioTogglesPlaysInOrderAndPausesOutOfRange()
+    public void TheRadioTogglesPlaysOnInOrderAndPausesOutOfRange()
     {
         var game = new TestGame().Started();
         var music = Source(game, "musicSource");
@@ -55,6 +55,8 @@ public class ExtrasTests
         game.Do("press Radio");
         Assert.True(game.Until(() => music.clip == null, 2));
         Assert.Equal(0f, Source(game, "staticSource").volume);
+        game.Do("press Radio");
+        Assert.Equal("Evening Calm", Song(game));
         Assert.Equal(0, game.Errors());
     }
 
@@ -76,7 +78,7 @@ public class ExtrasTests
     }
 
     [Fact]
-    public void ShufflePlaysEveryTrackOnceACycleAndPowerOffMovesOn()
+    public void ShufflePlaysEveryTrackOnceACycle()
     {
         var game = Radio(RadioController.LoopMode.All, shuffle: true);
         var played = new System.Collections.Generic.List<string> { Song(game) };
@@ -87,11 +89,6 @@ public class ExtrasTests
         }
         Assert.Equal(3, played.Take(3).Distinct().Count());
         Assert.Equal(3, played.Skip(3).Distinct().Count());
-
-        game.Do("press Radio");
-        game.Run(0.4f);
-        game.Do("press Radio");
-        Assert.NotEqual(played[5], Song(game));
     }
 
     [Fact]

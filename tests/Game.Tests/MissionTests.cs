@@ -16,6 +16,7 @@ public class MissionTests
             game.Started();
             if (missions != 3) Editor.Set(game.Main.Milestones, "targetDailyMissions", missions);
             game.Do("press SkipTutorial");
+            game.WaitFor("Reward claimed for milestone Tutorial Completed");
         }
         game.WaitFor("Milestones active:");
         game.Run(0.5f);
@@ -77,13 +78,22 @@ public class MissionTests
     public void APhotoThatMeetsAMissionAddsSavedProgressAndOneThatMissesDoesNot()
     {
         var game = Playing(6);
-        var bird = Condition<MilestoneCondition_PhotographSpecificBird>(game).TargetBird;
-        var other = game.Main.Birds.First(b => b != bird);
-        Shoot(game, Photo(other, 1));
+        HandheldCamera cam = null;
+        Assert.True(game.Until(() => (cam = UnityEngine.Object.FindFirstObjectByType<HandheldCamera>()) != null && !(bool)Editor.Get(cam, "_isBlocked")));
+        cam.transform.SetPositionAndRotation(new Vector3(0, 1, 0), Quaternion.LookRotation(Vector3.back));
+        game.Do("grab HandheldCamera(Clone)");
+        game.Do("press Shutter");
+        Assert.True(game.Until(() => Progress(game, "mission_photos") == 1));
         Assert.Equal(0, Progress(game, "mission_bird"));
-        Shoot(game, Photo(bird, 1));
-        Assert.Equal(1, Progress(game, "mission_bird"));
-        Assert.Equal(2, Progress(game, "mission_photos"));
+
+        var bird = FusionUtils.GetGameplayRunner().SpawnAsync(game.Main.BirdPrefab, new Vector3(0, 1, -4), Quaternion.identity).Object.GetComponent<GameplayBird>();
+        bird.BirdID = Condition<MilestoneCondition_PhotographSpecificBird>(game).TargetBird.itemID;
+        bird.TrackLifespan = false;
+        bird.SetupBird();
+        game.Run(1.5f);
+        game.Do("press Shutter");
+        Assert.True(game.Until(() => Progress(game, "mission_bird") == 1));
+        Assert.True(game.Until(() => Progress(game, "mission_photos") == 2));
     }
 
     [Fact]
@@ -102,6 +112,7 @@ public class MissionTests
     {
         var game = Playing(6);
         game.Do("click Tab_Missions");
+        game.Do("wait 1");
         game.Do("look");
         Assert.True(game.Saw("MissionDescription: Take 3 photos"));
         Assert.True(game.Saw("MissionReward: 100"));

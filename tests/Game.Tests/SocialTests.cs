@@ -57,7 +57,7 @@ public class SocialTests
         Assert.Equal(Mode.None, game.Main.Connection.CurrentMode);
         Assert.NotNull(GameObject.Find("JoinRoomSection"));
 
-        NetworkRunner.AddRemotePlayer("246810");
+        var remote = NetworkRunner.AddRemotePlayer("246810");
         game.Do("type RoomCodeField 246810");
         game.Do("click JoinRoomButton");
         game.WaitFor("[session] Shared session ready (246810)");
@@ -65,6 +65,7 @@ public class SocialTests
         Assert.Equal(Target(1), game.Main.Player.transform.position);
         Assert.Equal(2, game.Main.Connection.Runner.ActivePlayers.Count());
         game.WaitFor("[Notification] Could not connect to online room GameNotFound", 30);
+        NetworkRunner.RemoveRemotePlayer("246810", remote);
     }
 
     [Fact]
@@ -147,10 +148,11 @@ public class SocialTests
 
         game.Do("click JoinOnlineRoom");
         game.WaitFor($"[coordinator] error: GameNotFound | No session named '{MainScene.CoordinatorRoom}' exists.");
-        NetworkRunner.AddRemotePlayer(MainScene.CoordinatorRoom);
+        var remote = NetworkRunner.AddRemotePlayer(MainScene.CoordinatorRoom);
         game.Do("click JoinOnlineRoom");
         game.WaitFor($"[coordinator] Shared session started ({MainScene.CoordinatorRoom})");
         Assert.Equal(2, coordinator.CurrentRunner.ActivePlayers.Count());
+        NetworkRunner.RemoveRemotePlayer(MainScene.CoordinatorRoom, remote);
     }
 
     [Fact]

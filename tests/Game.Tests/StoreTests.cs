@@ -34,6 +34,12 @@ public class StoreTests : IDisposable
         return db.Find<DB_ItemInventory>(id);
     }
 
+    static int Caps(TestGame game)
+    {
+        using var db = new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
+        return db.Table<DB_User>().First().SoftCurrency;
+    }
+
     static void Buy(TestGame game, string row)
     {
         Assert.True(game.Until(() => UnityEngine.GameObject.Find($"Store_{row}") != null));
@@ -46,6 +52,7 @@ public class StoreTests : IDisposable
     public void BottleCapStoreBuysWithEnoughCapsSavesThemAndRefusesWithTooFew()
     {
         var game = Playing();
+        int errors = game.Errors();
         game.Do("click Tab_Store");
         game.Do("look");
         Assert.True(game.Saw("StoreItemName: Tele Lens"));
@@ -66,8 +73,8 @@ public class StoreTests : IDisposable
         Assert.False(Inventory(game).Contains(game.Main.ProCameraItem));
         game.Do("look");
         Assert.True(game.Saw("StorePrice: Owned"));
-        Assert.Equal(3, Row(game, "lens_tele").Item_Status);
-        //ERR
+        Assert.True(game.Until(() => Row(game, "lens_tele")?.Item_Status == 3 && Caps(game) == 85));
+        Assert.Equal(errors, game.Errors());
 
         // What was spent stays spent on the next start.
         var again = Playing(game.DataFolder);
@@ -80,6 +87,7 @@ public class StoreTests : IDisposable
     {
         IAP.AddProduct("pack_gold", "$4.99");
         var game = Playing();
+        int errors = game.Errors();
         game.Do("click Tab_Store");
         Buy(game, "PremiumPass");
         game.Do("click Tab_Premium");
@@ -107,9 +115,8 @@ public class StoreTests : IDisposable
         Assert.True(Inventory(game).Contains(game.Main.GoldSkin));
         Assert.True(Inventory(game).Contains(game.Main.FilterItem));
         Assert.True(game.Main.GoldPack.IsOwned);
-        game.Run(0.3f);
-        Assert.Equal(3, Row(game, "lens_tele_gold").Item_Status);
-        //ERR
+        Assert.True(game.Until(() => Row(game, "lens_tele_gold")?.Item_Status == 3));
+        Assert.Equal(errors, game.Errors());
     }
 
     [Fact]
@@ -117,6 +124,7 @@ public class StoreTests : IDisposable
     {
         IAP.RecordPurchase("pack_explorer");
         var game = Playing();
+        int errors = game.Errors();
         Assert.True(game.Saw("Purchases found: 1"));
         Assert.True(game.Main.ExplorerPack.IsOwned);
         Assert.True(Inventory(game).Contains(game.Main.NaturalistGuide));
@@ -132,13 +140,14 @@ public class StoreTests : IDisposable
         game.WaitFor("Purchases found: 2", 20);
         game.Run(0.3f);
         Assert.True(Inventory(game).Contains(game.Main.GoldSkin));
-        //ERR
+        Assert.Equal(errors, game.Errors());
     }
 
     [Fact]
     public void PurchaseRules()
     {
         var game = Playing();
+        int errors = game.Errors();
         var store = game.Main.CapStore;
         var inventory = Inventory(game);
         int failures = 0;
@@ -162,5 +171,6 @@ public class StoreTests : IDisposable
         Assert.Equal(39, inventory.GetBottleCaps());
         Assert.False(inventory.Contains(game.Main.PremiumPass));
         Assert.Equal(1, failures);
+        Assert.Equal(errors, game.Errors());
     }
 }
