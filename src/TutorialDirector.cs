@@ -227,6 +227,9 @@ public class TutorialDirector : MonoBehaviour
         // After this, NextStep restarts from stepToStartFrom because currentStep is null.
         if (currentController != null)
             currentController.OnStepEnded();
+        // A step still starting would go on to read the cleared currentStep.
+        if (stepCorroutine != null)
+            StopCoroutine(stepCorroutine);
         onTutorialCompleted.Invoke();
         currentStep = null;
         stepCorroutine = null;

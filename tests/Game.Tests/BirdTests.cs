@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AYellowpaper.SerializedCollections;
 using UnityEngine;
 using Xunit;
@@ -28,18 +29,21 @@ public class BirdTests
     static List<DB_BirdPool> PoolRows(string folder)
     {
         Application.persistentDataPath = folder;
-        return new DatabaseConnection("Game.db").GetAllAsync<DB_BirdPool>().Result;
+        return Task.Run(() => new DatabaseConnection("Game.db").GetAllAsync<DB_BirdPool>()).Result;
     }
 
     static void RolledYesterday(string folder)
     {
         Application.persistentDataPath = folder;
-        var db = new DatabaseConnection("Game.db");
-        foreach (var row in db.GetAllAsync<DB_BirdPool>().Result)
+        Task.Run(async () =>
         {
-            row.DateRolled = DateTime.Now.AddDays(-1).ToString(BirdseedDBDataProvider.shortDateFormat);
-            db.UpdateAsync(row).Wait();
-        }
+            var db = new DatabaseConnection("Game.db");
+            foreach (var row in await db.GetAllAsync<DB_BirdPool>())
+            {
+                row.DateRolled = DateTime.Now.AddDays(-1).ToString(BirdseedDBDataProvider.shortDateFormat);
+                await db.UpdateAsync(row);
+            }
+        }).Wait();
     }
 
     static string Pool(TestGame game) => string.Join(",", game.Main.BirdManager.m_TodaysPool.Birds.Select(b => $"{b.Key.itemID}:{b.Value}").OrderBy(s => s));
@@ -57,7 +61,7 @@ public class BirdTests
         var game = Loaded();
         Assert.True(game.Saw("Making a new daily pool"));
         string today = Pool(game);
-        Assert.True(game.Until(() => PoolRows(game.DataFolder).Count == 5));
+        game.Run(1);
         Assert.Equal(today, string.Join(",", PoolRows(game.DataFolder).Select(r => $"{r.FK_ID_BirdID}:{r.Bird_SpawnProb}").OrderBy(s => s)));
         Assert.All(PoolRows(game.DataFolder), r => Assert.Equal(Today, r.DateRolled));
 
@@ -69,7 +73,8 @@ public class BirdTests
         RolledYesterday(game.DataFolder);
         var later = Loaded(game.DataFolder);
         Assert.True(later.Saw("Making a new daily pool"));
-        Assert.True(later.Until(() => PoolRows(game.DataFolder).All(r => r.DateRolled == Today)));
+        later.Run(1);
+        Assert.All(PoolRows(game.DataFolder), r => Assert.Equal(Today, r.DateRolled));
         NoBirdFaults(game, again, later);
     }
 

@@ -7,14 +7,12 @@ using Xunit;
 public class StoreTests : IDisposable
 {
     // The store stand-in forgets what a test recorded, so no purchase leaks into another test.
-    public void Dispose() { IAP.Clear(); if (last != null) lock (last.Lines) File.WriteAllLines("/tmp/h11/" + GetHashCode() + ".log", last.Lines); }
-    static TestGame last;
+    public void Dispose() => IAP.Clear();
 
     // A started game past the tutorial, its starter gift of 250 bottle caps in hand, the journal open on Home.
     static TestGame Playing(string folder = null)
     {
         var game = new TestGame(dataFolder: folder);
-        last = game;
         if (folder == null)
         {
             game.Started();
@@ -131,7 +129,6 @@ public class StoreTests : IDisposable
         Assert.True(Inventory(game).Contains(game.Main.StrapItem));
 
         IAP.RecordPurchase("pack_gold");
-        Inventory(game).AddBottleCaps(0);
         game.Do("click Tab_Store");
         Buy(game, "PremiumPass");
         game.Do("click Tab_Premium");
