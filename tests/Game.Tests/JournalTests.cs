@@ -67,6 +67,8 @@ public class JournalTests
     {
         var game = Playing();
         int errors = game.Errors();
+        game.WaitFor("Milestones active: 3");
+        game.Run(1f);
         game.Do("click Tab_Album");
         game.Do("click Tab_Home");
         Assert.True(game.Until(() => Rows("HomeMissions").Length == 3));

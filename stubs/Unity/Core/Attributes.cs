@@ -14,7 +14,6 @@ namespace UnityEngine
     public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     public class MinAttribute : PropertyAttribute { public MinAttribute(float min) { } }
     public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
@@ -23,7 +22,6 @@ namespace UnityEngine
     public class ExecuteAlways : Attribute { }
     public class ExecuteInEditMode : Attribute { }
     public class SelectionBaseAttribute : Attribute { }
-    public class DefaultExecutionOrder : Attribute { public DefaultExecutionOrder(int order) { } }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
     [AttributeUsage(AttributeTargets.Method)]
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute

@@ -72,11 +72,8 @@ namespace UnityEngine
         public void StopAllCoroutines() => Coroutine.StopWhere(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => Engine.ScheduleInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.ScheduleInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
 
         internal static MethodInfo FindMethod(Type type, string name)
         {

@@ -226,7 +226,6 @@ namespace UnityEngine
             if (owner == null) return;
             invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == owner && i.method == method);
 
         // ---- the player loop ----
         public static void RunFrame()

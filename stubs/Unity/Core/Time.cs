@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => clock.Elapsed.TotalSeconds;
         public static int frameCount { get; private set; }
 
         internal static void Reset()
@@ -72,13 +71,10 @@ namespace UnityEngine
         public static string version { get; set; } = "0.1";
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = -1;
         // Sessions run in this process, so the network counts as reachable.
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void Quit() => Engine.Quit();
-        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 
         internal static void RaiseLog(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
     }
@@ -108,9 +104,6 @@ namespace UnityEngine
             Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + stack, stack);
         }
         public static void LogException(Exception e, Object context) => LogException(e);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
