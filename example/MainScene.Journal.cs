@@ -137,12 +137,7 @@ public partial class MainScene
         open.performed += _ => Journal.HandleOpenInput();
 
         Home = Add<Menu_Home>("Menu_Home", UI.transform);
-        var homeMissions = Add<View_DailyMilestones>("HomeMissions", Home.transform);
-        var homeList = homeMissions.gameObject.AddComponent<UIList>();
-        Set(homeList, "contentParent", Obj("HomeMissionRows", homeMissions.transform).transform);
-        Set(homeMissions, "m_list_dailyMilestones", homeList);
-        Set(homeMissions, "buttonPrefab", MissionRowPrefab);
-        Set(Home, "view_DailyMilestones", homeMissions);
+        Set(Home, "view_DailyMilestones", MissionsView("HomeMissions", "HomeMissionRows", Home.transform));
         Set(Add<View_BottleCaps>("BottleCapsView", Home.transform), "text", JournalText("BottleCaps", Home.transform));
         Set(Add<View_HardCurrency>("RainbowCapsView", Home.transform), "text", JournalText("RainbowCaps", Home.transform));
         AddJournalTab("Home", Home, PageKey("home"));

@@ -92,12 +92,18 @@ public partial class MainScene
         Set(MissionRowPrefab, "_rewardQty", Text("MissionReward", row.transform));
 
         MissionsMenu = Add<Menu_DailyMilestones>("Menu_DailyMilestones", UI.transform);
-        var view = Add<View_DailyMilestones>("View_DailyMilestones", MissionsMenu.transform);
+        Set(MissionsMenu, "view_DailyMilestones", MissionsView("View_DailyMilestones", "MissionRows", MissionsMenu.transform));
+    }
+
+    // A daily-missions view listing MissionRowPrefab rows (the missions page and the journal's home).
+    public View_DailyMilestones MissionsView(string name, string rowsName, Transform parent)
+    {
+        var view = Add<View_DailyMilestones>(name, parent);
         var list = view.gameObject.AddComponent<UIList>();
-        Set(list, "contentParent", Obj("MissionRows", view.transform).transform);
+        Set(list, "contentParent", Obj(rowsName, view.transform).transform);
         Set(view, "buttonPrefab", MissionRowPrefab);
         Set(view, "m_list_dailyMilestones", list);
-        Set(MissionsMenu, "view_DailyMilestones", view);
+        return view;
     }
 
     void BuildMilestoneDebug()
