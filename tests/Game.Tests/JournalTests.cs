@@ -111,7 +111,7 @@ public class JournalTests
         SaveManager.Instance.DiscoverBird(robin);
         first.Run(0.5f);
         SaveManager.Instance.DiscoverBird(owl);
-        first.Run(0.5f);
+        Assert.True(first.Until(() => { using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(first.DataFolder, "Game.db")); return db.Table<DB_Lifelist>().Count() == 2; }));
 
         var game = Playing(first.DataFolder);
         game.Do("click Tab_LifeList");

@@ -169,6 +169,7 @@ public class MissionTests
         int caps = game.Main.Inventory.GetBottleCaps();
         using (var db = Db(game)) db.Execute("UPDATE DB_Milestone SET AdditionalData = ? WHERE ID_Milestone = ?", "0", "mission_behaviour");
         string bird = Row(game, "mission_bird").AdditionalData;
+        Assert.True(game.Until(() => { using var db = Db(game); return db.Table<DB_User>().First().SoftCurrency == caps; }));
 
         var again = Playing(folder: game.DataFolder);
         Assert.True(again.Saw("Initializing with 5 milestones"));
