@@ -25,7 +25,7 @@ public class JournalTests
     // The save holds the item as owned.
     static bool Owned(TestGame game, string id)
     {
-        using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(game.DataFolder, "Game.db"));
+        using var db = game.Db();
         return db.Find<DB_ItemInventory>(id)?.Item_Status == 3;
     }
 
@@ -111,7 +111,7 @@ public class JournalTests
         SaveManager.Instance.DiscoverBird(robin);
         first.Run(0.5f);
         SaveManager.Instance.DiscoverBird(owl);
-        Assert.True(first.Until(() => { using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(first.DataFolder, "Game.db")); return db.Table<DB_Lifelist>().Count() == 2; }));
+        Assert.True(first.Until(() => { using var db = first.Db(); return db.Table<DB_Lifelist>().Count() == 2; }));
 
         var game = Playing(first.DataFolder);
         game.Do("click Tab_LifeList");

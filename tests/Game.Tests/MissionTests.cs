@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using SQLite;
 using UnityEngine;
 using Xunit;
 
@@ -23,11 +21,9 @@ public class MissionTests
         return game;
     }
 
-    static SQLiteConnection Db(TestGame game) => new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
-
     static DB_Milestone Row(TestGame game, string id)
     {
-        using var db = Db(game);
+        using var db = game.Db();
         return db.Find<DB_Milestone>(id);
     }
 
@@ -59,7 +55,7 @@ public class MissionTests
     {
         var game = Playing();
         Assert.True(game.Saw("new milestones incoming"));
-        using (var db = Db(game))
+        using (var db = game.Db())
         {
             var rows = db.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
             Assert.Equal(3, rows.Count);
@@ -167,9 +163,9 @@ public class MissionTests
         var game = Playing(6);
         for (int i = 0; i < 3; i++) Shoot(game, Photo(null));
         int caps = game.Main.Inventory.GetBottleCaps();
-        using (var db = Db(game)) db.Execute("UPDATE DB_Milestone SET AdditionalData = ? WHERE ID_Milestone = ?", "0", "mission_behaviour");
+        using (var db = game.Db()) db.Execute("UPDATE DB_Milestone SET AdditionalData = ? WHERE ID_Milestone = ?", "0", "mission_behaviour");
         string bird = Row(game, "mission_bird").AdditionalData;
-        Assert.True(game.Until(() => { using var db = Db(game); return db.Table<DB_User>().First().SoftCurrency == caps; }));
+        Assert.True(game.Until(() => game.SavedCaps() == caps));
 
         var again = Playing(folder: game.DataFolder);
         Assert.True(again.Saw("Initializing with 5 milestones"));
@@ -184,12 +180,12 @@ public class MissionTests
     public void MissionsFromAnEarlierDayAreReplacedByNewOnes()
     {
         var game = Playing();
-        using (var db = Db(game)) db.Execute("UPDATE DB_Milestone SET DateCreated = ?, CurrentProgress = 1 WHERE MilestoneType = ?",
+        using (var db = game.Db()) db.Execute("UPDATE DB_Milestone SET DateCreated = ?, CurrentProgress = 1 WHERE MilestoneType = ?",
             DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), (int)MilestoneType.Mission);
 
         var again = Playing(folder: game.DataFolder);
         Assert.True(again.Saw("new milestones incoming"));
-        using var check = Db(again);
+        using var check = again.Db();
         var rows = check.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
         Assert.Equal(3, rows.Count);
         Assert.All(rows, r => Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), 0), (r.DateCreated, r.CurrentProgress)));

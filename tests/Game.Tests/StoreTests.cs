@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using Oculus.Platform;
-using SQLite;
 using Xunit;
 
 public class StoreTests : IDisposable
@@ -28,14 +26,8 @@ public class StoreTests : IDisposable
 
     static DB_ItemInventory Row(TestGame game, string id)
     {
-        using var db = new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
+        using var db = game.Db();
         return db.Find<DB_ItemInventory>(id);
-    }
-
-    static int Caps(TestGame game)
-    {
-        using var db = new SQLiteConnection(Path.Combine(game.DataFolder, "Game.db"));
-        return db.Table<DB_User>().First().SoftCurrency;
     }
 
     static void Buy(TestGame game, string row)
@@ -71,7 +63,7 @@ public class StoreTests : IDisposable
         Assert.False(Inventory(game).Contains(game.Main.ProCameraItem));
         game.Do("look");
         Assert.True(game.Saw("StorePrice: Owned"));
-        Assert.True(game.Until(() => Row(game, "lens_tele")?.Item_Status == 3 && Caps(game) == 85));
+        Assert.True(game.Until(() => Row(game, "lens_tele")?.Item_Status == 3 && game.SavedCaps() == 85));
         Assert.Equal(errors, game.Errors());
 
         // What was spent stays spent on the next start.

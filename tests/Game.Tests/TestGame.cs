@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SQLite;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,16 @@ public class TestGame
     {
         WaitFor("[Title] Welcome");
         return this;
+    }
+
+    // The game's save, opened beside the running game.
+    public SQLiteConnection Db() => new SQLiteConnection(Path.Combine(DataFolder, "Game.db"));
+
+    // The bottle caps the save holds.
+    public int SavedCaps()
+    {
+        using var db = Db();
+        return db.Table<DB_User>().First().SoftCurrency;
     }
 
     public int Errors() { lock (Lines) return Lines.Count(l => l.StartsWith("[Exception]")); }
