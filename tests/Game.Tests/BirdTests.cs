@@ -121,7 +121,9 @@ public class BirdTests
         int most = 0;
         for (; Time.realtimeSinceStartup < end; game.Host.Frame()) most = Math.Max(most, UnityEngine.Object.FindObjectsByType<GameplayBird>(FindObjectsSortMode.None).Length);
         Assert.Equal(2, most);
-        Assert.Equal(Flying().Length, Flying().Select(b => b.TargetBehaviour).Distinct().Count());
+        // A leaving bird has given its behaviour back; the birds still on theirs hold one each.
+        var staying = Flying().Where(b => (bool)Editor.Get(b, "mIsBirdActive")).ToArray();
+        Assert.Equal(staying.Length, staying.Select(b => b.TargetBehaviour).Distinct().Count());
         NoBirdFaults(game);
     }
 
