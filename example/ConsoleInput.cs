@@ -131,9 +131,13 @@ public class ConsoleInput
         if (!Snapper(go).Snap(slot)) Output($"! '{go.name}' does not snap onto '{target.name}'");
     }
 
+    // A free hand takes the part off only where it can take hold of it, and sets it down beside the camera.
     void Unsnap(GameObject go)
     {
-        if (!Snapper(go).Unsnap()) Output($"! '{go.name}' stays where it is");
+        var other = new HandInteractor();
+        bool held = other.Select(Grabbable(go));
+        other.ForceRelease();
+        if (!held || !Snapper(go).Unsnap()) Output($"! '{go.name}' stays where it is");
     }
 
     // The renderer's stand-in: the active menus and every visible text.

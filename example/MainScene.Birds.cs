@@ -87,6 +87,7 @@ public partial class MainScene
         voice.playOnAwake = false;
         voice.spatialBlend = 1f;
         Set(bird, "m_Follower", follower);
+        Set(bird, "headTransform", prefab.transform);
         Set(bird, "centerPoint", Obj("Center", prefab.transform).transform);
         Set(bird, "chestTransform", Obj("Chest", prefab.transform).transform);
         Set(bird, "scoreText", Add<TextMeshProUGUI>("ScoreText", prefab.transform));
@@ -249,7 +250,7 @@ public class BirdWatch : MonoBehaviour
         {
             who = $"{bird.BirdDefinition.DisplayName} #{++seen}";
             last = transform.position;
-            output($"[bird] {who} ({bird.BirdDefinition.rarity}) appears at {At(last)}, size {bird.TargetScale:0.00}");
+            output($"[bird] {who} ({bird.BirdDefinition.rarity}) appears at {At(last)}, size {GetComponent<BoxCollider>().size.y:0.00}");
         }
         if (follower.splineGroup != group)
         {

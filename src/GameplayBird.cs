@@ -143,6 +143,7 @@ public class GameplayBird : NetworkBehaviour, IAfterSpawned, IPublicFacingInterf
 
 
         GetReferences();
+        HandleSizeChange();
 
        if (HasStateAuthority)
        {

@@ -109,12 +109,15 @@ public class BirdTests
         game.Main.BirdManager.MaxBirds = 2;
         Assert.True(game.Until(() => Flying().Length >= 2, 20));
         var today = game.Main.BirdManager.GetTodaysBirds();
+        Assert.Equal(Flying().Length, Flying().Select(b => b.TargetScale).Distinct().Count());
         foreach (var bird in Flying())
         {
             Assert.Contains(bird.BirdDefinition, today);
             Assert.Equal(bird.BirdDefinition.itemID, bird.BirdID.ToString());
             Assert.Equal("Bird " + bird.BirdDefinition.DisplayName, bird.name);
             Assert.InRange(bird.TargetScale, bird.BirdDefinition.sizeRange.min, bird.BirdDefinition.sizeRange.max);
+            var size = Vector3.one * bird.TargetScale;
+            Assert.Equal((size, size), (((GameObject)Editor.Get(bird, "birdMeshRef")).transform.localScale, bird.GetComponent<BoxCollider>().size));
             Assert.NotNull(bird.GetComponentInChildren<HeadMarker>());
         }
         float end = Time.realtimeSinceStartup + 16;

@@ -160,10 +160,14 @@ public class CameraTests
     public void SnappingALensAppliesItUnsnappingBlacksOutAndHandOutsSwapIn()
     {
         var game = Playing(out var cam);
+        game.Do("unsnap KitLens(Clone)");
+        Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] None"));
         game.Do("snap TeleLens HandheldCamera(Clone)");
         Assert.Equal((20f, 160, false), (cam.CameraObject.fieldOfView, cam.currentRenderTexture.width, (bool)Get(cam, "_isBlocked")));
         game.Do("unsnap TeleLens");
-        Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] Tele Lens") && game.Saw("[LensName] None"));
+        Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] Tele Lens"));
+        game.Do("snap KitLens(Clone) HandheldCamera(Clone)");
+        Assert.Equal((40f, false), (cam.CameraObject.fieldOfView, (bool)Get(cam, "_isBlocked")));
         var me = PlayerDataManager.Instance.GetLocalPlayerRef();
         var lens = RuntimeInventoryManager.Instance.GetInventoryItem(me, game.Main.TeleLensItem);
         game.Run(1f);
@@ -210,10 +214,11 @@ public class CameraTests
     public void TheScoreDebugToggleShowsWhatTheCameraGrades()
     {
         var game = Playing(out var cam);
-        var text = Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward).GetComponentInChildren<TMPro.TMP_Text>();
         game.Do("click ScoreDebug");
-        Assert.True(game.Saw("[VisibleBirds] Colliders: 1") && game.Saw("[BirdsInView] GameplayBird(Clone)"));
+        var text = Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward).GetComponentInChildren<TMPro.TMP_Text>();
+        Assert.True(game.Until(() => game.Saw("[VisibleBirds] Colliders: 1") && game.Saw("[BirdsInView] GameplayBird(Clone)")));
         Assert.StartsWith("Direction: [1] 1.000", text.text);
+        Assert.Equal(0, game.Errors());
         game.Do("click ScoreDebug");
         Assert.Equal("", text.text);
     }

@@ -65,9 +65,13 @@ public class TutorialTests
     {
         var game = AtGrabStep();
         game.Do("grab HandheldCamera(Clone)");
+        game.Do("unsnap KitLens(Clone)");
+        Assert.True(game.Saw("'KitLens(Clone)' stays where it is"));
         game.WaitFor("[Title] Photograph the Robin");
         Shoot(game, "Bird Robin");
         game.WaitFor("[Title] Change the Lens");
+        game.Do("unsnap KitLens(Clone)");
+        game.WaitFor("[LensName] None");
         game.Do("snap TeleLens HandheldCamera(Clone)");
         game.WaitFor("Right Lens eqipped");
         game.WaitFor("[Title] Open the Journal");

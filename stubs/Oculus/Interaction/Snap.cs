@@ -13,7 +13,7 @@ namespace Oculus.Interaction
     {
         private Func<SnapInteractable> _candidate;
         private Func<bool> _shouldSelect, _shouldUnselect;
-        private bool _candidateFirst, _selectFirst, _unselectFirst;
+        private bool _clearCandidateOnSelect, _clearSelectOnSelect, _clearUnselectOnUnselect;
         private InteractorState _state;
 
         public event Action<InteractorStateChangeArgs> WhenStateChanged;
@@ -22,34 +22,34 @@ namespace Oculus.Interaction
         public SnapInteractable SelectedInteractable { get; private set; }
         public bool HasSelectedInteractable => SelectedInteractable != null;
 
-        public void SetComputeCandidateOverride(Func<SnapInteractable> candidate, bool mustPrioritize)
+        // The flag: the override is cleared once the interactor selects.
+        public void SetComputeCandidateOverride(Func<SnapInteractable> candidate, bool shouldClearOverrideOnSelect)
         {
             _candidate = candidate;
-            _candidateFirst = mustPrioritize;
+            _clearCandidateOnSelect = shouldClearOverrideOnSelect;
         }
 
-        public void SetComputeShouldSelectOverride(Func<bool> shouldSelect, bool mustPrioritize)
+        public void SetComputeShouldSelectOverride(Func<bool> shouldSelect, bool clearOverrideOnSelect)
         {
             _shouldSelect = shouldSelect;
-            _selectFirst = mustPrioritize;
+            _clearSelectOnSelect = clearOverrideOnSelect;
         }
 
-        public void SetComputeShouldUnselectOverride(Func<bool> shouldUnselect, bool mustPrioritize)
+        // The flag: the override is cleared once the interactor unselects.
+        public void SetComputeShouldUnselectOverride(Func<bool> shouldUnselect, bool clearOverrideOnUnselect)
         {
             _shouldUnselect = shouldUnselect;
-            _unselectFirst = mustPrioritize;
+            _clearUnselectOnUnselect = clearOverrideOnUnselect;
         }
 
         public void ClearComputeCandidateOverride() => _candidate = null;
         public void ClearComputeShouldSelectOverride() => _shouldSelect = null;
         public void ClearComputeShouldUnselectOverride() => _shouldUnselect = null;
 
-        // Host-facing: the hand puts this part onto target. A prioritized override that would undo it refuses it (false);
-        // the hand overrules a plain one.
+        // Host-facing: the hand puts this part onto target; false when target takes no part now.
         public bool Snap(SnapInteractable target)
         {
-            if (!target || (_unselectFirst && Asks(_shouldUnselect)) || (_candidateFirst && _candidate != null && _candidate() != target)) return false;
-            _shouldUnselect = null;
+            if (!target) return false;
             if (SelectedInteractable == target) return true;
             if (_state == InteractorState.Select) Unselect();
             MoveHover(target);
@@ -59,29 +59,25 @@ namespace Oculus.Interaction
             return false;
         }
 
-        // Host-facing: the hand takes this part off and away, under the same rule as Snap.
+        // Host-facing: the hand takes this part off and away.
         public bool Unsnap()
         {
-            if (!HasSelectedInteractable || (_selectFirst && Asks(_shouldSelect))) return false;
-            _shouldSelect = null;
-            if (!_candidateFirst) _candidate = null;
+            if (!HasSelectedInteractable) return false;
             Unselect();
             MoveHover(null);
             return true;
         }
 
+        // The overrides steer it; with none, it stays as the hand left it.
         private void Update()
         {
-            bool select = Asks(_shouldSelect), unselect = Asks(_shouldUnselect);
-            // When both ask, the prioritized one wins; a tie goes to unselect.
-            bool selectWins = select && (!unselect || (_selectFirst && !_unselectFirst));
             if (_state == InteractorState.Select)
             {
-                if (SelectedInteractable != null && (!unselect || selectWins)) return;
+                if (SelectedInteractable != null && !Asks(_shouldUnselect)) return;
                 Unselect();
             }
             MoveHover(_candidate?.Invoke());
-            if (Interactable != null && selectWins) Select();
+            if (Interactable != null && Asks(_shouldSelect)) Select();
         }
 
         private static bool Asks(Func<bool> rule) => rule != null && rule();
@@ -98,6 +94,8 @@ namespace Oculus.Interaction
         {
             if (!Interactable.Select(this)) return;
             SelectedInteractable = Interactable;
+            if (_clearCandidateOnSelect) _candidate = null;
+            if (_clearSelectOnSelect) _shouldSelect = null;
             SetState(InteractorState.Select);
         }
 
@@ -105,6 +103,7 @@ namespace Oculus.Interaction
         {
             var selected = SelectedInteractable;
             SelectedInteractable = null;
+            if (_clearUnselectOnUnselect) _shouldUnselect = null;
             if (selected != null) selected.Unselect(this, false);
             SetState(InteractorState.Hover);
         }
