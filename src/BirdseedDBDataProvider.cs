@@ -61,6 +61,8 @@ public class BirdseedDBDataProvider : MonoBehaviour
 
         // Create a new user if not found
         DB_User userFromDB = userResult.FirstOrDefault();
+        // The login before this one; a new user has none.
+        DateTime.TryParse(userFromDB?.Date_LastLogin, out DateTime previousLogin);
         // A platform id with no row gets a fresh profile. It starts at equipment level 1 with zero
         // of both currencies and an empty life list.
         if (userFromDB == null)
@@ -94,6 +96,7 @@ public class BirdseedDBDataProvider : MonoBehaviour
 
         // Construct player data from remote and local
         PlayerRuntimeData runtimeData = new PlayerRuntimeData(userFromDB);
+        runtimeData.lastLogin = previousLogin;
 
         // Inventory is filled in before the runtime data is returned, so callers get a complete
         // object.

@@ -8,14 +8,14 @@ public class DaysPassedMilestoneCondition : MilestoneCondition
 
     public override void Cleanup(PlayerCallbackManager callbackManager)
     {
+        callbackManager.OnFirstDailyLogin.RemoveListener(OnDayPassed);
     }
 
     public override Action Initialize(PlayerCallbackManager callbackManager, Milestone milestone)
     {
         m_Milestone = milestone;
         
-        // Cleanup does not remove this listener, so the returned action leaves it subscribed.
-        // OnDayPassed does nothing and never calls TriggerProgress.
+        // Each first login of a calendar day adds one day.
         callbackManager.OnFirstDailyLogin.AddListener(OnDayPassed);
 
         return () => Cleanup(callbackManager);
@@ -23,5 +23,6 @@ public class DaysPassedMilestoneCondition : MilestoneCondition
 
     private void OnDayPassed()
     {
+        TriggerProgress();
     }
 }

@@ -314,9 +314,9 @@ public class SaveManager : MonoBehaviour
 
     public async Task<int> GetProgressForMilestone(string MilestoneID) => await dataProvider.GetProgressForMilestone(MilestoneID);
 
-    public void CreateDailyMilestone(string id, string additionalData)
+    public Coroutine CreateDailyMilestone(string id, string additionalData)
     {
-        StartCoroutine(CreateDailyMissionRoutine(id, additionalData));
+        return StartCoroutine(CreateDailyMissionRoutine(id, additionalData));
     }
 
     public async Task<DB_Milestone> GetMilestoneDataForID(string id) {

@@ -26,6 +26,11 @@ public class MilestoneManager : MonoBehaviour
     public static MilestoneManager Instance;
     
 
+    // The progression milestones not yet rewarded, tracked beside the daily missions once the game starts.
+    private readonly List<Milestone> trackedProgression = new List<Milestone>();
+    // The saves of the missions GenerateNewDailyMilestones rolled, waited for before they are tracked.
+    private readonly List<Coroutine> missionSaves = new List<Coroutine>();
+
     [SerializeField] bool useTestDateInsteadOfToday = false;    
     [SerializeField]  string testDate = "2020-02-20";
 
@@ -52,6 +57,17 @@ public class MilestoneManager : MonoBehaviour
     private IEnumerator DailyMilestonesRoutine()
     {
         var timeNow = DateTime.Now;
+        foreach (var milestone in PlayerProgressionPool.MilestoneList)
+        {
+            var getRewardTask = SaveManager.Instance.GetMilestoneDataForID(milestone.ID_Milestone);
+            while (!getRewardTask.IsCompleted)
+            {
+                yield return null;
+            }
+            if (getRewardTask.Result == null || getRewardTask.Result.RewardObtained != 1)
+                trackedProgression.Add(milestone);
+        }
+
         var asyncGetUserData = SaveManager.Instance.GetMissionCreationDate();
         while (!asyncGetUserData.IsCompleted)
         {
@@ -107,13 +123,18 @@ public class MilestoneManager : MonoBehaviour
 
             Debug.Log($"[{GetType()}] Initializing with {existingMilestones.Count} milestones",this);
 
-            PlayerDataManager.Instance.GetLocalPlayer().TrackMilestones(existingMilestones);
+            PlayerDataManager.Instance.GetLocalPlayer().TrackMilestones(existingMilestones.Concat(trackedProgression).ToList());
         }
         else //new mission generation cycle
         {
             Debug.Log($"[{GetType()}] new login on {lastLogin.ToString(BirdseedDBDataProvider.shortDateFormat)} \n new milestones incoming" ,this);
-            StartCoroutine(RerollMilestonesRoutine());
+            yield return RerollMilestonesRoutine();
         }
+
+        // The first start of a calendar day is raised once its listeners are tracked.
+        var localPlayer = PlayerDataManager.Instance.GetLocalPlayer();
+        if (localPlayer.GetDataToSave().lastLogin.Date != timeNow.Date)
+            localPlayer.GetCallbackManager().OnFirstDailyLogin.Invoke();
     }
 
     /// <summary>
@@ -139,9 +160,14 @@ public class MilestoneManager : MonoBehaviour
 
         // Create new missions
         var generatedMilestones = GenerateNewDailyMilestones(targetDailyMissions);
+        foreach (var save in missionSaves)
+        {
+            yield return save;
+        }
+        missionSaves.Clear();
         
         // Track the new milestones
-        PlayerDataManager.Instance.GetLocalPlayer().TrackMilestones(generatedMilestones);
+        PlayerDataManager.Instance.GetLocalPlayer().TrackMilestones(generatedMilestones.Concat(trackedProgression).ToList());
     }
 
     public void RerollMilestones()
@@ -282,7 +308,7 @@ public class MilestoneManager : MonoBehaviour
 
     public void CreateDailyMilestone(string id, string additionalData)
     {
-        SaveManager.Instance.CreateDailyMilestone(id, additionalData);
+        missionSaves.Add(SaveManager.Instance.CreateDailyMilestone(id, additionalData));
     }
 
     IEnumerator SetProgressRoutine(Milestone milestone, int target = 1, MilestoneType milestoneType = MilestoneType.Progression)

@@ -67,10 +67,7 @@ public class JournalTests
     {
         var game = Playing();
         int errors = game.Errors();
-        game.WaitFor("Milestones active: 3");
-        game.Run(1f);
-        game.Do("click Tab_Album");
-        game.Do("click Tab_Home");
+        game.WaitFor("Milestones active: 5");
         Assert.True(game.Until(() => Rows("HomeMissions").Length == 3));
         Assert.True(Shown("BottleCaps: 250", game));
         Assert.True(game.Saw("RainbowCaps: 0"));
@@ -176,6 +173,10 @@ public class JournalTests
     {
         var game = Playing();
         int errors = game.Errors();
+        bool Selected(string tab) => GameObject.Find(tab + "/Icon").GetComponent<Image>().color == Color.white && !GameObject.Find(tab).GetComponent<Button>().interactable;
+        Assert.True(game.Until(() => game.Saw("Milestones active:") && Selected("Tab_Home")));
+        game.Run(0.5f);
+        Assert.True(Selected("Tab_Home"));
         Assert.True(game.Saw("[look] Tab_Premium/Icon: locked-tab, black"));
         game.Do("point Tab_Album");
         game.Run(0.5f);
@@ -187,6 +188,11 @@ public class JournalTests
         game.Run(0.5f);
         Assert.True(game.Saw("[look] Tab_Store/Icon: store-icon, white"));
         Assert.True(game.Saw("[look] Tab_Store/Graphic: grey"));
+        game.Do("click Store_TeleLens");
+        game.Do("click Buy");
+        game.WaitFor("Purchased: Tele Lens");
+        game.Run(0.5f);
+        Assert.True(Selected("Tab_Store"));
         Assert.Equal(errors, game.Errors());
     }
 

@@ -64,8 +64,12 @@ public class MissionTests
         var bird = Condition<MilestoneCondition_PhotographSpecificBird>(game);
         var target = bird.m_Milestone.GetAdditionalData();
 
+        Assert.True(game.Until(() => Progress(game, "regular_visitor") == 1));
+
         var again = Playing(folder: game.DataFolder);
         Assert.True(again.Saw("User already logged in today"));
+        again.Run(0.5f);
+        Assert.Equal(1, Progress(again, "regular_visitor"));
         Assert.Equal(0, again.Errors());
         Assert.Equal(target, Condition<MilestoneCondition_PhotographSpecificBird>(again).m_Milestone.GetAdditionalData());
     }
@@ -93,14 +97,23 @@ public class MissionTests
     }
 
     [Fact]
-    public void ACompletedMissionGrantsItsRewardOnce()
+    public void ACompletedMissionOrProgressionMilestoneGrantsItsRewardOnceAndKeepsItAcrossARestart()
     {
         var game = Playing(6);
         int caps = game.Main.Inventory.GetBottleCaps();
-        for (int i = 0; i < 4; i++) Shoot(game, Photo(null));
-        Assert.Equal(3, Progress(game, "mission_photos"));
-        Assert.Equal(1, Row(game, "mission_photos").RewardObtained);
-        Assert.Equal(caps + 25, game.Main.Inventory.GetBottleCaps());
+        for (int i = 1; i <= 10; i++)
+        {
+            game.Main.Player.GetComponent<PlayerCallbackManager>().BroadcastPhotoTaken(Photo(null));
+            Assert.True(game.Until(() => Progress(game, "keen_photographer") == i));
+        }
+        Assert.True(game.Until(() => Row(game, "mission_photos").RewardObtained == 1 && Row(game, "keen_photographer").RewardObtained == 1));
+        Shoot(game, Photo(null));
+        Assert.Equal((3, 10), (Progress(game, "mission_photos"), Progress(game, "keen_photographer")));
+        Assert.True(game.Until(() => game.SavedCaps() == caps + 25 + 50));
+
+        var again = Playing(folder: game.DataFolder);
+        Assert.True(again.Main.Inventory.DoesPLayerOwnItem(again.Main.StrapItem));
+        Assert.Equal(caps + 75, again.Main.Inventory.GetBottleCaps());
     }
 
     [Fact]
@@ -176,18 +189,28 @@ public class MissionTests
         Assert.Equal(caps, again.Main.Inventory.GetBottleCaps());
     }
 
+    // Starts on three days: missions of an earlier day are replaced, and each day's first start counts a visit.
     [Fact]
-    public void MissionsFromAnEarlierDayAreReplacedByNewOnes()
+    public void MissionsFromAnEarlierDayAreReplacedByNewOnesAndEachDayCountsAVisit()
     {
         var game = Playing();
-        using (var db = game.Db()) db.Execute("UPDATE DB_Milestone SET DateCreated = ?, CurrentProgress = 1 WHERE MilestoneType = ?",
-            DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), (int)MilestoneType.Mission);
-
-        var again = Playing(folder: game.DataFolder);
-        Assert.True(again.Saw("new milestones incoming"));
-        using var check = again.Db();
-        var rows = check.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
-        Assert.Equal(3, rows.Count);
-        Assert.All(rows, r => Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), 0), (r.DateCreated, r.CurrentProgress)));
+        for (int day = 2; day <= 3; day++)
+        {
+            Assert.True(game.Until(() => Progress(game, "regular_visitor") == day - 1));
+            using (var db = game.Db())
+            {
+                db.Execute("UPDATE DB_Milestone SET DateCreated = ?, CurrentProgress = 1 WHERE MilestoneType = ?",
+                    DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), (int)MilestoneType.Mission);
+                db.Execute("UPDATE DB_User SET Date_LastLogin = ?", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"));
+            }
+            game = Playing(folder: game.DataFolder);
+            Assert.True(game.Saw("new milestones incoming"));
+            using var check = game.Db();
+            var rows = check.Table<DB_Milestone>().Where(r => r.MilestoneType == (int)MilestoneType.Mission).ToList();
+            Assert.Equal(3, rows.Count);
+            Assert.All(rows, r => Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), 0), (r.DateCreated, r.CurrentProgress)));
+        }
+        Assert.True(game.Until(() => Row(game, "regular_visitor")?.RewardObtained == 1));
+        Assert.Equal(3, Progress(game, "regular_visitor"));
     }
 }
