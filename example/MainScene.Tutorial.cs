@@ -82,7 +82,7 @@ public partial class MainScene
         MenuStep = Step("Open the Journal", "Press the journal button and choose the Store tab.", 0, TutorialStepType.Interactive,
             Controller<Interactive_Tutorial_OpenMenu>("Tutorial_OpenMenu", ("targetMenu", PageKey("store"))));
         BuyStep = Step("Buy the Guide", "Buy the Naturalist's Field Guide with your bottle caps.", 0, TutorialStepType.Interactive,
-            Controller<Interactive_Tutorial_BuyObject>("Tutorial_BuyObject", ("targetPurchase", NaturalistGuide), ("FailIfPurchaseIsWrong", true), ("_maxAttempts", 2)));
+            Controller<Interactive_Tutorial_BuyObject>("Tutorial_BuyObject", ("targetPurchase", NaturalistGuide), ("FailIfPurchaseIsWrong", true), ("_maxAttempts", 1)));
         BuyWrongStep = Step("Not That One", "That was not the guide. Look for the Naturalist's Field Guide.", next);
         MissionsStep = Step("Daily Missions", "Each day brings new birds and new missions.", both, TutorialStepType.Interactive,
             Controller<Interactive_Tutorial_GiveNewMilestones>("Tutorial_GiveNewMilestones", ("defaultGuide", DefaultGuide)));

@@ -100,14 +100,16 @@ public class PhotoAlbumManager : MonoBehaviour
     {
         // Relies on the entry having set PhotoTexture; a null texture here throws.
         m_MainPhotoSprite.sprite = Sprite.Create(data.PhotoTexture, new Rect(0, 0, data.PhotoTexture.width, data.PhotoTexture.height), new Vector2(0.5f, 0.5f));
-        m_MainPhotoBird.text = data.MainBird.BirdDefinition.name;
+        m_MainPhotoBird.text = data.GetMainBirdName();
         m_MainPhotoDate.text = data.Date_Taken;
 
-        m_MainPhotoDirection.text = data.PhotoScore.MainBirdScore.Direction.ToString();
-        m_MainPhotoDistance.text = data.PhotoScore.MainBirdScore.DistFromCenter.ToString();
-        m_MainPhotoVisibility.text = data.PhotoScore.MainBirdScore.NumPointsInFrameScore.ToString();
+        // A photo from the save has no score (it is not saved): its score lines stay empty.
+        bool scored = data.MainBirdScores();
+        m_MainPhotoDirection.text = scored ? data.PhotoScore.MainBirdScore.Direction.ToString() : "";
+        m_MainPhotoDistance.text = scored ? data.PhotoScore.MainBirdScore.DistFromCenter.ToString() : "";
+        m_MainPhotoVisibility.text = scored ? data.PhotoScore.MainBirdScore.NumPointsInFrameScore.ToString() : "";
         // The additional-birds line is the sum of the non-main birds' TotalScore values.
-        m_AddionalBirds.text = data.PhotoScore.GetOtherBirdsScore().ToString();
-        m_MainPhotoTotal.text = data.PhotoScore.GetFinalScore().ToString();
+        m_AddionalBirds.text = scored ? data.PhotoScore.GetOtherBirdsScore().ToString() : "";
+        m_MainPhotoTotal.text = scored ? data.PhotoScore.GetFinalScore().ToString() : "";
     }
 }

@@ -27,8 +27,10 @@ public class View_Unlockable_Store : View_InventoryItem
         buyButton.interactable = !isOwned;
     }
 
+    // Once bought, the item shows as its store row does.
     private void HandleBuy()
     {
         buyCallback?.Invoke(targetItem);
+        SetData(targetItem, buyCallback);
     }
 }

@@ -7,7 +7,7 @@ using static Editor;
 public class CameraTests
 {
     // Past the tutorial with camera and kit lens; the camera faces -z, where no bird flies.
-    static TestGame Playing(out HandheldCamera cam)
+    internal static TestGame Playing(out HandheldCamera cam)
     {
         var game = new TestGame().Started();
         game.Do("press SkipTutorial");
@@ -21,7 +21,7 @@ public class CameraTests
     static PlayerInventory Player => PlayerDataManager.Instance.GetLocalPlayer();
 
     // A bird set up as BirdSpawnManager does, without a path or lifespan: it stays put.
-    static GameplayBird Bird(TestGame game, string id, Vector3 at, Vector3 facing)
+    internal static GameplayBird Bird(TestGame game, string id, Vector3 at, Vector3 facing)
     {
         var bird = FusionUtils.GetGameplayRunner().SpawnAsync(game.Main.BirdPrefab, at, Quaternion.LookRotation(facing)).Object.GetComponent<GameplayBird>();
         bird.BirdID = id;
@@ -32,7 +32,7 @@ public class CameraTests
     }
 
     // Waits for the photo's row and the shutter's cooldown.
-    static PhotoData Shoot(TestGame game)
+    internal static PhotoData Shoot(TestGame game)
     {
         int before = Player.GetPlayerAlbumData().Count;
         game.Do("press Shutter");

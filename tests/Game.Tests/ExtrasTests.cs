@@ -130,30 +130,38 @@ public class ExtrasTests
     [Fact]
     public void TheLegacyAlbumListsPhotosFromTheirFilesAndShowsTheSelectedOne()
     {
-        var game = new TestGame().Started();
-        var album = PlayerDataManager.Instance.GetLocalPlayer().GetPlayerAlbumData();
-        for (int i = 1; i <= 2; i++)
-        {
-            var path = Path.Combine(game.DataFolder, $"album{i}.png");
-            File.WriteAllBytes(path, new Texture2D(4, 4).EncodeToPNG());
-            var bird = new GameObject("Photographed").AddComponent<GameplayBird>();
-            bird.BirdDefinition = game.Main.Birds[i];
-            var score = new PhotoScore();
-            score.AddBirdScore(new BirdScore { NumPointsInFrameScore = i, Direction = i / 4f, DistFromCenter = 0.5f });
-            album.Add(new PhotoData { FilePath = path, Date_Taken = $"05/0{i}/2025", MainBird = bird, PhotoScore = score, PhotoWidth = 4, PhotoHeight = 4 });
-        }
+        // Two photos of two birds: the camera faces each in turn.
+        var game = CameraTests.Playing(out var cam);
+        game.Do("grab HandheldCamera(Clone)");
+        CameraTests.Bird(game, "bird_robin", new Vector3(0, 1, -4), Vector3.forward);
+        CameraTests.Shoot(game);
+        CameraTests.Bird(game, "bird_pigeon", new Vector3(4, 1, 0), Vector3.left);
+        cam.transform.rotation = Quaternion.LookRotation(Vector3.right);
+        var taken = CameraTests.Shoot(game);
         game.Do("click AlbumToggle");
         var entries = ((GameObject)Get(game.Main.LegacyAlbum, "m_PhotoAlbumEntriesContainer")).transform;
         Assert.Equal(2, entries.childCount);
-        game.Do("click 05/02/2025");
-        Assert.Equal(game.Main.Birds[2].name, Text(game.Main.LegacyAlbum, "m_MainPhotoBird"));
-        Assert.Equal("0.5", Text(game.Main.LegacyAlbum, "m_MainPhotoDirection"));
-        Assert.Equal("2", Text(game.Main.LegacyAlbum, "m_MainPhotoVisibility"));
+        UnityEngine.EventSystems.EventSystem.Click(entries.GetChild(1).gameObject);
+        Assert.Equal(("Pigeon", taken.Date_Taken), (Text(game.Main.LegacyAlbum, "m_MainPhotoBird"), Text(game.Main.LegacyAlbum, "m_MainPhotoDate")));
+        Assert.Equal(taken.PhotoScore.MainBirdScore.Direction.ToString(), Text(game.Main.LegacyAlbum, "m_MainPhotoDirection"));
+        Assert.Equal(taken.PhotoScore.MainBirdScore.NumPointsInFrameScore.ToString(), Text(game.Main.LegacyAlbum, "m_MainPhotoVisibility"));
+        Assert.NotEqual("", Text(game.Main.LegacyAlbum, "m_MainPhotoDistance"));
         Assert.NotNull(((UnityEngine.UI.Image)Get(game.Main.LegacyAlbum, "m_MainPhotoSprite")).sprite);
-
         game.Main.LegacyAlbum.Show(true);
         Assert.Equal(2, entries.childCount);
-        Assert.Equal(0, game.Errors());
+
+        // After a restart the photos come from the save, without their score.
+        var again = new TestGame(dataFolder: game.DataFolder);
+        Assert.True(again.Until(() => again.Main.Inventory.GetDataToSave()?.PhotoAlbumData?.Count == 2));
+        again.Do("click AlbumToggle");
+        entries = ((GameObject)Get(again.Main.LegacyAlbum, "m_PhotoAlbumEntriesContainer")).transform;
+        foreach (var (index, bird) in new[] { (0, "Robin"), (1, "Pigeon") })
+        {
+            UnityEngine.EventSystems.EventSystem.Click(entries.GetChild(index).gameObject);
+            Assert.Equal((bird, taken.Date_Taken, ""), (Text(again.Main.LegacyAlbum, "m_MainPhotoBird"), Text(again.Main.LegacyAlbum, "m_MainPhotoDate"),
+                Text(again.Main.LegacyAlbum, "m_MainPhotoDirection")));
+        }
+        Assert.Equal(0, game.Errors() + again.Errors());
     }
 
     [Fact]

@@ -48,11 +48,14 @@ public class StoreTests : IDisposable
         Assert.True(game.Saw("StoreItemName: Tele Lens"));
         Assert.True(game.Saw("StorePrice: $150"));
 
+        // What is owned cannot be bought again from the detail view still open.
         Buy(game, "TeleLens");
         game.WaitFor("Purchased: Tele Lens");
+        game.Do("click Buy");
         Assert.Equal(100, Inventory(game).GetBottleCaps());
         Assert.True(Inventory(game).Contains(game.Main.TeleLensItem));
         Buy(game, "BirdSeed");
+        game.Do("click Buy");
         Assert.Equal(1, Inventory(game).GetAmmountFor(game.Main.BirdSeed));
         game.Do("click Store_ProCamera");
         game.Do("look");

@@ -83,7 +83,6 @@ public class TutorialTests
 
         game.Do("click Store_BirdSeed");
         game.Do("click Buy");
-        game.Do("click Buy");
         game.WaitFor("[Title] Not That One");
         game.Do("click Next");
         Seen(game, "[Title] Buy the Guide", 2);
