@@ -146,8 +146,8 @@ public class CameraMod : MonoBehaviour
         }
         interactor.ClearComputeCandidateOverride();
         interactor.ClearComputeShouldSelectOverride();
-        // Prioritized so the unselect wins over other selection logic on the next update. The
-        // override stays until the next attach clears it.
+        // The interactor unselects on its next update and then clears this override; the next
+        // attach clears it too.
         interactor.SetComputeShouldUnselectOverride(() => true, /*mustPrioritize:*/ true);
     }
 
