@@ -61,8 +61,7 @@ public class BirdTests
         var game = Loaded();
         Assert.True(game.Saw("Making a new daily pool"));
         string today = Pool(game);
-        game.Run(1);
-        Assert.Equal(today, string.Join(",", PoolRows(game.DataFolder).Select(r => $"{r.FK_ID_BirdID}:{r.Bird_SpawnProb}").OrderBy(s => s)));
+        Assert.True(game.Until(() => today == string.Join(",", PoolRows(game.DataFolder).Select(r => $"{r.FK_ID_BirdID}:{r.Bird_SpawnProb}").OrderBy(s => s))));
         Assert.All(PoolRows(game.DataFolder), r => Assert.Equal(Today, r.DateRolled));
 
         var again = Loaded(game.DataFolder);
@@ -73,8 +72,7 @@ public class BirdTests
         RolledYesterday(game.DataFolder);
         var later = Loaded(game.DataFolder);
         Assert.True(later.Saw("Making a new daily pool"));
-        later.Run(1);
-        Assert.All(PoolRows(game.DataFolder), r => Assert.Equal(Today, r.DateRolled));
+        Assert.True(later.Until(() => PoolRows(game.DataFolder).All(r => r.DateRolled == Today)));
         NoBirdFaults(game, again, later);
     }
 
@@ -93,7 +91,7 @@ public class BirdTests
         SaveManager.Instance.SaveInventoryData();
         Assert.Equal(2, pool.Birds[Def(game, "bird_quetzal")]);
         Assert.Equal(6, pool.Birds[Def(game, "bird_owl")]);
-        game.Run(1);
+        Assert.True(game.Until(() => { using var db = game.Db(); return db.Find<DB_ItemInventory>(game.Main.NaturalistGuide.itemID)?.Item_Status == 3; }));
 
         RolledYesterday(game.DataFolder);
         var later = Loaded(game.DataFolder);
@@ -136,6 +134,7 @@ public class BirdTests
         var game = Playing();
         Assert.True(game.Until(() => Flying().Length >= 1, 20));
         var bird = Flying()[0];
+        bird.TrackLifespan = false; // the sky's route outlasts a bird's lifespan
         var group = bird.GetComponent<SplineFollower>().splineGroup;
         Assert.Same(bird.TargetBehaviour.GetBehaviorSpline(), group);
         Assert.Equal(bird.TargetBehaviour.GetBirdBehaviorType(), bird.CurrentBirdBehaviorType);

@@ -170,12 +170,11 @@ public class CameraTests
         Assert.Equal((40f, false), (cam.CameraObject.fieldOfView, (bool)Get(cam, "_isBlocked")));
         var me = PlayerDataManager.Instance.GetLocalPlayerRef();
         var lens = RuntimeInventoryManager.Instance.GetInventoryItem(me, game.Main.TeleLensItem);
-        game.Run(1f);
-        Assert.True(cam.CameraObject.fieldOfView == 20f && !(bool)Get(cam, "_isBlocked") && GameObject.Find("KitLens(Clone)") == null);
+        Assert.True(game.Until(() => lens.IsCompleted && cam.CameraObject.fieldOfView == 20f && !(bool)Get(cam, "_isBlocked") && GameObject.Find("KitLens(Clone)") == null));
         var pro = RuntimeInventoryManager.Instance.GetInventoryItem(me, game.Main.ProCameraItem);
-        game.Run(1f);
-        var next = pro.Result.GetComponent<HandheldCamera>();
-        Assert.True(cam == null && next.CameraObject.fieldOfView == 20f && lens.Result.GetComponent<CameraModifier_Lens>().Selected.transform.root == next.transform);
+        HandheldCamera next = null;
+        Assert.True(game.Until(() => pro.IsCompleted && cam == null && (next = pro.Result.GetComponent<HandheldCamera>()).CameraObject?.fieldOfView == 20f
+            && lens.Result.GetComponent<CameraModifier_Lens>().Selected?.transform.root == next.transform));
         game.Do("grab ProCamera(Clone)");
         Shoot(game);
         Assert.Equal(11, next.GetRemainingPhotos());

@@ -89,6 +89,7 @@ public class JournalTests
         game.Do("click Tab_Album");
         var album = game.Main.Inventory.GetPlayerAlbumData();
         var picture = (RawImage)Editor.Get(Editor.Get(game.Main.AlbumMenu, "display_PhotoDetail"), "photo");
+        Assert.True(game.Until(() => Rows("AlbumList").Length == 2));
         Assert.Equal(new[] { "Photo_1", "Photo_2" }, Rows("AlbumList"));
         Assert.Same(album[0].PhotoTexture, picture.texture);
         game.Do("click Photo_2");
@@ -108,7 +109,7 @@ public class JournalTests
         SaveManager.Instance.DiscoverBird(robin);
         first.Run(0.5f);
         SaveManager.Instance.DiscoverBird(owl);
-        Assert.True(first.Until(() => { using var db = first.Db(); return db.Table<DB_Lifelist>().Count() == 2; }));
+        Assert.True(first.Until(() => { using var db = first.Db(); return db.Table<DB_Lifelist>().Count() == 2 && first.SavedCaps() > 0; }));
 
         var game = Playing(first.DataFolder);
         game.Do("click Tab_LifeList");
@@ -188,6 +189,7 @@ public class JournalTests
         game.Run(0.5f);
         Assert.True(game.Saw("[look] Tab_Store/Icon: store-icon, white"));
         Assert.True(game.Saw("[look] Tab_Store/Graphic: grey"));
+        Assert.True(game.Until(() => GameObject.Find("Store_TeleLens") != null));
         game.Do("click Store_TeleLens");
         game.Do("click Buy");
         game.WaitFor("Purchased: Tele Lens");

@@ -104,7 +104,7 @@ public class MissionTests
         for (int i = 1; i <= 10; i++)
         {
             game.Main.Player.GetComponent<PlayerCallbackManager>().BroadcastPhotoTaken(Photo(null));
-            Assert.True(game.Until(() => Progress(game, "keen_photographer") == i));
+            Assert.True(game.Until(() => Progress(game, "keen_photographer") == i && Progress(game, "mission_photos") == Math.Min(i, 3)));
         }
         Assert.True(game.Until(() => Row(game, "mission_photos").RewardObtained == 1 && Row(game, "keen_photographer").RewardObtained == 1));
         Shoot(game, Photo(null));
@@ -121,9 +121,7 @@ public class MissionTests
     {
         var game = Playing(6);
         game.Do("click Tab_Missions");
-        game.Do("wait 1");
-        game.Do("look");
-        Assert.True(game.Saw("MissionDescription: Take 3 photos"));
+        Assert.True(game.Until(() => { game.Do("look"); return game.Saw("MissionDescription: Take 3 photos"); }));
         Assert.True(game.Saw("MissionReward: 100"));
         Shoot(game, Photo(null));
         game.WaitFor("[MissionProgress] 1/3");

@@ -44,6 +44,7 @@ public class StoreTests : IDisposable
         var game = Playing();
         int errors = game.Errors();
         game.Do("click Tab_Store");
+        Assert.True(game.Until(() => UnityEngine.GameObject.Find("Store_TeleLens") != null));
         game.Do("look");
         Assert.True(game.Saw("StoreItemName: Tele Lens"));
         Assert.True(game.Saw("StorePrice: $150"));
@@ -84,8 +85,7 @@ public class StoreTests : IDisposable
         game.Do("click Tab_Store");
         Buy(game, "PremiumPass");
         game.Do("click Tab_Premium");
-        game.Run(0.3f);
-        game.Do("look");
+        Assert.True(game.Until(() => { game.Do("look"); return game.Saw("BundleTitle: Gold Pack"); }));
         lock (game.Lines)
         {
             int explorer = game.Lines.FindIndex(l => l == "BundleTitle: Explorer Pack"), gold = game.Lines.FindIndex(l => l == "BundleTitle: Gold Pack");
