@@ -69,10 +69,10 @@ public class JournalTests
         int errors = game.Errors();
         game.WaitFor("Milestones active: 5");
         Assert.True(game.Until(() => Rows("HomeMissions").Length == 3));
-        Assert.True(Shown("BottleCaps: 250", game));
+        Assert.True(game.Until(() => Shown("BottleCaps: 250", game)));
         Assert.True(game.Saw("RainbowCaps: 0"));
         game.Main.Inventory.AddBottleCaps(5);
-        Assert.True(Shown("BottleCaps: 255", game));
+        Assert.True(game.Until(() => Shown("BottleCaps: 255", game)));
         Assert.Equal(errors, game.Errors());
     }
 
@@ -114,12 +114,9 @@ public class JournalTests
         var game = Playing(first.DataFolder);
         game.Do("click Tab_LifeList");
         Assert.True(game.Until(() => Rows("BirdList").Length == 2));
-        game.Run(0.3f);
-        Assert.True(game.Saw("[look] Bird_Robin/Frame: common-frame"));
-        Assert.True(game.Saw("[look] Bird_BarnOwl/Frame: rare-frame"));
-        Assert.True(Shown("BirdName: Robin", game));
-        Assert.True(game.Saw("BirdClass: Perch Hopper"));
-        Assert.True(game.Saw("Discovered: " + System.DateTime.Now.ToString(BirdseedDBDataProvider.displayDateFormat)));
+        Assert.True(game.Until(() => game.Saw("[look] Bird_Robin/Frame: common-frame") && game.Saw("[look] Bird_BarnOwl/Frame: rare-frame")));
+        Assert.True(game.Until(() => Shown("BirdName: Robin", game) && game.Saw("BirdClass: Perch Hopper")
+            && game.Saw("Discovered: " + System.DateTime.Now.ToString(BirdseedDBDataProvider.displayDateFormat))));
         var best = (RawImage)Editor.Get(Editor.Get(game.Main.LifeList, "view_Photo"), "photo");
         Assert.Equal("no-photo-yet", best.texture.name);
         game.Do("click BirdCall");
@@ -128,7 +125,7 @@ public class JournalTests
         // A bird without calls: the button plays nothing.
         game.Main.Birds.Find(b => b.itemID == "bird_owl").Calls = new AudioClip[0];
         game.Do("click Bird_BarnOwl");
-        Assert.True(Shown("BirdRarity: rare", game));
+        Assert.True(game.Until(() => Shown("BirdRarity: rare", game)));
         game.Run(1f);
         int before = game.Lines.Count(l => l == "[bird call] plays");
         game.Do("click BirdCall");
@@ -153,7 +150,7 @@ public class JournalTests
         Assert.Equal(new[] { "Item_FilmRefill", "Item_TeleLens" }, Rows("ItemList"));
         game.Do("click Filter_Lenses");
         Assert.True(game.Until(() => Rows("ItemList").Length == 1));
-        Assert.True(Shown("AttributeName: Reach", game));
+        Assert.True(game.Until(() => Shown("AttributeName: Reach", game)));
         Assert.True(game.Saw("ItemDescription: Reaches birds far away."));
         Assert.True(game.Until(() => Rows("Skins").Length == 2));
         Assert.Equal(new[] { "Skin_TeleLens", "Skin_TeleLensForest" }, Rows("Skins"));

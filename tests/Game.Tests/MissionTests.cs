@@ -121,8 +121,7 @@ public class MissionTests
     {
         var game = Playing(6);
         game.Do("click Tab_Missions");
-        Assert.True(game.Until(() => { game.Do("look"); return game.Saw("MissionDescription: Take 3 photos"); }));
-        Assert.True(game.Saw("MissionReward: 100"));
+        Assert.True(game.Until(() => { game.Do("look"); return game.Saw("MissionDescription: Take 3 photos") && game.Saw("MissionReward: 100"); }));
         Shoot(game, Photo(null));
         game.WaitFor("[MissionProgress] 1/3");
     }
