@@ -104,12 +104,17 @@ public class PhotoAlbumManager : MonoBehaviour
         m_MainPhotoDate.text = data.Date_Taken;
 
         // A photo from the save has no score (it is not saved): its score lines stay empty.
-        bool scored = data.MainBirdScores();
-        m_MainPhotoDirection.text = scored ? data.PhotoScore.MainBirdScore.Direction.ToString() : "";
-        m_MainPhotoDistance.text = scored ? data.PhotoScore.MainBirdScore.DistFromCenter.ToString() : "";
-        m_MainPhotoVisibility.text = scored ? data.PhotoScore.MainBirdScore.NumPointsInFrameScore.ToString() : "";
+        if (!data.MainBirdScores())
+        {
+            m_MainPhotoDirection.text = m_MainPhotoDistance.text = m_MainPhotoVisibility.text = m_AddionalBirds.text = m_MainPhotoTotal.text = "";
+            return;
+        }
+
+        m_MainPhotoDirection.text = data.PhotoScore.MainBirdScore.Direction.ToString();
+        m_MainPhotoDistance.text = data.PhotoScore.MainBirdScore.DistFromCenter.ToString();
+        m_MainPhotoVisibility.text = data.PhotoScore.MainBirdScore.NumPointsInFrameScore.ToString();
         // The additional-birds line is the sum of the non-main birds' TotalScore values.
-        m_AddionalBirds.text = scored ? data.PhotoScore.GetOtherBirdsScore().ToString() : "";
-        m_MainPhotoTotal.text = scored ? data.PhotoScore.GetFinalScore().ToString() : "";
+        m_AddionalBirds.text = data.PhotoScore.GetOtherBirdsScore().ToString();
+        m_MainPhotoTotal.text = data.PhotoScore.GetFinalScore().ToString();
     }
 }

@@ -91,7 +91,7 @@ public class BirdTests
         SaveManager.Instance.SaveInventoryData();
         Assert.Equal(2, pool.Birds[Def(game, "bird_quetzal")]);
         Assert.Equal(6, pool.Birds[Def(game, "bird_owl")]);
-        Assert.True(game.Until(() => { using var db = game.Db(); return db.Find<DB_ItemInventory>(game.Main.NaturalistGuide.itemID)?.Item_Status == 3; }));
+        Assert.True(game.Until(() => JournalTests.Owned(game, game.Main.NaturalistGuide.itemID)));
 
         RolledYesterday(game.DataFolder);
         var later = Loaded(game.DataFolder);

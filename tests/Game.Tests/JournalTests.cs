@@ -23,7 +23,7 @@ public class JournalTests
         GameObject.Find(list).GetComponent<UIList>().activeInstances.Where(r => r.activeSelf).Select(r => r.name).ToArray();
 
     // The save holds the item as owned.
-    static bool Owned(TestGame game, string id)
+    internal static bool Owned(TestGame game, string id)
     {
         using var db = game.Db();
         return db.Find<DB_ItemInventory>(id)?.Item_Status == 3;
