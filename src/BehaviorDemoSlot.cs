@@ -417,9 +417,6 @@ public class BehaviorDemoSlot : MonoBehaviour
         _animator = _spawnedRoot.GetComponentInChildren<Animator>();
         if (_animator != null)
         {
-            // Keep ProxyBird-style controller data
-            _animator.SetFloat("AnimationSpeed", birdDefinition.animationSpeedOverride);
-
             if (birdDefinition.animatorOverrideController != null)
                 _animator.runtimeAnimatorController = birdDefinition.animatorOverrideController;
         }
@@ -458,6 +455,11 @@ public class BehaviorDemoSlot : MonoBehaviour
             // Without an override clip, this reapplies the same controller as above.
             _animator.runtimeAnimatorController = birdDefinition.animatorOverrideController;
         }
+
+        // Keep ProxyBird-style controller data: set after the controller, since assigning one
+        // resets the Animator's parameters.
+        if (_animator != null)
+            _animator.SetFloat("AnimationSpeed", birdDefinition.animationSpeedOverride);
     }
 
     private void DespawnBird()

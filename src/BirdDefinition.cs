@@ -90,8 +90,9 @@ public class BirdDefinition : UnlockableItem
             return -1;
         }
         float distance = Vector3.Distance(birdPosition.position, playerPosition.position);
-        // Strictly greater, so a bird exactly at the threshold still uses close calls.
-        isDistantcall = distance > minDistanceAudioRange;
+        // Strictly greater, so a bird exactly at the threshold still uses close calls. A bird with
+        // calls of one kind only uses those at any distance.
+        isDistantcall = Calls.Length == 0 || (DistantCalls.Length > 0 && distance > minDistanceAudioRange);
         // The integer overload of Random.Range excludes the upper bound, so the index is always
         // below the array length.
         int idx = Random.Range(0, isDistantcall ? DistantCalls.Length : Calls.Length);

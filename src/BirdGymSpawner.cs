@@ -161,9 +161,15 @@ public class BirdGymSpawner : MonoBehaviour
         var existing = GameObject.Find(SpawnRootName);
         if (existing == null) return;
 
-        // iterate children safely
+        // iterate children safely; outside play mode (the editor's context menu) Destroy is
+        // refused, so the cells are destroyed at once
         for (int i = existing.transform.childCount - 1; i >= 0; i--)
-            Destroy(existing.transform.GetChild(i).gameObject);
+        {
+            if (Application.isPlaying)
+                Destroy(existing.transform.GetChild(i).gameObject);
+            else
+                DestroyImmediate(existing.transform.GetChild(i).gameObject);
+        }
     }
     /// <summary>
     /// Any scene object with this name is adopted as the root. A new root is placed at the

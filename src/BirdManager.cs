@@ -180,8 +180,8 @@ public class BirdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// When possibleBehaviors is null or empty, le_bird stays null and GetComponent is called on
-    /// null.
+    /// When possibleBehaviors is null or empty, the bird takes the same fallbacks as an
+    /// unregistered behaviour.
     /// </summary>
     public SplineGroup GetValidRandomSplineGroup(BirdDefinition birdDef)
     {
@@ -215,6 +215,10 @@ public class BirdManager : MonoBehaviour
                     }
                 }
             }
+        }
+        if (le_bird == null && !BirdBehaviourManager.GetBirdBehaviorOfType(BirdBehaviorType.Soaring_Idle, out le_bird))
+        {
+            le_bird = BirdBehaviourManager.GetAnySplineGroup();
         }
         return le_bird.GetComponent<SplineGroup>();
     }

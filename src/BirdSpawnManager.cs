@@ -53,7 +53,7 @@ public class BirdSpawnManager : NetworkBehaviour
         {
             // While the cap is reached, mTimer keeps counting below zero, so a bird spawns on the
             // first tick after a slot frees up.
-            mTimer -= Time.deltaTime;
+            mTimer -= Runner.DeltaTime;
             
             if (mTimer <= 0 && mSpawnedBirds.Count < BirdManager.Instance.MaxBirds)
             {

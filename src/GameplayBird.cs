@@ -97,6 +97,10 @@ public class GameplayBird : NetworkBehaviour, IAfterSpawned, IPublicFacingInterf
         {
             Debug.Log($"[{GetType()}] Failed to obtain def with id {BirdID} for {BirdManager.Instance.GetBirdDefByID(BirdID).DisplayName}", this);
         }
+
+        // The audio source sits on the bird itself, not on its mesh, so a call RPC that reaches
+        // this peer before the mesh has loaded can play.
+        mAudioSource = GetComponent<AudioSource>();
         
         // Create a task to instantiate the game object
         AsyncInstantiateOperation<GameObject> loadTask = InstantiateAsync(BirdDefinition.Variants[0],

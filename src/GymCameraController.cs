@@ -17,6 +17,7 @@ public class GymCameraController : MonoBehaviour
     [SerializeField] private bool _isFollowing;
 
     private Vector3 _offset;
+    private bool _settled;
 
     /// <summary>Singleton-ish helper (handy for gym scripts).</summary>
     public static GymCameraController Instance { get; private set; }
@@ -59,7 +60,7 @@ public class GymCameraController : MonoBehaviour
             // Follow smoothly every frame
             transform.position = Vector3.Lerp(transform.position, desiredPos, Time.deltaTime * positionSmooth);
         }
-        else
+        else if (!_settled)
         {
             // Click-focus: lerp a bit then settle
             transform.position = Vector3.Lerp(transform.position, desiredPos, Time.deltaTime * positionSmooth);
@@ -72,6 +73,7 @@ public class GymCameraController : MonoBehaviour
             {
                 transform.position = desiredPos;
                 _isFollowing = false;
+                _settled = true;
             }
         }
 
@@ -94,6 +96,7 @@ public class GymCameraController : MonoBehaviour
     {
         _target = target;
         _isFollowing = false;
+        _settled = false;
         // A null override resets the offset to the default instead of keeping the previous one.
         _offset = offsetOverride ?? defaultOffset;
     }

@@ -213,6 +213,29 @@ public class BirdTests
     }
 
     [Fact]
+    public void ABirdWithoutBehavioursSoarsAndABirdWithCallsOfOneKindUsesThemAtAnyDistance()
+    {
+        var game = new TestGame().Started();
+        var robin = game.Main.Birds.Find(b => b.itemID == "bird_robin");
+        robin.possibleBehaviors = new BirdBehaviorType[0];
+        game.Main.BirdManager.SpawnBird(robin);
+        Assert.True(game.Until(() => Flying().Length == 1));
+        var bird = Flying()[0];
+        Assert.Equal(BirdBehaviorType.Soaring_Idle, bird.TargetBehaviour.GetBirdBehaviorType());
+
+        var far = new GameObject("Far").transform;
+        far.position = bird.transform.position + new Vector3(0f, 0f, 100f);
+        robin.DistantCalls = robin.Calls;
+        robin.Calls = new AudioClip[0];
+        int call = robin.GetRandomCallBasedOnDistance(bird.transform, bird.transform, out bool distant);
+        Assert.NotNull((distant ? robin.DistantCalls : robin.Calls)[call]);
+        robin.Calls = robin.DistantCalls;
+        robin.DistantCalls = new AudioClip[0];
+        call = robin.GetRandomCallBasedOnDistance(bird.transform, far, out distant);
+        Assert.NotNull((distant ? robin.DistantCalls : robin.Calls)[call]);
+    }
+
+    [Fact]
     public void ABirdWithoutCallsOnlyMakesItsIntroCall()
     {
         var game = new TestGame().Started();

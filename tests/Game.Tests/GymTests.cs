@@ -22,6 +22,9 @@ public class GymTests
         var gym = game.Host.Gym;
         Assert.Same(gym.Bird("Robin").animatorOverrideController, AnimatorOf(game, "Robin").runtimeAnimatorController);
         game.WaitFor("[SparrowSlot] Sparrow_Variant0 plays Ground_Idle (Sparrow Idle (gym))");
+        // The bird's speed override outlasts the controller swap, with and without an override clip.
+        Assert.Equal(gym.Bird("Robin").animationSpeedOverride, AnimatorOf(game, "Robin").GetFloat("AnimationSpeed"));
+        Assert.Equal(gym.Bird("Sparrow").animationSpeedOverride, AnimatorOf(game, "Sparrow").GetFloat("AnimationSpeed"));
         game.WaitFor("[SpareSlot] no bird");
 
         game.Do("click Robin/Sing");
@@ -47,6 +50,11 @@ public class GymTests
         game.Do("click Robin/Focus");
         game.WaitFor("[GymCamera] rests at");
         Assert.Equal(head.position + new Vector3(0f, 2f, -5.5f), camera.position);
+        // Once it rests, the camera is the user's to move: the focus no longer pulls it back.
+        var moved = camera.position + new Vector3(1f, 0f, 1f);
+        camera.position = moved;
+        game.Run(0.5f);
+        Assert.Equal(moved, camera.position);
 
         game.Do("click Owl/Follow");
         game.WaitFor("[GymCamera] follows OwlSlot/Head");

@@ -79,7 +79,7 @@ namespace UnityEngine
 
         [field: SerializeField] public float speed { get; set; } = 1f;
 
-        // A new controller starts again from its first state.
+        // A new controller starts again from its first state, with its parameters at their defaults.
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => controller;
@@ -87,6 +87,7 @@ namespace UnityEngine
             {
                 controller = value;
                 state = null;
+                floats.Clear();
             }
         }
 
