@@ -218,6 +218,7 @@ public class GameplayBird : NetworkBehaviour, IAfterSpawned, IPublicFacingInterf
             if (handheldCamera == null)
             {
                 handheldCamera = FindFirstObjectByType<HandheldCamera>(); 
+                if (handheldCamera == null) return;
             }
             
             float distanceScore = ScoreManager.Instance.GradeDirection(handheldCamera.CameraObject, this);

@@ -41,11 +41,10 @@ public class SmoothFollow : Easer
 
             transform.position += easeVector;
 
-            // Snapping sets the target's real height even when ConsistentHeight would keep another
-            // height.
+            // Snapping keeps the fixed TargetHeight when ConsistentHeight is set.
             if (distance < threshold)
             {
-                transform.position = _transformToFollow.position;
+                transform.position = ConsistentHeight ? new Vector3(_transformToFollow.position.x, TargetHeight, _transformToFollow.position.z) : _transformToFollow.position;
             }
         }
     }
