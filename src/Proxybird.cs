@@ -19,10 +19,10 @@ public class ProxyBird : MonoBehaviour
     public void SetBirdDefinitionAndSpline(BirdDefinition def, SplineGroup group, BirdBehaviorType replacementType, AnimationClip clip) {
         mBirdDefinition = def;
         SetAnimation(replacementType);
-        animator.SetFloat("AnimationSpeed", def.animationSpeedOverride);
         overrideController = new AnimatorOverrideController(def.animatorOverrideController);
         if (clip != null) ReplaceTargetAnimation(clip, replacementType);
         else animator.runtimeAnimatorController = overrideController;
+        animator.SetFloat("AnimationSpeed", def.animationSpeedOverride);
         m_Follower.directAnimator = animator;
         m_Follower.SetGroupReference(group);
         m_Follower.StartMoving();

@@ -131,6 +131,7 @@ public class GymTests
         game.WaitFor("[ProxyBird] Model plays Branch_Shook");
         var controller = (AnimatorOverrideController)gym.Proxy.GetComponentInChildren<Animator>().runtimeAnimatorController;
         Assert.Same(gym.Bird("Blue Jay").animatorOverrideController, controller.runtimeAnimatorController);
+        Assert.Equal(gym.Bird("Blue Jay").animationSpeedOverride, gym.Proxy.GetComponentInChildren<Animator>().GetFloat("AnimationSpeed"));
         Assert.Equal(0, game.Errors());
     }
 
