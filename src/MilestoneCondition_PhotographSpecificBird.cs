@@ -16,9 +16,7 @@ public class MilestoneCondition_PhotographSpecificBird : MilestoneCondition
 
        public void CheckForBird(PhotoData photoData)
        {
-              // TargetBird is dereferenced before any null check, so a failed ID lookup throws
-              // here on every photo.
-              Debug.Log($"[{GetType()}] checking condition for {TargetBird.DisplayName}",this);
+              Debug.Log($"[{GetType()}] checking condition for {TargetBird?.DisplayName}",this);
               
               if(! photoData.MainBirdScores() ) 
                      return;
@@ -32,14 +30,14 @@ public class MilestoneCondition_PhotographSpecificBird : MilestoneCondition
 
        public override void Cleanup(PlayerCallbackManager callbackManager)
        {
-              Debug.Log($"[{GetType()}]  Cleanup for specific bird {TargetBird.DisplayName}",this);
+              Debug.Log($"[{GetType()}]  Cleanup for specific bird {TargetBird?.DisplayName}",this);
               callbackManager.OnPhotoTaken.RemoveListener(CheckForBird);
        }
        
        
        public override bool HasDescriptionOverride(string original, out string result)
        {
-              result = string.Format(original, TargetBird.SpeciesName);
+              result = string.Format(original, TargetBird?.SpeciesName);
               return true;
        }
 

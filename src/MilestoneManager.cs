@@ -98,6 +98,8 @@ public class MilestoneManager : MonoBehaviour
             foreach (var item in getTask.Result)
             {
                     var milestoneObject = GetMilestoneWithID(item, MilestoneType.Mission);
+                    if (milestoneObject == null)
+                        continue;
                     
                     var getProgressTask = SaveManager.Instance.GetMilestoneDataForID(item);
                     while (!getProgressTask.IsCompleted)
@@ -243,6 +245,10 @@ public class MilestoneManager : MonoBehaviour
                 {
                     milestonesToReturn.Remove(currentMilestone);
                 }
+            }
+            else
+            {
+                milestonesToReturn.Remove(currentMilestone);
             }
         }
         

@@ -186,6 +186,40 @@ public class MissionTests
         Assert.Equal(caps, again.Main.Inventory.GetBottleCaps());
     }
 
+    // A mission saved today whose milestone or whose bird the game no longer has: the others are restored, photos still count.
+    [Fact]
+    public void MissionsSavedTodayWithAMissingMilestoneOrBirdRestoreTheOthersAndPhotosStillCount()
+    {
+        var game = Playing(6);
+        using (var db = game.Db())
+        {
+            db.Execute("UPDATE DB_Milestone SET AdditionalData = ? WHERE ID_Milestone = ?", "bird_gone", "mission_bird");
+            db.Insert(new DB_Milestone { ID_Milestone = "mission_gone", MilestoneType = (int)MilestoneType.Mission, DateCreated = DateTime.Now.ToString("yyyy-MM-dd") });
+        }
+
+        var again = Playing(folder: game.DataFolder);
+        Assert.True(again.Saw("Initializing with 6 milestones"));
+        Assert.Null(Condition<MilestoneCondition_PhotographSpecificBird>(again).TargetBird);
+        Shoot(again, Photo(again.Main.Birds[0]));
+        Assert.True(again.Until(() => Progress(again, "mission_photos") == 1));
+        again.Do("click Tab_Missions");
+        Assert.True(again.Until(() => { again.Do("look"); return again.Saw("MissionDescription: Take 3 photos"); }));
+        Assert.Equal(0, again.Errors());
+    }
+
+    // No bird of the day has a behaviour: a roll of the whole pool leaves the behaviour mission out and ends.
+    [Fact]
+    public void ARollWithNoBirdBehavioursLeavesTheBehaviourMissionOut()
+    {
+        var game = Playing();
+        foreach (var b in game.Main.Birds) b.possibleBehaviors = new BirdBehaviorType[0];
+        ((System.Collections.Generic.List<BirdBehaviorType>)Editor.Get(BirdManager.Instance.m_TodaysPool, "possibleBehaviours")).Clear();
+        var roll = System.Threading.Tasks.Task.Run(() => game.Main.Milestones.GenerateNewDailyMilestones(6));
+        Assert.True(roll.Wait(TimeSpan.FromSeconds(60)), "the roll never ended");
+        Assert.Equal(new[] { "mission_bird", "mission_photobomb", "mission_photos", "mission_rarity", "mission_stars" },
+            roll.Result.Select(m => m.ID_Milestone).OrderBy(id => id));
+    }
+
     // Starts on three days: missions of an earlier day are replaced, and each day's first start counts a visit.
     [Fact]
     public void MissionsFromAnEarlierDayAreReplacedByNewOnesAndEachDayCountsAVisit()
