@@ -323,7 +323,8 @@ public class BirdseedDBDataProvider : MonoBehaviour
                 CurrentProgress = progress.Value,
                 MilestoneType = (int)MilestoneType.Daily,
                 RewardObtained = (completed) ? 1 : 0,
-                AdditionalData = milestone.GetAdditionalData()
+                AdditionalData = milestone.GetAdditionalData(),
+                DateCreated = (await connection.GetByIdAsync<DB_Milestone>(progress.Key))?.DateCreated ?? DateTime.Now.ToString(shortDateFormat)
             });
         }
 
@@ -392,8 +393,8 @@ public class BirdseedDBDataProvider : MonoBehaviour
     public async Task<DB_Milestone> SetProgressForMilestone(string MilestoneID, int targetProgress, string additionalData = "", MilestoneType milestoneType = MilestoneType.Progression, int reward = 0) {
 
 
-        // This overwrites progress rather than adding to it. additionalData and milestoneType
-        // apply only when the row is new.
+        // This overwrites progress rather than adding to it. additionalData, milestoneType and
+        // reward apply only when the row is new.
         var milestoneP = await connection.GetByIdAsync<DB_Milestone>(MilestoneID);
 
         if (milestoneP != null) {
@@ -410,7 +411,8 @@ public class BirdseedDBDataProvider : MonoBehaviour
                 ID_Milestone = MilestoneID,
                 CurrentProgress = targetProgress,
                 AdditionalData = additionalData,
-                MilestoneType = (int)milestoneType
+                MilestoneType = (int)milestoneType,
+                RewardObtained = reward
             };
            
         }

@@ -39,7 +39,7 @@ public class MilestoneCatalogue : ScriptableObject
         {
             // ContainsKey skips duplicate IDs, so only the first milestone listed for an ID is
             // kept.
-            if(!milestonesByID.ContainsKey(milestone.ID_Milestone))
+            if(milestone != null && !milestonesByID.ContainsKey(milestone.ID_Milestone))
                 milestonesByID.Add(milestone.ID_Milestone, milestone);
         }
     }

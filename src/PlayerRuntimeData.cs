@@ -42,8 +42,8 @@ public class PlayerRuntimeData
     public SerializedDictionary<string, int> ProgressionMilestonesData = new SerializedDictionary<string, int>();
     public SerializedDictionary<string, int> DailyMilestonesProgessData = new SerializedDictionary<string, int>();
     /// <summary>
-    /// Cleanup actions are kept by milestone ID next to DailyMilestonesProgessData.
-    /// RemoveDailyMilestone expects a key present in one to be present in the other.
+    /// Cleanup actions are kept by milestone ID next to DailyMilestonesProgessData. A milestone
+    /// initialized from a saved value has none.
     /// </summary>
     public SerializedDictionary<string, Action> DailyMilestoneCleanupCallbacks = new SerializedDictionary<string, Action>();
 
@@ -74,8 +74,7 @@ public class PlayerRuntimeData
     }
 
     /// <summary>
-    /// Only currencies and equipment level are copied from the record. lastLogin stays default and
-    /// the profile start date is not set.
+    /// Currencies, equipment level, start date and last login are copied from the record.
     /// </summary>
     public PlayerRuntimeData(DB_User user)
     {
@@ -83,6 +82,8 @@ public class PlayerRuntimeData
         RainbowCaps = user.HardCurrency;
         myPlayerProfile = new UserProfileData();
         myPlayerProfile.equipmentLevel = user.EquipmentLevel;
+        DateTime.TryParse(user.Date_Started, out myPlayerProfile.startDate);
+        DateTime.TryParse(user.Date_LastLogin, out lastLogin);
         ProgressionMilestonesData = new SerializedDictionary<string, int>();
         DailyMilestonesProgessData = new SerializedDictionary<string, int>();
     }
@@ -261,7 +262,8 @@ public class PlayerRuntimeData
         if (DailyMilestonesProgessData.ContainsKey(milestone.ID_Milestone))
         {
             DailyMilestonesProgessData.Remove(milestone.ID_Milestone);
-            DailyMilestoneCleanupCallbacks[milestone.ID_Milestone]();
+            if (DailyMilestoneCleanupCallbacks.TryGetValue(milestone.ID_Milestone, out Action cleanup))
+                cleanup();
             DailyMilestoneCleanupCallbacks.Remove(milestone.ID_Milestone);
         }
     }
@@ -332,13 +334,12 @@ public class PlayerRuntimeData
             {
                 case (int)MilestoneType.Progression:
                     Milestone progressionMilestone = MilestoneManager.Instance.GetMilestoneWithID(progressData.ID_Milestone, MilestoneType.Progression);
-                    InitializeMilestone(progressionMilestone.ID_Milestone, progressData.CurrentProgress, MilestoneType.Progression);
+                    if (progressionMilestone)
+                        InitializeMilestone(progressionMilestone.ID_Milestone, progressData.CurrentProgress, MilestoneType.Progression);
                     break;
                 case (int)MilestoneType.Mission:
                     Milestone dailyMilestone = MilestoneManager.Instance.GetMilestoneWithID(progressData.ID_Milestone, MilestoneType.Mission);
 
-                    // Only the Mission branch checks the lookup result. A missing Progression
-                    // milestone is dereferenced directly.
                     if (dailyMilestone)
                     {
                         InitializeMilestone(dailyMilestone.ID_Milestone, progressData.CurrentProgress, MilestoneType.Mission);
