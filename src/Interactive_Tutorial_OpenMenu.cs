@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Interactive_Tutorial_OpenMenu : TutorialRuntimeController
 {
-    [SerializeReference]
+    [SerializeField]
     MenuKey targetMenu;
 
     public override void Initialize(TutorialStep step, TutorialDirector director)

@@ -34,7 +34,13 @@ public class Interactive_Tutorial_SecondEncounter : TutorialRuntimeController
     void EvaluatePhoto(PhotoData newPhoto)
     {
         // A photo with the bird despawns it but does not complete the step.
-        if (newPhoto.HasThisBird(targetBird))
+        if (newPhoto.HasThisBird(targetBird) && spawnedBird != null)
             spawnedBird.Despawn();
+    }
+
+    public override void OnStepEnded()
+    {
+        // Removes the listener, so a later photo cannot despawn a bird for an ended step.
+        PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnPhotoTaken.RemoveListener(EvaluatePhoto);
     }
 }

@@ -52,8 +52,10 @@ public class StepDisplay : MonoBehaviour, IUIListElement<TutorialStep>
 
 
         // Both buttons are optional; each shows only when its flag is set in ButtonOptions.
-        _nextButton?.gameObject.SetActive(step.ButtonOptions.HasFlag(TutorialStepButtonOptions.Next));
-        _prevButton?.gameObject.SetActive(step.ButtonOptions.HasFlag(TutorialStepButtonOptions.Back));
+        if (_nextButton)
+            _nextButton.gameObject.SetActive(step.ButtonOptions.HasFlag(TutorialStepButtonOptions.Next));
+        if (_prevButton)
+            _prevButton.gameObject.SetActive(step.ButtonOptions.HasFlag(TutorialStepButtonOptions.Back));
 
         // Select this display in the event system
         EventSystem.current.SetSelectedGameObject(gameObject);

@@ -89,6 +89,8 @@ public class TutorialDirector : MonoBehaviour
         if (pastSteps.Count == 0)
             return;
 
+        if (stepCorroutine != null)
+            StopCoroutine(stepCorroutine);
         // Popping removes the step from history, so going back twice returns two steps.
         stepCorroutine = StartCoroutine(StartCurrentStep(pastSteps.Pop()));
     }
@@ -149,8 +151,8 @@ public class TutorialDirector : MonoBehaviour
 
 
     /// <summary>
-    /// Ends the current step before starting upcoming. The old controller is told it ended before a
-    /// new one is created, and a playing timeline is parked just before its end.
+    /// Ends the current step before starting upcoming. The old controller is told it ended and is
+    /// destroyed before a new one is created, and a playing timeline is parked just before its end.
     /// </summary>
     public IEnumerator StartCurrentStep(TutorialStep upcoming)
     {
@@ -160,13 +162,14 @@ public class TutorialDirector : MonoBehaviour
             if (currentController != null) //if we have an interactive step...
             {
                 currentController.OnStepEnded(); //let it know this is it's end
+                Destroy(currentController.gameObject);
             }
 
             if (director.state == PlayState.Playing) //we are not there yet, pause and catch up
             {
                 // With a 10 s timeline and an offset of 0.01, the director jumps to 9.99 s and
                 // holds there paused.
-                var difference = (currentStep.timelineReference.duration - endTimelineOffset);
+                var difference = (director.playableAsset.duration - endTimelineOffset);
                 director.time = difference;
                 director.Pause();
             }
@@ -226,7 +229,10 @@ public class TutorialDirector : MonoBehaviour
     {
         // After this, NextStep restarts from stepToStartFrom because currentStep is null.
         if (currentController != null)
+        {
             currentController.OnStepEnded();
+            Destroy(currentController.gameObject);
+        }
         // A step still starting would go on to read the cleared currentStep.
         if (stepCorroutine != null)
             StopCoroutine(stepCorroutine);

@@ -7,6 +7,7 @@ using UnityEngine;
 public class TutorialRuntimeController : MonoBehaviour
 {
     float startTime;
+    float failureTime;
     bool isWaitinfForAction;
 
     TutorialStep step;
@@ -17,6 +18,7 @@ public class TutorialRuntimeController : MonoBehaviour
         this.step = step;
         startTime = Time.time;
         this.director = director;
+        failureTime = step.InnactionFailureTime;
 
         // Zero or negative, including the default of -1, means no timeout.
         if (step.InnactionFailureTime > 0)
@@ -40,7 +42,8 @@ public class TutorialRuntimeController : MonoBehaviour
     public void SetStartTime(float time, float timeoutTime)
     {
         startTime = time;
-        isWaitinfForAction = true;
+        failureTime = timeoutTime;
+        isWaitinfForAction = timeoutTime > 0;
     }
 
     protected void Update()
@@ -50,7 +53,7 @@ public class TutorialRuntimeController : MonoBehaviour
 
         // A step started at 12 s with a 30 s limit fails at 42 s. FailPlayerAction clears the
         // flag, so this fires once.
-        if (Time.time >= startTime + step.InnactionFailureTime)
+        if (Time.time >= startTime + failureTime)
             FailPlayerAction();
     }
 

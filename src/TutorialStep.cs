@@ -28,7 +28,7 @@ public class TutorialStep : ScriptableObject
 
     public TutorialStepType stepType;
 
-    [SerializeReference]
+    [SerializeField]
     public TutorialRuntimeController interactiveHelperClass;
 
     public TutorialStep StepOnSuccess, StepOnFailure;

@@ -190,4 +190,44 @@ public class TutorialTests
         Assert.Equal(1, Count(game, "[Title] Welcome"));
         Assert.Equal(0, game.Errors());
     }
+
+    [Fact]
+    public void AStepLeftByItsButtonLeavesNoControllerBehindWhoseTimeoutOrPhotoListenerStillActs()
+    {
+        var game = new TestGame().Started();
+        game.Main.EncounterStep.InnactionFailureTime = 6;
+        game.Do("grab HandheldCamera(Clone)");
+        float start = Time.time;
+        game.Main.Tutorial.JumpTo(game.Main.EncounterStep);
+        game.WaitFor("[Title] A Visitor");
+        Assert.True(game.Until(() => GameObject.Find("Bird Blue Jay") != null), "no Bird Blue Jay");
+        game.Do("click Next");
+        game.WaitFor("[Title] Another Visitor");
+        Assert.True(game.Until(() => Object.FindObjectsByType<Interactive_Tutorial_SecondEncounter>(FindObjectsSortMode.None).Length == 0), "the visitor step's controller stays");
+
+        // The ended step's 6 s limit ends nothing, and the jay it brought stays put when photographed.
+        game.Until(() => Time.time > start + 8, 30);
+        Assert.Same(game.Main.Encounter2Step, Current(game));
+        Shoot(game, "Bird Blue Jay");
+        game.WaitFor("[ResultBird] Blue Jay");
+        game.Run(2);
+        lock (game.Lines) Assert.DoesNotContain(game.Lines, l => l.StartsWith("[bird] Blue Jay") && l.Contains("flies off"));
+        Assert.Equal(0, game.Errors());
+    }
+
+    [Fact]
+    public void LeavingAStepWithoutTimelineWhileTheTimelinePausedBeforeItPlaysAgainMovesOn()
+    {
+        var game = new TestGame().Started();
+        game.Do("click Next");
+        game.WaitFor("[timeline] Timeline_Camera plays");
+        game.Main.Tutorial.PauseStep();
+        game.Do("click Next");
+        game.WaitFor("[Title] Grab the Camera");
+        game.Main.Tutorial.PauseStep();
+        Assert.Equal(PlayState.Playing, game.Main.TutorialTimeline.state);
+        game.Do("grab HandheldCamera(Clone)");
+        game.WaitFor("[Title] Photograph the Robin");
+        Assert.Equal(0, game.Errors());
+    }
 }
