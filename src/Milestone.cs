@@ -5,7 +5,7 @@ using UnityEngine;
 public class Milestone : ScriptableObject
 {
     public string ID_Milestone = "";
-    [SerializeReference] public MilestoneCondition MilestoneCondition;
+    [SerializeField] public MilestoneCondition MilestoneCondition;
     [SerializeField] [TextArea] private string BackupDescription = "";
 
     [SerializeField] private string LocalizationKey = "";
