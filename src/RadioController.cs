@@ -386,8 +386,9 @@ public class RadioController : MonoBehaviour
 
         if (clip == null)
         {
-            // Safety: try next if invalid
-            PlayNextTrack();
+            // Safety: try next if invalid, unless no slot of the playlist holds a clip
+            if (playlist.tracks.Exists(t => t != null))
+                PlayNextTrack();
             return;
         }
 
@@ -514,9 +515,9 @@ public class RadioController : MonoBehaviour
                 timer = 0f;
                 targetTime = Random.Range(flickerIntervalRange.x, flickerIntervalRange.y);
                 targetMul = Random.Range(flickerIntensityRange.x, flickerIntensityRange.y);
-                // Re-samples the base color so a color fade that finishes during flicker becomes
-                // the new base. The sampled value may still include the previous multiplier.
-                baseColor = GetMaterialColor(mat);
+                // Takes the On color, where the color fade ends while the indicator flickers, as the
+                // new base; a sample of the material would still include the previous multiplier.
+                baseColor = onColor;
             }
 
             // Smoothly approach target multiplier

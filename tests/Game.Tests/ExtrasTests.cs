@@ -91,6 +91,37 @@ public class ExtrasTests
     }
 
     [Fact]
+    public void TheIndicatorFlickersWithinItsRangeAndAPlaylistOfEmptySlotsLeavesTheRadioSilent()
+    {
+        var game = new TestGame();
+        game.Run(0.5f);
+        Set(game.Main.Radio, "flickerEnabled", true);
+        Set(game.Main.Radio, "flickerIntensityRange", new Vector2(0.5f, 0.5f));
+        Set(game.Main.Radio, "flickerIntervalRange", new Vector2(0.05f, 0.05f));
+        var indicator = ((Renderer)Get(game.Main.Radio, "indicatorRenderer")).material;
+        float Green() => indicator.GetColor(Shader.PropertyToID("_BaseColor")).g;
+        game.Do("press Radio");
+
+        // The on colour's green is 0.95: at half brightness it stays at 0.475, never darker.
+        Assert.True(game.Until(() => Mathf.Abs(Green() - 0.475f) < 0.01f));
+        float least = 1f, end = Time.realtimeSinceStartup + 1f;
+        while (Time.realtimeSinceStartup < end)
+        {
+            game.Host.Frame();
+            least = Mathf.Min(least, Green());
+        }
+        Assert.True(least > 0.46f, $"the indicator darkened to {least}");
+
+        game.Do("press Radio");
+        Assert.True(game.Until(() => Source(game, "musicSource").clip == null, 2));
+        game.Main.Playlist.tracks = new System.Collections.Generic.List<AudioClip> { null, null };
+        game.Do("press Radio");
+        game.WaitFor("[Radio] music silent, indicator idle");
+        Assert.False(Source(game, "musicSource").isPlaying);
+        Assert.Equal(0, game.Errors());
+    }
+
+    [Fact]
     public void NotificationsShowOneAfterAnotherForTheirDurations()
     {
         var game = new TestGame().Started();
