@@ -11,7 +11,8 @@ public class Menu_Home : MenuBase
 
     private void Start()
     {
-        // All three listeners are attached once, but only the inventory one is removed on hide.
+        // All three listeners are attached here; the inventory one is removed on hide and attached
+        // again on show.
         PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnPlayerInventoryChanged.AddListener(UpdateMilestones);
         PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnMilestoneProgressUpdate.AddListener(
             UpdateMilestones);
@@ -24,6 +25,8 @@ public class Menu_Home : MenuBase
 
     public void HandleShow()
     {
+        PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnPlayerInventoryChanged.RemoveListener(UpdateMilestones);
+        PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnPlayerInventoryChanged.AddListener(UpdateMilestones);
         UpdateViews();
     }
 

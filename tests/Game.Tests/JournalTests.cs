@@ -73,6 +73,13 @@ public class JournalTests
         Assert.True(game.Saw("RainbowCaps: 0"));
         game.Main.Inventory.AddBottleCaps(5);
         Assert.True(game.Until(() => Shown("BottleCaps: 255", game)));
+
+        // Shown again after another page, Home still follows the inventory.
+        game.Do("click Tab_Album");
+        game.Do("click Tab_Home");
+        game.Main.Inventory.GetDataToSave().RainbowCaps = 7;
+        game.Main.Inventory.TriggerInventoryUpdate();
+        Assert.True(game.Until(() => Shown("RainbowCaps: 7", game)));
         Assert.Equal(errors, game.Errors());
     }
 
@@ -192,6 +199,27 @@ public class JournalTests
         game.WaitFor("Purchased: Tele Lens");
         game.Run(0.5f);
         Assert.True(Selected("Tab_Store"));
+
+        // The selected tab, shown again with the journal, is still not interactable and keeps its grey look.
+        var store = GameObject.Find("Tab_Store/Graphic").GetComponent<Image>();
+        game.Do("press OpenJournal");
+        game.Do("press OpenJournal");
+        Assert.True(game.Until(() => store.isActiveAndEnabled && !store.GetComponentInParent<Button>().interactable && store.color == Color.gray));
+
+        // A click outranks the select look on a graphic that has both.
+        game.Do("click Tab_Inventory");
+        var filter = GameObject.Find("Filter_Lenses/Graphic");
+        var states = filter.GetComponentInParent<CyviVel.UIUtils.UIStateController>();
+        states.transitions.Add(new CyviVel.UIUtils.UIStateController.UIElementTransition
+        {
+            targetGameObjects = new System.Collections.Generic.List<GameObject> { filter },
+            triggers = { CyviVel.UIUtils.UIStateController.UIEventTrigger.Clicked },
+            transitionType = CyviVel.UIUtils.UIStateController.TransitionType.ColorTint,
+            targetColor = Color.black,
+        });
+        states.UpdateOriginalStates();
+        game.Do("click Filter_Lenses");
+        Assert.True(game.Until(() => filter.GetComponent<Image>().color == Color.black));
         Assert.Equal(errors, game.Errors());
     }
 

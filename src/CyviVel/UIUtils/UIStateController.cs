@@ -120,7 +120,7 @@ namespace CyviVel.UIUtils
         // Event priorities
         private Dictionary<UIEventTrigger, int> eventPriorities = new()
         {
-            { UIEventTrigger.Clicked, 0 },
+            { UIEventTrigger.Clicked, 5 },
             { UIEventTrigger.Default, 1 },
             { UIEventTrigger.Hover, 2 },
             { UIEventTrigger.Select, 3 },
@@ -233,8 +233,8 @@ namespace CyviVel.UIUtils
                 return;
             }
 
-            // wasInteractive starts false, so an interactable control reports a change on its
-            // first Update; that clears Clicked and reapplies transitions.
+            // wasInteractive is set true on enable, as no NonInteractable is active then, so a
+            // control that is not interactable reports a change on its first Update.
             isInteractive = selectable.IsInteractable();
 
             if (isInteractive != wasInteractive)
@@ -343,6 +343,7 @@ namespace CyviVel.UIUtils
             // OnEnable also runs right after Awake, so Default is added twice; the HashSet keeps
             // one entry.
             activeEvents.Add(UIEventTrigger.Default);
+            wasInteractive = true;
 
             UpdateTransitions();
         }
@@ -357,7 +358,7 @@ namespace CyviVel.UIUtils
             {
                 UIElementTransition matchingTransition = null;
                 UIElementTransition defaultTransition = null;
-                // Starts below Clicked's priority of 0, so Clicked can still be picked when it is
+                // Starts below Default's priority of 1, so Default can still be picked when it is
                 // the only mapped event.
                 int maxPriority = -1;
 
@@ -370,8 +371,8 @@ namespace CyviVel.UIUtils
                     // Find transition corresponding to highest-priority active event
                     foreach (var activeEvent in activeEvents)
                     {
-                        // Higher number wins: NonInteractable 4 > Select 3 > Hover 2 > Default 1 >
-                        // Clicked 0. With Hover and Select both active, Select is used.
+                        // Higher number wins: Clicked 5 > NonInteractable 4 > Select 3 > Hover 2 >
+                        // Default 1. With Hover and Select both active, Select is used.
                         int priority = eventPriorities[activeEvent];
 
                         if (eventTransitions.ContainsKey(activeEvent) && priority > maxPriority)
