@@ -102,7 +102,7 @@ public class Button_Store : MonoBehaviour, IUIListElement<UnlockableItem>
             return;
         }
         
-        // Throws if no callback was passed to SetData.
-        buyCallback(data);
+        // Does nothing if no callback was passed to SetData.
+        buyCallback?.Invoke(data);
     }
 }

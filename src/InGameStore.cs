@@ -7,10 +7,12 @@ public class InGameStore : MonoBehaviour
 
     void Awake()
     {
-        // Covers the case where the event was never serialized, for example when the component is
+        // Covers the case where the events were never serialized, for example when the component is
         // added at runtime.
         if (OnItemPurchased == null)
             OnItemPurchased = new UnityEngine.Events.UnityEvent<UnlockableItem>();
+        if (OnPurchaseFailed == null)
+            OnPurchaseFailed = new UnityEngine.Events.UnityEvent();
     }
 
     /// <summary>

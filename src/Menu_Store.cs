@@ -87,9 +87,9 @@ public class Menu_Store : MenuBase
                 yield return null;
             }
 
-            // An empty result leaves that list untouched, so items from an earlier fill can
-            // remain.
-            if (asyncTask.Result.Count > 0)
+            // An empty result leaves that list untouched unless it still shows items from an
+            // earlier fill.
+            if (asyncTask.Result.Count > 0 || kvp.Value.activeInstances.Count > 0)
             {
                 // Throws KeyNotFoundException if a class in storeLists has no entry in
                 // buttonPrefabs.

@@ -68,6 +68,11 @@ public class StoreTests : IDisposable
         game.Do("look");
         Assert.True(game.Saw("StorePrice: Owned"));
         Assert.True(game.Until(() => Row(game, "lens_tele")?.Item_Status == 3 && game.SavedCaps() == 85));
+
+        // Shown again, the store no longer lists the lens, the last item of its class.
+        game.Do("click Tab_Home");
+        game.Do("click Tab_Store");
+        Assert.True(game.Until(() => UnityEngine.GameObject.Find("Store_TeleLens") == null));
         Assert.Equal(errors, game.Errors());
 
         // What was spent stays spent on the next start.
