@@ -187,7 +187,7 @@ public class BirdseedConnectionService : MonoBehaviour
                 CustomLobbyName = string.IsNullOrWhiteSpace(lobbyName) ? defaultLobbyName : lobbyName,
                 PlayerCount = maxPlayers ?? defaultMaxPlayers,
                 IsVisible = !(isPrivate ?? defaultPrivateRoom),
-                DisableNATPunchthrough = !(disableNat ?? defaultDisableNatValue)
+                DisableNATPunchthrough = disableNat ?? defaultDisableNatValue
                 
                 
             });

@@ -172,8 +172,8 @@ public class Menu_Social : MenuBase
         }
         catch (Exception ex)
         {
-            ShowError("Create room failed: " + ex.Message);
             ShowDisconnectedState();
+            ShowError("Create room failed: " + ex.Message);
         }
         finally
         {
@@ -218,8 +218,8 @@ public class Menu_Social : MenuBase
         }
         catch (Exception ex)
         {
-            ShowError("Join failed: " + ex.Message);
             ShowDisconnectedState();
+            ShowError("Join failed: " + ex.Message);
         }
         finally
         {
@@ -261,8 +261,8 @@ public class Menu_Social : MenuBase
         }
         catch (Exception ex)
         {
-            ShowError("Disconnect failed: " + ex.Message);
             ShowDisconnectedState();
+            ShowError("Disconnect failed: " + ex.Message);
         }
         finally
         {

@@ -57,9 +57,8 @@ public class NetworkStatusVisual : MonoBehaviour
     public void HandleStatusUpdated(NetworkRunner runner)
     {
 
-        // A client is labelled before the shared-mode master check is made, so only a peer that is
-        // not a client can show "Shared - Master".
-        if (runner.IsClient)
+        // In shared mode every peer is a client, so the master client is left to the check below.
+        if (runner.IsClient && !runner.IsSharedModeMasterClient)
         {
             UpdateText("Client");
             return;

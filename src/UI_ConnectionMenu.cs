@@ -39,6 +39,8 @@ public class UI_ConnectionMenu : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
+        toggle_TestRoom.onValueChanged.RemoveListener(SetTestRoomToggle);
+
         if (!networkManager)
         {
             return;

@@ -28,16 +28,24 @@ public class UI_NameTag : NetworkBehaviour
         else
         {
             Debug.Log(">>>>No core", this);
-            // When Core starts here, the lookup runs without the authority check, so any
-            // peer may send its own name.
+            // When Core starts here, the lookup keeps the same authority check.
             Core.Initialize(null);
-            Users.GetLoggedInUser().OnComplete(HandleLoggedUser);          
+            if (HasStateAuthority)
+            {
+                Users.GetLoggedInUser().OnComplete(HandleLoggedUser);          
+            }
         }
     }
 
     // Receives the data on the logged user
     private void HandleLoggedUser(Message<User> message)
     {
+        // A failed request carries no user, so the tag keeps its text.
+        if (message.IsError)
+        {
+            return;
+        }
+
         Debug.Log(">>>Setting name to " + message.Data.DisplayName, this);
         // The RPC goes to the state authority; the local text update uses whatever
         // PlayerDisplayName holds now.

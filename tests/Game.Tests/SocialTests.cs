@@ -114,7 +114,7 @@ public class SocialTests
         game.WaitFor("[ConnectionStatus] Status: Failed to join room: AlreadyRunning");
 
         game.Do("click CreateRoomButton");
-        game.WaitFor("[NetworkStatus] Status: Client");
+        game.WaitFor("[NetworkStatus] Status: Shared - Master");
         game.Do("click LeaveRoomButton");
         game.WaitFor("[session] Single session ready");
         game.Run(0.2f);
