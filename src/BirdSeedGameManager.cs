@@ -382,10 +382,12 @@ public class BirdSeedGameManager : MonoBehaviour
 
         if (_isDemo)
         {
+            localPlayer.GetCallbackManager().OnNoPhotosLeft.RemoveListener(HandleDemoEnd);
             localPlayer.GetCallbackManager().OnNoPhotosLeft.AddListener(HandleDemoEnd);
             // Started by name so that StopCoroutine in HandleDemoEnd and HandleDemoRestart can
-            // cancel it through demoRoutine.
-            demoRoutine = StartCoroutine("FreeDemoTime");
+            // cancel it through demoRoutine; a later session change keeps the first timer.
+            if (demoRoutine == null)
+                demoRoutine = StartCoroutine("FreeDemoTime");
         }
     }
 

@@ -43,6 +43,14 @@ public class BottleCapDisplay : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (PlayerDataManager.Instance)
+        {
+            PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.RemoveListener(HandleBottlecapUpated);
+        }
+    }
+
     private void HandleBottlecapUpated(int prev, int current)
     {
         // Updates while inactive are dropped, so the label can show an old value after being

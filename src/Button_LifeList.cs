@@ -30,8 +30,8 @@ public class Button_LifeList : MonoBehaviour, IUIListElement<BirdDefinition>
 
     public void HandleBirdSelected()
     {
-        // Throws if SetData was never given a callback.
-        OnBirdSelected(thisBird);
+        // Does nothing if SetData was never given a callback.
+        OnBirdSelected?.Invoke(thisBird);
     }
 
     public void SetData(BirdDefinition data, Action<BirdDefinition> callback = null)

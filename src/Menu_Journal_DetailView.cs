@@ -39,8 +39,8 @@ public class Menu_Journal_DetailView : MenuBase
     protected override void OnEnable()
     {
         base.OnEnable();
-        // Added on every enable and never removed here, so repeated enables add the same listener
-        // again.
+        // Removed first, so repeated enables keep a single listener.
+        tabGroup.onTabMenuSelected.RemoveListener(HideViewOnNavigation);
         tabGroup.onTabMenuSelected.AddListener(HideViewOnNavigation);
     }
 

@@ -19,6 +19,8 @@ public class Menu_LifeList : MenuBase
     [SerializeField]
     private PhotoSearchOptions defaultDisplayPhoto;
 
+    private Coroutine photoRoutine;
+
     void Start()
     {
         // Setup runs on every show, and HandleShow subscribes for live updates only while the menu
@@ -74,7 +76,10 @@ public class Menu_LifeList : MenuBase
     void HandleBirdSelected(BirdDefinition birdDefinition)
     {
         birdDisplayElement.UpdateVisuals(birdDefinition);
-        StartCoroutine(PhotoLoadRoutine(birdDefinition));
+        // A load still running for an earlier bird is stopped, so it cannot show its photo last.
+        if (photoRoutine != null)
+            StopCoroutine(photoRoutine);
+        photoRoutine = StartCoroutine(PhotoLoadRoutine(birdDefinition));
     }
 
     IEnumerator PhotoLoadRoutine(BirdDefinition birdDefinition)
