@@ -515,8 +515,8 @@ public class RadioController : MonoBehaviour
                 timer = 0f;
                 targetTime = Random.Range(flickerIntervalRange.x, flickerIntervalRange.y);
                 targetMul = Random.Range(flickerIntensityRange.x, flickerIntensityRange.y);
-                // Takes the On color, where the color fade ends while the indicator flickers, as the
-                // new base; a sample of the material would still include the previous multiplier.
+                // Takes the On color, where the color fade ends while the indicator flickers, as
+                // the new base; a sample of the material would still include the last multiplier.
                 baseColor = onColor;
             }
 
