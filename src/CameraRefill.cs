@@ -14,6 +14,7 @@ public class CameraRefill : ConsumableItem, IConsumable
     private GrabInteractable grabInteractable;
     [SerializeField]
     private SnapInteractor snapInteractor;
+    private bool _used;
     private void Awake()
     {
         grabInteractable = GetComponent<GrabInteractable>();
@@ -26,7 +27,8 @@ public class CameraRefill : ConsumableItem, IConsumable
             Debug.Log(string.Format($"[{GetType()}] AttemptRefil {other.transform.name}"), other.transform);
             // Strictly below the threshold. Example: with the default 10, a camera holding 9
             // photos refills and one holding 10 does not.
-            if (camera.GetRemainingPhotos() < _refillThreshold)
+            // A refill already used up (shrinking away) refills nothing more.
+            if (!_used && camera.GetRemainingPhotos() < _refillThreshold)
             {
                 camera.RefillPhotos();
                 // Use is called only after a refill, so the item is never spent on a camera that
@@ -59,6 +61,7 @@ public class CameraRefill : ConsumableItem, IConsumable
 
     public void Use()
     {
+        _used = true;
         PlayerDataManager.Instance.GetLocalPlayer().UseConsumable(unlockableItem);
         DespawnRoutine();
     }

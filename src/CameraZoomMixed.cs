@@ -23,9 +23,9 @@ public class CameraZoomMixed : CameraZoomBehaviour
         // The probe length is MinZoom regardless of the zoom value.
         if (Physics.Raycast(cameraRef.CameraPivot.position, cameraRef.CameraPivot.forward, out hit, modifierData.MinZoom, zoomLayer.value))
         {
-            // This is assigned after the margins were computed, so the rect's size changes but its
-            // offset does not.
-            calculatedZoom = modifierData.MinZoom * _multiplier;
+            // An obstacle within MinZoom shows the widest view: MinZoom's visible width, centred.
+            calculatedZoom = 1 - modifierData.MinZoom * _multiplier;
+            displayMargins = (1 - calculatedZoom) / 2;
             transformHit = hit.transform;
             float distance = 0;
             if (!resetCameraToZero)

@@ -223,7 +223,6 @@ public class HandheldCamera : PhotoCamera
     public void HandleGrab(PointerEvent arg0)
     {
         SetHeld(true);
-        playerOwner?.GetCallbackManager().OnCameraGrabbed.Invoke();
         // While blacked out the throttled camera is left disabled.
         if (_isBlocked) return;
         
@@ -237,8 +236,6 @@ public class HandheldCamera : PhotoCamera
         if (grabInteractable.Interactors.Count == 0)
         {   
             SetHeld(false);
-            if (playerOwner)
-                playerOwner.GetCallbackManager().OnCameraReleased.Invoke();
         }
 
         if (_isBlocked) return;
@@ -324,12 +321,13 @@ public class HandheldCamera : PhotoCamera
 
     public void DestroyRenderTexture()
     {
-        // Detaches the texture from camera and display and turns the camera off.
+        // Detaches the texture from camera and display, turns the camera off and frees the texture.
         if (currentRenderTexture)
         {
             cameraFeedDisplayImage.texture = null;
             CameraObject.targetTexture = null;
             CameraObject.enabled = false;
+            Destroy(currentRenderTexture);
         }
     }
 
@@ -416,7 +414,7 @@ public class HandheldCamera : PhotoCamera
 
         photoData.PhotoTexture = mTexture;
         // Stored as a month/day/year string of the local date, without a time of day.
-        photoData.Date_Taken = DateTime.Now.Date.ToString("MM/dd/yyyy");
+        photoData.Date_Taken = DateTime.Now.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         // Photo size comes from the lens's first LOD, not from the cropped capture size.
         photoData.PhotoWidth = currentModifierData.lODDatas[0].textureSize.x;
         photoData.PhotoHeight= currentModifierData.lODDatas[0].textureSize.y;
@@ -696,7 +694,8 @@ public class HandheldCamera : PhotoCamera
     {
         if (value)
         {
-            
+            // Whatever was bound before is unbound first, so each handler is bound once.
+            HandleSuscribeToInput(false);
             // Input actions are bound only once an owner is known. The grab listeners are bound
             // regardless.
             if (playerOwner)
@@ -719,10 +718,13 @@ public class HandheldCamera : PhotoCamera
             return;
         }
         
-        // Only the grab listeners are removed on unsubscribe. The input action handlers stay
-        // attached.
+        // Unsubscribing removes the grab listeners and the input action handlers.
         grabEventWrapper.WhenSelect.RemoveListener(HandleGrab);
         grabEventWrapper.WhenRelease.RemoveListener(HandleRelease);
+        if (action_Click_Direct != null)
+            action_Click_Direct.performed -= HandleTakePictureInput;
+        if (action_Zoom != null)
+            action_Zoom.performed -= HandleZoomInput;
     }
 
     private void HandleTakePictureInput(InputAction.CallbackContext context)

@@ -95,10 +95,6 @@ public class SaveManager : MonoBehaviour
             userDataIsLoaded = false;
             return;
         }
-        finally
-        {
-            userDataIsLoaded = true;
-        }
     }
     #endregion
 
@@ -156,6 +152,7 @@ public class SaveManager : MonoBehaviour
 
         PlayerDataManager.Instance.GetLocalPlayer().HandleLifeListLoaded(taskLifelist.Result);
 
+        userDataIsLoaded = true;
         OnDataLoaded.Invoke();
 
         yield break;
@@ -182,8 +179,8 @@ public class SaveManager : MonoBehaviour
             PhotoData converted = new PhotoData(dbPhoto);
 
             PhotoData loopPhoto = converted;
-            // A photo with an empty FilePath gets the shared default texture instead of a file
-            // read.
+            // A photo with an empty FilePath or a missing file gets the shared default texture
+            // instead of a file read.
             loopPhoto.PhotoTexture = await LoadImageAsync(converted);
             photoDatas.Add(loopPhoto);
         }
@@ -270,16 +267,17 @@ public class SaveManager : MonoBehaviour
         catch (Exception e)
         {
             // Log any exceptions that occur to the Unity console
-            Debug.LogError($"[{GetType()}] Exception while trying to save file {e.Data}", this);
+            Debug.LogError($"[{GetType()}] Exception while trying to save file {e}", this);
         }
 
     }
 
     string PhotoFilePathGenerator()
     {
-        // Local time with one-second resolution, giving a name shaped like
-        // year-month-day_hour-minute-second.png.
-        string fileName = $"{DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")}.png";
+        // Local time with one-second resolution and a unique suffix, giving a name shaped like
+        // year-month-day_hour-minute-second_id.png, so photos saved in the same second keep
+        // their own files.
+        string fileName = $"{DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")}_{Guid.NewGuid():N}.png";
         string filePath = Path.Combine(Application.persistentDataPath, fileName);
 
         return filePath;
@@ -508,14 +506,14 @@ public class SaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// There is no try/catch here, so a missing file makes ReadAllBytesAsync throw to the caller.
+    /// A photo without a path or whose file is missing gets the shared default texture.
     /// </summary>
     public async Task<Texture2D> LoadImageAsync(PhotoData mPhotoData)
     {
-        Texture2D Tex2D = new Texture2D(mPhotoData.PhotoWidth, mPhotoData.PhotoHeight);
-
-        if (mPhotoData.FilePath.IsNullOrEmpty())
+        if (mPhotoData.FilePath.IsNullOrEmpty() || !File.Exists(mPhotoData.FilePath))
             return UIDefaults.Instance.DefaultPhotoTexture as Texture2D;
+
+        Texture2D Tex2D = new Texture2D(mPhotoData.PhotoWidth, mPhotoData.PhotoHeight);
 
         byte[] fileData = await File.ReadAllBytesAsync(mPhotoData.FilePath);
         Tex2D.LoadImage(fileData);

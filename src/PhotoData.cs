@@ -75,6 +75,7 @@ public class PhotoData
         PhotoHeight = db.Height;
         Date_Taken = db.Date_Taken;
         Stars = db.DisplayStars;
+        displayOrder = db.DisplayIndex;
         PhotoTexture = null;
         DistanceMultiplier = db.DistanceMultiplier;
     }
@@ -307,7 +308,7 @@ public class PhotoData
     /// </summary>
     public string GetDisplayDate()
     {
-        DateTime.TryParseExact(Date_Taken, "MM/dd/yyyy", null, System.Globalization.DateTimeStyles.None, out DateTaken);
+        DateTime.TryParseExact(Date_Taken, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTaken);
         return DateTaken.ToString(BirdseedDBDataProvider.displayDateFormat);
     }
 

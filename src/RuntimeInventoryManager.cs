@@ -140,8 +140,8 @@ public class RuntimeInventoryManager : NetworkBehaviour
         {
             var lens = inventoryDic.equippedLens;
             // Detaches the lens before the old camera is put away, so the lens is not despawned or
-            // destroyed along with it.
-            lens.ForceDetach();
+            // destroyed along with it. A camera without a lens is swapped without one.
+            if (lens) lens.ForceDetach();
 
             ReplaceObject(inventoryDic.equippedCamera.transform, newCamera.transform);
 
@@ -150,7 +150,7 @@ public class RuntimeInventoryManager : NetworkBehaviour
 
             // The lens is held kinematic with zero velocity while it has no camera, so it does not
             // fall during the buffer.
-            var rb = lens.GetComponent<Rigidbody>();
+            var rb = lens ? lens.GetComponent<Rigidbody>() : null;
             if (rb)
             {
                 rb.isKinematic = true;
@@ -159,14 +159,14 @@ public class RuntimeInventoryManager : NetworkBehaviour
             }
 
             newCamera.SetPlayerRefence(PlayerDataManager.Instance.GetLocalPlayer());
-            newCamera.ApplyLensUpgrade(lens.lensUpgrade.cameraModifierData);
+            if (lens) newCamera.ApplyLensUpgrade(lens.lensUpgrade.cameraModifierData);
 
             // Gives the new camera one buffer interval, 0.25 s by default, before the lens
             // reattaches.
             yield return new WaitForSeconds(bufferTime);
 
             //reattach now (still kinematic)
-            lens.ForceAttach(newCamera.GetLensAttachmentPoint());
+            if (lens) lens.ForceAttach(newCamera.GetLensAttachmentPoint());
 
             if (rb) rb.isKinematic = false;
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Fusion;
 using UnityEngine;
 using Xunit;
 using static Editor;
@@ -50,9 +51,40 @@ public class CameraTests
         Player.GetCallbackManager().OnCameraReleased.AddListener(() => released++);
         game.Do("grab HandheldCamera(Clone)");
         var feed = Get(cam, "slowCameraComponent");
-        Assert.True(cam.IsGrabbed && grabbed > 0 && released == 0 && (int)Get(feed, "nFrames") == 2);
+        Assert.True(cam.IsGrabbed && grabbed == 1 && released == 0 && (int)Get(feed, "nFrames") == 2);
         game.Do("release HandheldCamera(Clone)");
-        Assert.True(!cam.IsGrabbed && released > 0 && (int)Get(feed, "nFrames") == 8);
+        Assert.True(!cam.IsGrabbed && released == 1 && (int)Get(feed, "nFrames") == 8);
+    }
+
+    [Fact]
+    public void ADisabledCameraIgnoresTheControllerAndOnceEnabledAgainTakesEachInputOnce()
+    {
+        var game = Playing(out var cam);
+        game.Do("grab HandheldCamera(Clone)");
+        int zooms = 0;
+        cam.OnZoomOut.AddListener(() => zooms++);
+        float before = cam.ZoomPercent;
+        cam.gameObject.SetActive(false);
+        game.Do("press Zoom 0 1");
+        Assert.Equal((before, 0), (cam.ZoomPercent, zooms));
+        cam.gameObject.SetActive(true);
+        game.Do("press Zoom 0 1");
+        Assert.Equal(1, zooms);
+    }
+
+    [Fact]
+    public void AnObstacleWithinTheLensMinZoomShowsTheMixedZoomsWidestViewCentred()
+    {
+        var game = Playing(out var cam);
+        game.Do("snap TeleLens HandheldCamera(Clone)");
+        game.Do("grab HandheldCamera(Clone)");
+        Set(cam.gameObject.AddComponent<CameraZoomMixed>(), "zoomLayer", (LayerMask)LayerMask.GetMask("Default"));
+        // A wall 0.5 m ahead of the pivot, within the Tele Lens's MinZoom of 2.
+        new GameObject("Wall").AddComponent<BoxCollider>().transform.position = cam.CameraPivot.position + cam.CameraPivot.forward;
+        game.Do("wait 0.05");
+        game.Do("press Zoom 0 1");
+        var uv = cam.DisplayTextureImage.uvRect;
+        Assert.True(Mathf.Abs(uv.width - 0.8f) + Mathf.Abs(uv.height - 0.8f) + Mathf.Abs(uv.x - 0.1f) + Mathf.Abs(uv.y - 0.1f) < 1e-4f, uv.ToString());
     }
 
     [Fact]
@@ -160,8 +192,9 @@ public class CameraTests
     public void SnappingALensAppliesItUnsnappingBlacksOutAndHandOutsSwapIn()
     {
         var game = Playing(out var cam);
+        var kitFeed = cam.currentRenderTexture;
         game.Do("unsnap KitLens(Clone)");
-        Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] None"));
+        Assert.True((bool)Get(cam, "_isBlocked") && game.Saw("[LensName] None") && kitFeed == null);
         game.Do("snap TeleLens HandheldCamera(Clone)");
         Assert.Equal((20f, 160, false), (cam.CameraObject.fieldOfView, cam.currentRenderTexture.width, (bool)Get(cam, "_isBlocked")));
         game.Do("unsnap TeleLens");
@@ -178,6 +211,36 @@ public class CameraTests
         game.Do("grab ProCamera(Clone)");
         Shoot(game);
         Assert.Equal(11, next.GetRemainingPhotos());
+    }
+
+    [Fact]
+    public void APlayerWithACameraButNoLensSwapsItForANewCamera()
+    {
+        var game = Playing(out _);
+        // A player other than the local one, whose inventory starts empty.
+        var other = default(PlayerRef);
+        Assert.NotEqual(PlayerDataManager.Instance.GetLocalPlayerRef(), other);
+        var first = RuntimeInventoryManager.Instance.GetInventoryItem(other, game.Main.CameraItem);
+        Assert.True(game.Until(() => first.IsCompleted));
+        var pro = RuntimeInventoryManager.Instance.GetInventoryItem(other, game.Main.ProCameraItem);
+        Assert.True(game.Until(() => pro.IsCompleted && first.Result == null));
+        Assert.Equal(0, game.Errors());
+    }
+
+    [Fact]
+    public void PhotosSavedInTheSameSecondKeepTheirOwnFilesAndRows()
+    {
+        var game = Playing(out _);
+        var photos = new[] { 4, 8 }.Select(size => new PhotoData(new Texture2D(size, size)) { PhotoScore = new PhotoScore() }).ToArray();
+        foreach (var photo in photos) SaveManager.Instance.SavePhoto(photo);
+        Assert.True(game.Until(() => photos.All(p => p.ID_Database > 0)));
+        Assert.NotEqual(photos[0].ID_Database, photos[1].ID_Database);
+        Assert.Equal(new[] { 4, 8 }, photos.Select(p =>
+        {
+            var read = new Texture2D(1, 1);
+            read.LoadImage(File.ReadAllBytes(p.FilePath));
+            return read.width;
+        }));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Fusion;
 using TMPro;
@@ -160,6 +161,28 @@ public class ExtrasTests
             Assert.Equal((bird, taken.Date_Taken, ""), (Text(again.Main.LegacyAlbum, "m_MainPhotoBird"), Text(again.Main.LegacyAlbum, "m_MainPhotoDate"),
                 Text(again.Main.LegacyAlbum, "m_MainPhotoDirection")));
         }
+        Assert.Equal(0, game.Errors() + again.Errors());
+    }
+
+    [Fact]
+    public void APhotoWhoseFileIsGoneStillLoadsAndIsListedAndHidingTheLegacyAlbumFreesItsRows()
+    {
+        var game = CameraTests.Playing(out _);
+        game.Do("grab HandheldCamera(Clone)");
+        File.Delete(CameraTests.Shoot(game).FilePath);
+        CameraTests.Shoot(game);
+        game.Do("click AlbumToggle");
+        var entries = ((GameObject)Get(game.Main.LegacyAlbum, "m_PhotoAlbumEntriesContainer")).transform;
+        Assert.Equal(2, entries.childCount);
+        var sprites = Enumerable.Range(0, 2).Select(i => ((UnityEngine.UI.Image)Get(entries.GetChild(i).GetComponent<PhotoAlbumEntry>(), "m_PhotoImage")).sprite).ToArray();
+        var textures = sprites.Select(s => s.texture).ToArray();
+        game.Do("click AlbumToggle");
+        Assert.True(game.Until(() => entries.childCount == 0 && sprites.All(s => s == null) && textures.All(t => t == null)));
+
+        var again = new TestGame(dataFolder: game.DataFolder);
+        Assert.True(again.Until(() => again.Main.Inventory.GetDataToSave()?.PhotoAlbumData?.Count == 2));
+        again.Do("click AlbumToggle");
+        Assert.Equal(2, ((GameObject)Get(again.Main.LegacyAlbum, "m_PhotoAlbumEntriesContainer")).transform.childCount);
         Assert.Equal(0, game.Errors() + again.Errors());
     }
 

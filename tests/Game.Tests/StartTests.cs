@@ -16,4 +16,14 @@ public class StartTests
         var again = new TestGame(dataFolder: game.DataFolder);
         again.WaitFor("Found existing user");
     }
+
+    [Fact]
+    public void TheSaveCountsAsLoadedOnlyOnceItsDataIsHandedOver()
+    {
+        var game = new TestGame();
+        bool handed = false;
+        SaveManager.Instance.OnDataLoaded.AddListener(() => handed = true);
+        Assert.True(game.Until(() => SaveManager.Instance.UserDataLoaded));
+        Assert.True(handed);
+    }
 }
