@@ -495,6 +495,10 @@ public class SaveManager : MonoBehaviour
     [Obsolete]
     public Texture2D LoadImage(PhotoData mPhotoData)
     {
+        // A photo whose file is missing gives null, so the caller falls back to its own texture.
+        if (!File.Exists(mPhotoData.FilePath))
+            return null;
+
         // The stored width and height only size the initial texture; LoadImage resizes it to the
         // file's real dimensions.
         Texture2D Tex2D = new Texture2D(mPhotoData.PhotoWidth, mPhotoData.PhotoHeight);

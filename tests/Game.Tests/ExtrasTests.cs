@@ -178,6 +178,9 @@ public class ExtrasTests
         var textures = sprites.Select(s => s.texture).ToArray();
         game.Do("click AlbumToggle");
         Assert.True(game.Until(() => entries.childCount == 0 && sprites.All(s => s == null) && textures.All(t => t == null)));
+        // The journal's album reads the photos again, the one whose file is gone too.
+        game.Do("click Tab_Album");
+        Assert.True(game.Until(() => GameObject.Find("AlbumList").GetComponent<UIList>().activeInstances.Count(r => r.activeSelf) == 2));
 
         var again = new TestGame(dataFolder: game.DataFolder);
         Assert.True(again.Until(() => again.Main.Inventory.GetDataToSave()?.PhotoAlbumData?.Count == 2));
