@@ -14,7 +14,6 @@ public class BezierLerp : MonoBehaviour
     void OnDrawGizmos()
     {
         Gizmos.color = new Color(1f, 1f, 1f, 1.0f);
-        BezierUtilities.GetControlPointsOf(objectA.transform, objectB.transform, out var positionA, out var positionB, out var controlA, out var controlB, distanceDivider);
-        Gizmos.DrawSphere(BezierUtilities.GetBezierPointAt(positionA, controlA, controlB, positionB, t), 0.1f);
+        Gizmos.DrawSphere(BezierUtilities.BezierLerp(objectA.transform, objectB.transform, t, distanceDivider), 0.1f);
     }
 }

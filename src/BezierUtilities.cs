@@ -40,13 +40,13 @@ public static class BezierUtilities
         return dest;
     }
 
-    public static Vector3 BezierLerp(Transform pointA, Transform pointB, float percentage)
+    public static Vector3 BezierLerp(Transform pointA, Transform pointB, float percentage, float distanceDivider = 2f)
     {
         Vector3 positionA;
         Vector3 positionB;
         Vector3 controlA;
         Vector3 controlB;
-        BezierUtilities.GetControlPointsOf(pointA, pointB, out positionA, out positionB, out controlA, out controlB, 2f);
+        BezierUtilities.GetControlPointsOf(pointA, pointB, out positionA, out positionB, out controlA, out controlB, distanceDivider);
         // The controls go in the middle slots, matching GetBezierPointAt's order.
         return BezierUtilities.GetBezierPointAt(positionA, controlA, controlB, positionB, percentage);
     }
