@@ -24,7 +24,7 @@ public class BirdDefinition : UnlockableItem
     /// <summary>
     /// Not marked SerializeField, so it is not saved with the asset and starts empty each load.
     /// </summary>
-    SerializedDictionary<BirdBehaviorType, AnimationClip> specialAnimaitonOverrides = new SerializedDictionary<BirdBehaviorType, AnimationClip>();
+    SerializedDictionary<BirdBehaviorType, AnimationClip> specialAnimationOverrides = new SerializedDictionary<BirdBehaviorType, AnimationClip>();
     [SerializeField]
     [Tooltip("For birds using the old animations, this slows them down to make them look ok. For new birds 1 is ok")]
     [Range(0f, 1f)]

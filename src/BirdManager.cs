@@ -85,7 +85,7 @@ public class BirdManager : MonoBehaviour
 
         // When the base pool has no available birds, the default field guide sets the
         // probabilities and the rarity list is rebuilt before any bird is picked.
-        if (m_GamePool.AvaliableBirds == 0)
+        if (m_GamePool.AvailableBirds == 0)
         {
             m_GamePool.SetProbabilitiesFromFieldGuide(defaultFieldGuide);
             m_GamePool.InitializeRarityList();
@@ -246,7 +246,7 @@ public class BirdManager : MonoBehaviour
     [Obsolete]
     private void AssignRandomGroup(GameplayBird bird)
     {
-        BirdBehaviorType[] le_behaviors = bird.GetPossbleBehaviours();
+        BirdBehaviorType[] le_behaviors = bird.GetPossibleBehaviours();
         if (le_behaviors!=null)
         {
             if (le_behaviors.Length !=0)
@@ -283,7 +283,7 @@ public class BirdManager : MonoBehaviour
     public List<BirdRarity> GetValidRarities()
     {
         // These checks require m_TodaysPool to exist; they only report a missing initialization.
-        if(!m_TodaysPool.IsInitialzed())
+        if(!m_TodaysPool.IsInitialized())
         {
             Debug.LogError($"[{GetType()}] Attempting To Obtain a bird rarity with no daily Pool", this); 
             return null;
@@ -293,7 +293,7 @@ public class BirdManager : MonoBehaviour
     
     public List<BirdBehaviorType> GetValidBehaviours()
     {
-        if(!m_TodaysPool.IsInitialzed())
+        if(!m_TodaysPool.IsInitialized())
         {
             Debug.LogError($"[{GetType()}] Attempting To Obtain a bird rarity with no daily Pool", this); 
             return null;

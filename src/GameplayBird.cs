@@ -371,7 +371,7 @@ public class GameplayBird : NetworkBehaviour, IAfterSpawned, IPublicFacingInterf
 
     #region Animation Behavior Interfacing
 
-    public BirdBehaviorType[] GetPossbleBehaviours()
+    public BirdBehaviorType[] GetPossibleBehaviours()
     {
         return BirdDefinition.possibleBehaviors;
     }

@@ -11,7 +11,7 @@ public class MovementStep : MonoBehaviour
     /// <summary>
     /// Base steps have zero length; subclasses override length and gizmo drawing.
     /// </summary>
-    public virtual float GetLenght()
+    public virtual float GetLength()
     {
         return 0f;
     }

@@ -25,7 +25,7 @@ public class SpawnTable : ScriptableObject
     /// <summary>
     /// Counts rarity buckets that still hold birds, not individual birds.
     /// </summary>
-    public int AvaliableBirds => birdsByRarity.Count;
+    public int AvailableBirds => birdsByRarity.Count;
 
     bool initialized;
 
@@ -35,7 +35,7 @@ public class SpawnTable : ScriptableObject
         initialized = true;
     }
 
-    public bool IsInitialzed() { return initialized; }
+    public bool IsInitialized() { return initialized; }
 
 
     private void OnValidate()
@@ -150,7 +150,7 @@ public class SpawnTable : ScriptableObject
 
         if (birdsByRarity[birdRarity].Count == 0)
         {
-            // Removing the empty bucket keeps AvaliableBirds and GetValidRarities limited to
+            // Removing the empty bucket keeps AvailableBirds and GetValidRarities limited to
             // rarities that still hold birds.
             birdsByRarity.Remove(birdRarity);
         }

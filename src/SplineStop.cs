@@ -7,7 +7,7 @@ public class SplineStop : MovementStep
     /// <summary>
     /// A stop adds no length to the path and draws nothing.
     /// </summary>
-    public override float GetLenght()
+    public override float GetLength()
     {
         return 0;
     }
