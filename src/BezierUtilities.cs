@@ -36,8 +36,7 @@ public static class BezierUtilities
         Vector3 abbc = Vector3.Lerp(ab, bc, t);
         Vector3 bccd = Vector3.Lerp(bc, cd, t);
 
-        Vector3 dest = Vector3.Lerp(abbc, bccd, t);
-        return dest;
+        return Vector3.Lerp(abbc, bccd, t);
     }
 
     public static Vector3 BezierLerp(Transform pointA, Transform pointB, float percentage, float distanceDivider = 2f)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -56,8 +55,7 @@ public class BirdAnimationHelper : MonoBehaviour
 
     void FindSplines() {
         behaviourSplines.Clear();
-        var temp = FindObjectsByType<BirdBehavior>(FindObjectsSortMode.None);
-        behaviourSplines.AddRange(temp.ToList());
+        behaviourSplines.AddRange(FindObjectsByType<BirdBehavior>(FindObjectsSortMode.None));
 
     }
 

@@ -73,8 +73,7 @@ public class BirdDefinition : UnlockableItem
         {
             return 0;
         }
-        int idx = Random.Range(0, Calls.Length);
-        return idx;
+        return Random.Range(0, Calls.Length);
     }
 
     /// <summary>
@@ -95,8 +94,7 @@ public class BirdDefinition : UnlockableItem
         isDistantcall = Calls.Length == 0 || (DistantCalls.Length > 0 && distance > minDistanceAudioRange);
         // The integer overload of Random.Range excludes the upper bound, so the index is always
         // below the array length.
-        int idx = Random.Range(0, isDistantcall ? DistantCalls.Length : Calls.Length);
-        return idx;
+        return Random.Range(0, isDistantcall ? DistantCalls.Length : Calls.Length);
     }
 
     public string GetClass()

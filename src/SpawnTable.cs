@@ -108,8 +108,7 @@ public class SpawnTable : ScriptableObject
     /// </summary>
     public BirdDefinition GetRandomBirdRollable()
     {
-        var test = birds.GetWeightedOption();
-        return test;
+        return birds.GetWeightedOption();
     }
 
     public List<BirdRarity> GetValidRarities()
