@@ -56,7 +56,7 @@ public class BirdManager : MonoBehaviour
         SerializedDictionary<BirdRarity, int> le_dict_of_rarities_today = new SerializedDictionary<BirdRarity, int>();
         // Starts at the full pool size; each rarity roll is subtracted so whatever is left over
         // goes to common birds.
-        int le_birdWhoAmI = totalDailyBirds;
+        int le_birdsLeft = totalDailyBirds;
 
         // Each rarity may appear only once in dailyBirdsTarget, because Add throws on a duplicate
         // key.
@@ -66,7 +66,7 @@ public class BirdManager : MonoBehaviour
             le_dict_of_rarities_today.Add(al_target.targetRarity, le_random);
             // The remainder can go negative when the rolls add up to more than totalDailyBirds;
             // e.g. 10 total with rolls of 4 and 8 leaves -2 for common.
-            le_birdWhoAmI -= le_random;
+            le_birdsLeft -= le_random;
             Debug.Log($"[{GetType()}] {al_target.targetRarity}: {le_random}", this);
         }
 
@@ -74,11 +74,11 @@ public class BirdManager : MonoBehaviour
         // per-rarity counts add up to totalDailyBirds.
         if (!le_dict_of_rarities_today.ContainsKey(BirdRarity.common))
         {
-            le_dict_of_rarities_today.Add(BirdRarity.common, le_birdWhoAmI);
+            le_dict_of_rarities_today.Add(BirdRarity.common, le_birdsLeft);
         }
         else
         {
-            le_dict_of_rarities_today[BirdRarity.common] += le_birdWhoAmI;
+            le_dict_of_rarities_today[BirdRarity.common] += le_birdsLeft;
         }
 
         m_GamePool.InitializeRarityList();

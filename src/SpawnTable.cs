@@ -137,13 +137,13 @@ public class SpawnTable : ScriptableObject
             Debug.Log(string.Format($"[{GetType()}] The pool has no birds of rarity {birdRarity}"), this);
             return null;
         }
-        var poolSize = birdsByRarity[birdRarity];
-        if (poolSize.Count == 0)
+        var rarityPool = birdsByRarity[birdRarity];
+        if (rarityPool.Count == 0)
         {
             Debug.Log(string.Format($"[{GetType()}] The pool exists but has birds left {birdRarity}"), this);
             return null;
         }
-        var bird = poolSize[UnityEngine.Random.Range(0, poolSize.Count)];
+        var bird = rarityPool[UnityEngine.Random.Range(0, rarityPool.Count)];
 
         birdsByRarity[birdRarity].Remove(bird);
 
@@ -303,8 +303,8 @@ public class SpawnTable : ScriptableObject
         return list;
     }
 
-    public void ClearProbabilities(int val =0)
+    public void ClearProbabilities(int probability =0)
     {
-        birds.SetAllProbabilitiesTo(val);
+        birds.SetAllProbabilitiesTo(probability);
     }
 }
