@@ -381,18 +381,17 @@ public class HandheldCamera : PhotoCamera
             yield return null;
 
         var spawnedObject = photoObjectSpawnOp.Object;
-        var pO = spawnedObject.GetComponentInChildren<PhotoObject>();
-        var cameraHit = spawnedObject;
+        var photoObject = spawnedObject.GetComponentInChildren<PhotoObject>();
         
         if (currentAttachedPhoto != null)
         {
             currentAttachedPhoto.transform.parent = null;
         }
-        currentAttachedPhoto = pO;
+        currentAttachedPhoto = photoObject;
         
         yield return null;
 
-        SetCameraPictureTexture(pO, mTexture);
+        SetCameraPictureTexture(photoObject, mTexture);
         
         // The extra frame lets the texture data go out before remote clients are told to print it.
         yield return null; // to make sure the texture is synched before we call to print it remotely
@@ -401,7 +400,7 @@ public class HandheldCamera : PhotoCamera
         {
             // Sent to all clients so every peer parents the print to this camera's print point and
             // plays the animation.
-            RpcPrintPicture(cameraHit.Id,
+            RpcPrintPicture(spawnedObject.Id,
                 gameObject.GetComponent<NetworkObject>().Id);
         }
 
@@ -456,7 +455,7 @@ public class HandheldCamera : PhotoCamera
         bool isNewBird = photoData.MainBird != null && photoData.PhotoScore.MainBirdScore.DistanceMultiplier > 0 && !PlayerDataManager.Instance.GetLocalPlayer().KnowsThisBird(photoData.MainBird.BirdDefinition);
         if (isNewBird)
         {
-            var notifcationData = new NotificationData()
+            var notificationData = new NotificationData()
             {
                 Message = "New Bird Discovered",
                 NotificationType = NotificationType.NewBird,
@@ -465,7 +464,7 @@ public class HandheldCamera : PhotoCamera
                 NotificationSource = NotificationSource.camera,
                 
             };
-            NotificationSystem.Show(notifcationData);
+            NotificationSystem.Show(notificationData);
         }
         
         // Saves the photo and hands it to the local player before the print is initialised, so the
@@ -474,7 +473,7 @@ public class HandheldCamera : PhotoCamera
         PlayerDataManager.Instance.GetLocalPlayer().HandleNewPhoto(photoData);
         
         yield return null;
-        pO.Init(photoData);
+        photoObject.Init(photoData);
 
         yield return null;
         PlayerDataManager.Instance.GetLocalPlayer().GetComponent<PlayerCallbackManager>().BroadcastPhotoTaken(photoData);
@@ -553,8 +552,8 @@ public class HandheldCamera : PhotoCamera
     {
         gameplayBird = null;
         birdBehaviorType = BirdBehaviorType.Other;
-        var maxDistance = float.MaxValue;
-        distance = maxDistance;
+        var closestDistance = float.MaxValue;
+        distance = closestDistance;
         
         if (birdsInFrame.Count == 0)
         {
@@ -572,9 +571,9 @@ public class HandheldCamera : PhotoCamera
         foreach (var bird in birdsInFrame)
         {
             var d = Vector3.Distance(m_RenderCamera.transform.position, bird.transform.position);
-            if (d < maxDistance)
+            if (d < closestDistance)
             {
-                maxDistance = d;
+                closestDistance = d;
                 gameplayBird = bird;
                 birdBehaviorType = gameplayBird.CurrentBirdBehaviorType;
             }
@@ -610,7 +609,7 @@ public class HandheldCamera : PhotoCamera
                 {
                     birdScore.DistanceMultiplier = 0f;
                     
-                    var notifcationData = new NotificationData()
+                    var notificationData = new NotificationData()
                     {
                         Message = "Too far",
                         NotificationType = NotificationType.TooFar,
@@ -618,7 +617,7 @@ public class HandheldCamera : PhotoCamera
                         NotificationSource = NotificationSource.camera
                     };
                     
-                   NotificationSystem.Show(notifcationData);
+                   NotificationSystem.Show(notificationData);
                 }
                 else
                 {
@@ -680,10 +679,10 @@ public class HandheldCamera : PhotoCamera
     // Code Below is for the multi player interface
 
     [Rpc(RpcSources.All, RpcTargets.All)]
-    protected void RpcPrintPicture(NetworkId ThisObjectID, NetworkId cameraId)
+    protected void RpcPrintPicture(NetworkId photoObjectId, NetworkId cameraId)
     {
         // Runs on every client, so both ids must already resolve in each client's runner.
-        NetworkObject photoObject = Runner.FindObject(ThisObjectID);
+        NetworkObject photoObject = Runner.FindObject(photoObjectId);
         NetworkObject camera = Runner.FindObject(cameraId);
         photoObject.transform.parent = camera.GetComponent<HandheldCamera>().m_PhotoPrintPoint;
 
@@ -750,7 +749,7 @@ public class HandheldCamera : PhotoCamera
         }
         else
         {
-            var notifcationData = new NotificationData()
+            var notificationData = new NotificationData()
             {
                 Message = "No photos Left",
                 Duration = 3,
@@ -758,7 +757,7 @@ public class HandheldCamera : PhotoCamera
                 NotificationSource = NotificationSource.camera
             };
             
-            NotificationSystem.Show(notifcationData);
+            NotificationSystem.Show(notificationData);
         }
     }
 
