@@ -59,8 +59,8 @@ public class CameraIncludesBirdTest : MonoBehaviour
         {
             // A zero-size box turns the AABB test into a point-in-frustum test for this border
             // point.
-            Bounds hb = new Bounds(p.position, Vector3.zero);
-            if (GeometryUtility.TestPlanesAABB(planes, hb))
+            Bounds pointBounds = new Bounds(p.position, Vector3.zero);
+            if (GeometryUtility.TestPlanesAABB(planes, pointBounds))
             {
                 RaycastHit hit;
                 Vector3 rayDir = p.position - cam.transform.position;
@@ -94,19 +94,19 @@ public class CameraIncludesBirdTest : MonoBehaviour
         Vector3 otherDir = bird.ForwardDirection;
         otherDir.Scale(new Vector3(1, 0, 1));
         otherDir.Normalize();
-        var a = -Vector3.Dot(camDir, otherDir);
+        var facing = -Vector3.Dot(camDir, otherDir);
         if (index == 0)
         {
-            bird1dot.text = "" + a;
+            bird1dot.text = "" + facing;
         }
         else
         {
-            bird2dot.text = "" + a;
+            bird2dot.text = "" + facing;
         }
         //centered point around the eye
-        var p2c = cam.WorldToViewportPoint(bird.transform.position);
-        var c2 = new Vector3(0.5f, 0.5f, 0);
-        var distancePoints = Vector2.Distance(p2c, c2);
+        var viewportPoint = cam.WorldToViewportPoint(bird.transform.position);
+        var center = new Vector3(0.5f, 0.5f, 0);
+        var distancePoints = Vector2.Distance(viewportPoint, center);
         if (index == 0)
         {
             bird1dist.text = "" + distancePoints;

@@ -114,15 +114,15 @@ public class CameraMod : MonoBehaviour
 
         // The inactive child search comes first; the component on snapPoint itself is the
         // fallback.
-        var t = snapPoint.GetComponentInChildren<SnapInteractable>(true)
+        var target = snapPoint.GetComponentInChildren<SnapInteractable>(true)
                      ?? snapPoint.GetComponent<SnapInteractable>(); // fallback
-        if (!t)
+        if (!target)
         {
             Debug.LogError("No SnapInteractable at snapPoint.");
             return;
         }
 
-        _forcedTarget = t;
+        _forcedTarget = target;
         // Old overrides are cleared first so that an earlier forced detach cannot unselect the new
         // target straight away.
         interactor.ClearComputeShouldUnselectOverride();

@@ -10,7 +10,7 @@ public class CustomGrabbable : MonoBehaviour
     /// <summary>
     /// This value is written back to MaxInteractors when grabbing is allowed again.
     /// </summary>
-    private int maxGrabables = -1;
+    private int maxInteractors = -1;
 
     private void Awake()
     {
@@ -23,6 +23,6 @@ public class CustomGrabbable : MonoBehaviour
     {
         // 0 interactors stops any hand from grabbing.
         foreach (var handGrab in handGrabs)
-            handGrab.MaxInteractors = value ? maxGrabables : 0;
+            handGrab.MaxInteractors = value ? maxInteractors : 0;
     }
 }

@@ -27,9 +27,9 @@ public class MarketingCamera : MonoBehaviour
 
         // The first target found is bound when the camera is enabled; with none present, nothing
         // is bound.
-        var test = FindFirstObjectByType<MarketingCameraTarget>();
-        if (test != null)
-            SetReference(test.transform);
+        var target = FindFirstObjectByType<MarketingCameraTarget>();
+        if (target != null)
+            SetReference(target.transform);
     }
 
     public void SetReference(Transform target) {

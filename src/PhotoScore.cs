@@ -41,7 +41,7 @@ public class PhotoScore
     /// <summary>
     /// The text is ignored and the score starts empty, matching AsJson returning an empty string.
     /// </summary>
-    public PhotoScore(string fromJsonn)
+    public PhotoScore(string fromJson)
     {
 
     }
