@@ -147,7 +147,7 @@ public class LensDistanceVisualizer : MonoBehaviour
     // Optional: call this from other scripts to query distance
     public float GetDistance(LensType lens) {
         // Unknown lens types report zero distance.
-        float d = lens switch
+        return lens switch
         {
             LensType.Kit => kitMinDistance,
             LensType.Telephoto => telephotoMinDistance,
@@ -155,7 +155,6 @@ public class LensDistanceVisualizer : MonoBehaviour
             LensType.SuperTelephoto => superTelephotoMinDistance,
             _ => 0f
         };
-        return d;
     }
 
     private static void DrawWireSphereDense(Vector3 center, float radius, int segments, int latRings, int lonRings) {

@@ -164,7 +164,7 @@ public class PhotoObject : StreamSynchedBehaviour, IGrabbable
         PhotoData pData = new PhotoData(tex);
 
         // assign StarCount
-        pData.Stars = (int)n_stars;
+        pData.Stars = n_stars;
 
 
         view_Photo.UpdateVisuals(pData);

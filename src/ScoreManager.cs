@@ -66,11 +66,7 @@ public class ScoreManager : MonoBehaviour
         birdForward.Normalize();
 
 
-        var orientationScore = -Vector3.Dot(camForward, birdForward);
-        
-        
-        
-        return orientationScore;
+        return -Vector3.Dot(camForward, birdForward);
     }
     /// <summary>
     /// The distance from the screen center in viewport units is 0 at the center and about 0.71 at a
