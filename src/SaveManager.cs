@@ -176,12 +176,10 @@ public class SaveManager : MonoBehaviour
 
         foreach (var dbPhoto in dbPhotos)
         {
-            PhotoData converted = new PhotoData(dbPhoto);
-
-            PhotoData loopPhoto = converted;
+            PhotoData loopPhoto = new PhotoData(dbPhoto);
             // A photo with an empty FilePath or a missing file gets the shared default texture
             // instead of a file read.
-            loopPhoto.PhotoTexture = await LoadImageAsync(converted);
+            loopPhoto.PhotoTexture = await LoadImageAsync(loopPhoto);
             photoDatas.Add(loopPhoto);
         }
 
@@ -250,8 +248,7 @@ public class SaveManager : MonoBehaviour
     public async Task SavePhotoToPngAsync(PhotoData photoData)
     {
         byte[] pngData = photoData.PhotoTexture.EncodeToPNG();
-        string filePath = "";
-        filePath = PhotoFilePathGenerator();
+        string filePath = PhotoFilePathGenerator();
 
 
         try
@@ -278,9 +275,7 @@ public class SaveManager : MonoBehaviour
         // year-month-day_hour-minute-second_id.png, so photos saved in the same second keep
         // their own files.
         string fileName = $"{DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")}_{Guid.NewGuid():N}.png";
-        string filePath = Path.Combine(Application.persistentDataPath, fileName);
-
-        return filePath;
+        return Path.Combine(Application.persistentDataPath, fileName);
     }
 
 
@@ -411,10 +406,10 @@ public class SaveManager : MonoBehaviour
     #region LifeList
     public void DiscoverBird(BirdDefinition birdDefinition)
     {
-        StartCoroutine(DiscoiverBirdRoutine(birdDefinition));
+        StartCoroutine(DiscoverBirdRoutine(birdDefinition));
     }
 
-    IEnumerator DiscoiverBirdRoutine(BirdDefinition birdDefinition)
+    IEnumerator DiscoverBirdRoutine(BirdDefinition birdDefinition)
     {
         // The discovery is recorded in local time.
         Task tsk = dataProvider.DiscoverBird(birdDefinition.itemID, DateTime.Now);
@@ -502,9 +497,8 @@ public class SaveManager : MonoBehaviour
         // The stored width and height only size the initial texture; LoadImage resizes it to the
         // file's real dimensions.
         Texture2D Tex2D = new Texture2D(mPhotoData.PhotoWidth, mPhotoData.PhotoHeight);
-        byte[] FileData;
-        FileData = File.ReadAllBytes(mPhotoData.FilePath);
-        Tex2D.LoadImage(FileData);
+        byte[] fileData = File.ReadAllBytes(mPhotoData.FilePath);
+        Tex2D.LoadImage(fileData);
 
         return Tex2D;
     }
