@@ -124,7 +124,7 @@ public class BirdseedDBDataProvider : MonoBehaviour
 
     // SOME DATABASE INITIALIZATION
 
-    public async Task InitializeMilestiones( List<Milestone> milestones)
+    public async Task InitializeMilestones( List<Milestone> milestones)
     {
 
         List<DB_Milestone> DB_Milestones = new List<DB_Milestone>();
@@ -143,9 +143,6 @@ public class BirdseedDBDataProvider : MonoBehaviour
 
             List<DB_Bird> dbBirds = new List<DB_Bird>();
 
-            List<DB_Behaviour> dbAppearance = new List<DB_Behaviour>();
-            List<DB_Behaviour> dbBehaviours = new List<DB_Behaviour>();
-
             foreach (BirdDefinition def in birds){
 
                dbBirds.Add(def.TO_DB_Bird());
@@ -160,9 +157,9 @@ public class BirdseedDBDataProvider : MonoBehaviour
     {
          List<DB_ItemInventory> items = data.GetInventoryStatus();
 
-        foreach (var drive in items)
+        foreach (var item in items)
         {
-            await connection.InsertAsync(drive);
+            await connection.InsertAsync(item);
         }
     }
 
@@ -370,9 +367,9 @@ public class BirdseedDBDataProvider : MonoBehaviour
         else
         {
             DateTime lastMilestoneDate; 
-            bool parseLastMilestoneSucsess = DateTime.TryParse(result.DateCreated, out lastMilestoneDate);
+            bool parseLastMilestoneSuccess = DateTime.TryParse(result.DateCreated, out lastMilestoneDate);
 
-            if (!parseLastMilestoneSucsess && !lastMilestoneDate.Equals(DateTime.Now))
+            if (!parseLastMilestoneSuccess && !lastMilestoneDate.Equals(DateTime.Now))
             {
                 Debug.Log($"[{this.GetType()}] Replace i guess?", this);
             }
@@ -451,9 +448,7 @@ public class BirdseedDBDataProvider : MonoBehaviour
 
     public async Task<DB_Milestone> GetMilestoneDataWithID(string milestoneID)
     {
-        var result = await connection.GetByIdAsync<DB_Milestone>(milestoneID);
-
-        return result;
+        return await connection.GetByIdAsync<DB_Milestone>(milestoneID);
     }
     #endregion
 
@@ -529,17 +524,17 @@ public class BirdseedDBDataProvider : MonoBehaviour
             {
                 // Check if it's in the database as a behaviour type
                 List<DB_Behaviour>  behaviourResults = await connection.QueryAsync<DB_Behaviour>(DatabaseQueries.GetBehaviourEntryByName, $"{behaviour}");
-                DB_Behaviour bbinDatabase = behaviourResults.FirstOrDefault();
+                DB_Behaviour behaviourInDatabase = behaviourResults.FirstOrDefault();
 
 
-                if (bbinDatabase == null)
+                if (behaviourInDatabase == null)
                 {
-                    bbinDatabase = new DB_Behaviour { DisplayName = $"{behaviour}" };
+                    behaviourInDatabase = new DB_Behaviour { DisplayName = $"{behaviour}" };
 
-                    int result  = await connection.InsertNewAsync(bbinDatabase);
+                    int result  = await connection.InsertNewAsync(behaviourInDatabase);
                     // The id returned by the insert is kept on the object, so later code can refer
                     // to the new row.
-                    bbinDatabase.ID_Behaviour = result;
+                    behaviourInDatabase.ID_Behaviour = result;
 
                 }
 

@@ -21,11 +21,9 @@ public class DatabaseConnection
 			File.Copy(Application.dataPath + "/StreamingAssets/" + DatabaseName, filepath);
 		}
 
-		var dbUri = filepath;
-
 		// The trailing false keeps DateTime values stored as text rather than ticks, which matches
 		// the string date columns in the table classes.
-		_connection = new SQLiteConnection(dbUri, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
+		_connection = new SQLiteConnection(filepath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
 	}
 
 	public void LogSQL(string sql)

@@ -6,10 +6,7 @@ public class PostCard : ScriptableObject {
     /// </summary>
     public DB_Postcard AS_DB_Postcard() 
     { 
-        DB_Postcard dB_Postcard = new DB_Postcard();
-
-
-        return dB_Postcard; }
+        return new DB_Postcard(); }
 
 
 }
