@@ -68,9 +68,9 @@ public class PhotoAlbumManager : MonoBehaviour
                 if (!mPhotoDatas.Contains(photoData))
                 {
                     var go = Instantiate(m_PhotoAlbumEntryPrefab, m_PhotoAlbumEntriesContainer.transform);
-                    PhotoAlbumEntry comp = go.GetComponent<PhotoAlbumEntry>();
-                    comp.Init(photoData);
-                    mAlbumEntries.Add(comp);
+                    PhotoAlbumEntry entry = go.GetComponent<PhotoAlbumEntry>();
+                    entry.Init(photoData);
+                    mAlbumEntries.Add(entry);
                     mPhotoDatas.Add(photoData);
                 }
             }
@@ -80,12 +80,12 @@ public class PhotoAlbumManager : MonoBehaviour
             mCanvas.enabled = false;
             // Hiding destroys all entries, so the next Show rebuilds them and reloads every image
             // from disk.
-            ClearEnteries();
+            ClearEntries();
         }
 
     }
 
-    void ClearEnteries()
+    void ClearEntries()
     {
         foreach (var item in mAlbumEntries)
         {

@@ -87,7 +87,7 @@ public class PhotoData
     public DB_PhotoData To_DB_PhotoData()
     {
         int totalScore = PhotoScore.GetFinalScore();
-        int stars = (int)GetMainBirdRarity();
+        int rarity = (int)GetMainBirdRarity();
         float distanceMultiplier = 0f;
         // Stays 0 when there is no main bird, which later reads as an unidentified bird.
         if (PhotoScore.MainBirdScore != null) distanceMultiplier = PhotoScore.MainBirdScore.DistanceMultiplier;
@@ -100,7 +100,7 @@ public class PhotoData
             Json_ScoreData = PhotoScore.AsJson(),
             DisplayScore = totalScore,
             DisplayStars = Stars,
-            DisplayRarity = stars,
+            DisplayRarity = rarity,
             Filepath = FilePath,
             Date_Taken = Date_Taken,
             Width = PhotoWidth,

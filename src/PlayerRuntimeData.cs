@@ -98,10 +98,10 @@ public class PlayerRuntimeData
         {
             switch (inventoryEntry.Item_Status)
             {
-                case 1:
+                case (int)ItemStatus.Visible:
                     VisbleItems.Add(InventoryDataManager.Instance.GetUnlockableItemByID(inventoryEntry.FK_ID_Item));
                     break;
-                case 3:
+                case (int)ItemStatus.Purchased:
                     UnlockableItem purchasedItem = InventoryDataManager.Instance.GetUnlockableItemByID(inventoryEntry.FK_ID_Item);
                     OwnedItems.Add(purchasedItem);
                     break;
@@ -326,9 +326,9 @@ public class PlayerRuntimeData
     }
 
     [Obsolete("As of July 2025 DBP should only be used for SOC player and DB_Milestone being deprecated and replaced by SaveData.")]
-    public void InitializeMilestonesFromDB(List<DB_Milestone> dbprogresssData)
+    public void InitializeMilestonesFromDB(List<DB_Milestone> dbProgressData)
     {
-        foreach (DB_Milestone progressData in dbprogresssData)
+        foreach (DB_Milestone progressData in dbProgressData)
         {
             switch (progressData.MilestoneType)
             {

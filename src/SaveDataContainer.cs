@@ -44,7 +44,7 @@ public class SaveDataContainer
 
     public Dictionary<string, object> ToDictionary()
     {
-        Dictionary<string, object> milestoneProgressDict = new Dictionary<string, object>();
+        Dictionary<string, object> dictionary = new Dictionary<string, object>();
 
         for (int i = 0; i < keys.Count; i++)
         {
@@ -116,10 +116,10 @@ public class SaveDataContainer
 
             // The indexer is used instead of Add, so a duplicated key keeps its last value rather
             // than throwing.
-            milestoneProgressDict[keys[i]] = value;
+            dictionary[keys[i]] = value;
         }
 
-        return milestoneProgressDict;
+        return dictionary;
     }
 
     [Serializable]
