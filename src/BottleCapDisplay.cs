@@ -39,7 +39,7 @@ public class BottleCapDisplay : MonoBehaviour
     {
         if (PlayerDataManager.Instance)
         {
-            PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.AddListener(HandleBottlecapUpated);
+            PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.AddListener(HandleBottleCapsUpdated);
         }
     }
 
@@ -47,11 +47,11 @@ public class BottleCapDisplay : MonoBehaviour
     {
         if (PlayerDataManager.Instance)
         {
-            PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.RemoveListener(HandleBottlecapUpated);
+            PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.RemoveListener(HandleBottleCapsUpdated);
         }
     }
 
-    private void HandleBottlecapUpated(int prev, int current)
+    private void HandleBottleCapsUpdated(int prev, int current)
     {
         // Updates while inactive are dropped, so the label can show an old value after being
         // re-enabled.

@@ -72,7 +72,7 @@ public class Button_Store : MonoBehaviour, IUIListElement<UnlockableItem>
         }
 
         // Ownership is read from the local player on every refresh, not stored on the entry.
-        bool isOwned = PlayerDataManager.Instance.GetLocalPlayer().DoesPLayerOwnItem(data);
+        bool isOwned = PlayerDataManager.Instance.GetLocalPlayer().DoesPlayerOwnItem(data);
 
         if (m_displayImage)
         {

@@ -51,7 +51,7 @@ public class Menu_Journal : MonoBehaviour
 
         // EvaluateUnlocks skips this check when JournalKey is null; here it is always checked, and
         // the result is cached in canOpen.
-        canOpen = PlayerDataManager.Instance.GetLocalPlayer().DoesPLayerOwnItem(JournalKey);
+        canOpen = PlayerDataManager.Instance.GetLocalPlayer().DoesPlayerOwnItem(JournalKey);
         Debug.Log($"[{GetType()}] Player owns {JournalKey}", this);
         if (canOpen)
         {
@@ -95,7 +95,7 @@ public class Menu_Journal : MonoBehaviour
         }
 
         if (JournalKey != null)
-            canOpen = playerInventory.DoesPLayerOwnItem(JournalKey);
+            canOpen = playerInventory.DoesPlayerOwnItem(JournalKey);
 
         int i = 0;
 

@@ -259,7 +259,7 @@ public class PlayerInventory : NetworkBehaviour
         });
     }
 
-    public bool DoesPLayerOwnItem(UnlockableItem item)
+    public bool DoesPlayerOwnItem(UnlockableItem item)
     {
        return playerData.OwnedItems.Contains(item);
     }
@@ -268,9 +268,9 @@ public class PlayerInventory : NetworkBehaviour
     /// A non-consumable that is owned counts as 1; an item that is not owned counts as 0 even if a
     /// count is stored.
     /// </summary>
-    public int GetAmmountFor(UnlockableItem item)
+    public int GetAmountFor(UnlockableItem item)
     {
-        if(!DoesPLayerOwnItem(item))
+        if(!DoesPlayerOwnItem(item))
             return 0;
         
         if (playerData.Consumables.ContainsKey(item.itemID))

@@ -93,7 +93,7 @@ public class UnlockableItem : ScriptableObject
     {
     }
 
-    public int GetMaxAmmout()
+    public int GetMaxAmount()
     {
         return maxAmmount;
     }
@@ -118,7 +118,7 @@ public class UnlockableItem : ScriptableObject
         return price > 0;
     }
 
-    public bool HasHardtCurrencyPrice(out int price)
+    public bool HasHardCurrencyPrice(out int price)
     {
         price = HardCurrencyPrice;
         return price > 0;

@@ -22,7 +22,7 @@ public class View_Unlockable_Store : View_InventoryItem
         UpdateVisuals(data);
         description.SetText(data.GetDescription());
 
-        bool isOwned = PlayerDataManager.Instance.GetLocalPlayer().DoesPLayerOwnItem(data);
+        bool isOwned = PlayerDataManager.Instance.GetLocalPlayer().DoesPlayerOwnItem(data);
         price.SetText(isOwned ? "Owned" : $"${data.SoftCurrencyPrice}");
         buyButton.interactable = !isOwned;
     }

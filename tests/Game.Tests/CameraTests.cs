@@ -269,7 +269,7 @@ public class CameraTests
         for (int i = 0; i < 3; i++) Player.TakePictureIfAble();
         game.Do("move FilmRefill HandheldCamera(Clone)");
         Assert.True(game.Until(() => game.Main.Refill == null));
-        Assert.Equal((12, 0), (cam.GetRemainingPhotos(), Player.GetAmmountFor(game.Main.RefillItem)));
+        Assert.Equal((12, 0), (cam.GetRemainingPhotos(), Player.GetAmountFor(game.Main.RefillItem)));
     }
 
     [Fact]

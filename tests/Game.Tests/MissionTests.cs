@@ -112,7 +112,7 @@ public class MissionTests
         Assert.True(game.Until(() => game.SavedCaps() == caps + 25 + 50));
 
         var again = Playing(folder: game.DataFolder);
-        Assert.True(again.Main.Inventory.DoesPLayerOwnItem(again.Main.StrapItem));
+        Assert.True(again.Main.Inventory.DoesPlayerOwnItem(again.Main.StrapItem));
         Assert.Equal(caps + 75, again.Main.Inventory.GetBottleCaps());
     }
 
@@ -133,7 +133,7 @@ public class MissionTests
         int caps = game.Main.Inventory.GetBottleCaps();
         game.Do("click Milestone_Take10photos");
         game.WaitFor("[DebugProgress] 10/10");
-        Assert.True(game.Main.Inventory.DoesPLayerOwnItem(game.Main.StrapItem));
+        Assert.True(game.Main.Inventory.DoesPlayerOwnItem(game.Main.StrapItem));
         Assert.Equal(caps + 50, game.Main.Inventory.GetBottleCaps());
         game.Do("click Milestone_Take10photos");
         Assert.True(game.Saw("'Milestone_Take10photos' has no button that can be pressed"));

@@ -57,7 +57,7 @@ public class StoreTests : IDisposable
         Assert.True(Inventory(game).Contains(game.Main.TeleLensItem));
         Buy(game, "BirdSeed");
         game.Do("click Buy");
-        Assert.Equal(1, Inventory(game).GetAmmountFor(game.Main.BirdSeed));
+        Assert.Equal(1, Inventory(game).GetAmountFor(game.Main.BirdSeed));
         game.Do("click Store_ProCamera");
         game.Do("look");
         Assert.True(game.Saw("DetailPrice: $300"));
@@ -154,12 +154,12 @@ public class StoreTests : IDisposable
         inventory.Spend(inventory.GetBottleCaps() - 45);
         Assert.True(store.AttemptPurchaseItem(game.Main.BirdSeed, 3));
         Assert.Equal(0, inventory.GetBottleCaps());
-        Assert.Equal(3, inventory.GetAmmountFor(game.Main.BirdSeed));
+        Assert.Equal(3, inventory.GetAmountFor(game.Main.BirdSeed));
 
         // A consumable's count stops at its maximum.
         inventory.AddBottleCaps(100);
         Assert.True(store.AttemptPurchaseItem(game.Main.BirdSeed, 4));
-        Assert.Equal(5, inventory.GetAmmountFor(game.Main.BirdSeed));
+        Assert.Equal(5, inventory.GetAmountFor(game.Main.BirdSeed));
         Assert.Equal(40, inventory.GetBottleCaps());
 
         // One cap short: nothing is spent or added, and the failure is raised.
