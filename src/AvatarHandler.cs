@@ -11,7 +11,7 @@ public class AvatarHandler : JoinRoomHandler
     private AvatarEntity avatar;
     [SerializeField] private AvatarSpawnerFusion avatarSpawner;
 
-    public override void HandleRoomJoined(BirdseedConnectionService.Mode mode1, BirdseedConnectionService.Mode mode2, Fusion.NetworkRunner runner, string arg4)
+    public override void HandleRoomJoined(BirdseedConnectionService.Mode current, BirdseedConnectionService.Mode previous, Fusion.NetworkRunner runner, string roomCode)
     {
         // Runs on every join, so a rejoin spawns again.
         avatarSpawner.SpawnAvatar();

@@ -33,7 +33,7 @@ public class PlayerDataManager : NetworkBehaviour,IPlayerJoined
         connectionService.OnSessionReady += HandleSessionReady;
     }
 
-    private void HandleSessionReady(BirdseedConnectionService.Mode current, BirdseedConnectionService.Mode previous, NetworkRunner runner, string arg3)
+    private void HandleSessionReady(BirdseedConnectionService.Mode current, BirdseedConnectionService.Mode previous, NetworkRunner runner, string roomCode)
     {
         runnerRef = runner;
         // Only single-player sessions re-run the search; in other modes the inventory arrives

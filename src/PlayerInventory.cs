@@ -77,9 +77,9 @@ public class PlayerInventory : NetworkBehaviour
         if(actionConditions.ContainsKey(condition))
         {
             // Removed after it runs, so a condition that completes again does nothing.
-            Action temp = actionConditions[condition];
-            Debug.Log($"[{GetType()}] Cleaning up stashed action {temp}",this);
-            temp.Invoke();
+            Action cleanup = actionConditions[condition];
+            Debug.Log($"[{GetType()}] Cleaning up stashed action {cleanup}",this);
+            cleanup.Invoke();
             actionConditions.Remove(condition);
         }
     }
@@ -206,9 +206,9 @@ public class PlayerInventory : NetworkBehaviour
         }
         
         
-        foreach (var mMilestone in milestones)
+        foreach (var milestone in milestones)
         {
-            var action = mMilestone.Initialize(this);
+            var action = milestone.Initialize(this);
             if (action != null)
             {
                 actions.Add(action);
@@ -422,9 +422,9 @@ public class PlayerInventory : NetworkBehaviour
     }
 
 
-    public void AddDisplayPhotoData(PhotoData dB_PhotoData)
+    public void AddDisplayPhotoData(PhotoData photoData)
     {
-        playerData.PhotoAlbumData.Add(dB_PhotoData);
+        playerData.PhotoAlbumData.Add(photoData);
     }
 
     /// <summary>

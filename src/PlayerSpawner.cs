@@ -47,11 +47,11 @@ public class PlayerSpawner : MonoBehaviour
         TargetedMove(localPlayerUI.transform, playerIndex);
     }
 
-    public void TargetedMove(Transform target, int x)
+    public void TargetedMove(Transform target, int spawnPointIndex)
     {
-        target.position = mPlayerSpawnPoints[x].Position;
+        target.position = mPlayerSpawnPoints[spawnPointIndex].Position;
         // Only facing is set, from the spawn point's forward vector; roll comes from Unity's
         // forward setter.
-        target.forward = mPlayerSpawnPoints[x].Rotation;
+        target.forward = mPlayerSpawnPoints[spawnPointIndex].Rotation;
     }
 }
