@@ -71,9 +71,7 @@ public class InventoryDataManager : MonoBehaviour
         {
             try
             {
-                UnlockableItem item2 = GetUnlockableItemByID(item.FK_ID_Item);
-                
-                values.Add(item2);
+                values.Add(GetUnlockableItemByID(item.FK_ID_Item));
             }
             catch
             {

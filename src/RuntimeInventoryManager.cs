@@ -97,7 +97,7 @@ public class RuntimeInventoryManager : NetworkBehaviour
          {
             // A prefab without a RuntimeItem gets one, so the ID and owner can always be read back
             // from the spawned object.
-            runtimeItem = spawned.AddComponent(typeof(RuntimeItem)) as RuntimeItem;
+            runtimeItem = spawned.AddComponent<RuntimeItem>();
          }
 
          runtimeItem.itemID = itemDef.itemID;

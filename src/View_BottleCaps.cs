@@ -16,7 +16,7 @@ public class View_BottleCaps : UI_View
         // Subscribes in Start, so the singletons and a parent Menu_Journal must already exist.
         PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnBottleCapsUpdated.AddListener(UpdateData);
         PlayerDataManager.Instance.GetLocalPlayer().GetCallbackManager().OnMilestonesCreated.AddListener(UpdateVisuals);
-        base.transform.GetComponentInParent<Menu_Journal>().OnJournalOpen.AddListener(UpdateVisuals);
+        transform.GetComponentInParent<Menu_Journal>().OnJournalOpen.AddListener(UpdateVisuals);
     }
 
     public void UpdateData(int current, int target)
@@ -29,7 +29,7 @@ public class View_BottleCaps : UI_View
     public override void UpdateVisuals()
     {
         // Inactive views skip the update; the journal-open listener refreshes them later.
-        if (base.isActiveAndEnabled)
+        if (isActiveAndEnabled)
         {
             // Shows the player's stored count rather than the target passed to UpdateData.
             text.SetText($"{PlayerDataManager.Instance.GetLocalPlayer().GetBottleCaps()}");
