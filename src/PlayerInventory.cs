@@ -77,9 +77,9 @@ public class PlayerInventory : NetworkBehaviour
         if(actionConditions.ContainsKey(condition))
         {
             // Removed after it runs, so a condition that completes again does nothing.
-            Action temp = actionConditions[condition];
-            Debug.Log($"[{GetType()}] Cleaning up stashed action {temp}",this);
-            temp.Invoke();
+            Action cleanup = actionConditions[condition];
+            Debug.Log($"[{GetType()}] Cleaning up stashed action {cleanup}",this);
+            cleanup.Invoke();
             actionConditions.Remove(condition);
         }
     }
@@ -206,9 +206,9 @@ public class PlayerInventory : NetworkBehaviour
         }
         
         
-        foreach (var mMilestone in milestones)
+        foreach (var milestone in milestones)
         {
-            var action = mMilestone.Initialize(this);
+            var action = milestone.Initialize(this);
             if (action != null)
             {
                 actions.Add(action);
@@ -259,7 +259,7 @@ public class PlayerInventory : NetworkBehaviour
         });
     }
 
-    public bool DoesPLayerOwnItem(UnlockableItem item)
+    public bool DoesPlayerOwnItem(UnlockableItem item)
     {
        return playerData.OwnedItems.Contains(item);
     }
@@ -268,9 +268,9 @@ public class PlayerInventory : NetworkBehaviour
     /// A non-consumable that is owned counts as 1; an item that is not owned counts as 0 even if a
     /// count is stored.
     /// </summary>
-    public int GetAmmountFor(UnlockableItem item)
+    public int GetAmountFor(UnlockableItem item)
     {
-        if(!DoesPLayerOwnItem(item))
+        if(!DoesPlayerOwnItem(item))
             return 0;
         
         if (playerData.Consumables.ContainsKey(item.itemID))
@@ -422,9 +422,9 @@ public class PlayerInventory : NetworkBehaviour
     }
 
 
-    public void AddDisplayPhotoData(PhotoData dB_PhotoData)
+    public void AddDisplayPhotoData(PhotoData photoData)
     {
-        playerData.PhotoAlbumData.Add(dB_PhotoData);
+        playerData.PhotoAlbumData.Add(photoData);
     }
 
     /// <summary>
