@@ -39,7 +39,7 @@ public class TutorialDirector : MonoBehaviour
     /// </summary>
     Stack<TutorialStep> pastSteps = new Stack<TutorialStep>();
 
-    Coroutine stepCorroutine;
+    Coroutine stepCoroutine;
 
     [SerializeField]
     SerializableDictionary<TutorialStepType, Transform> spawnPointReferences = new SerializableDictionary<TutorialStepType, Transform>();
@@ -53,7 +53,7 @@ public class TutorialDirector : MonoBehaviour
 
     public void StartFromBeginning()
     {
-        stepCorroutine = StartCoroutine(StartCurrentStep(stepToStartFrom));
+        stepCoroutine = StartCoroutine(StartCurrentStep(stepToStartFrom));
     }
 
     public void NextStep()
@@ -69,8 +69,8 @@ public class TutorialDirector : MonoBehaviour
         // Pushed even when the tutorial ends below, so PreviousStep can still return to this step.
         pastSteps.Push(currentStep);
 
-        if(stepCorroutine != null)
-            StopCoroutine(stepCorroutine);
+        if(stepCoroutine != null)
+            StopCoroutine(stepCoroutine);
         //there is some other condition that should happen in the case of the end of tutorial
         if (currentStep.completeTutorial || currentStep.StepOnSuccess == null)
         {
@@ -81,7 +81,7 @@ public class TutorialDirector : MonoBehaviour
         }
 
 
-        stepCorroutine = StartCoroutine(StartCurrentStep(currentStep.StepOnSuccess));
+        stepCoroutine = StartCoroutine(StartCurrentStep(currentStep.StepOnSuccess));
     }
 
     public void PreviousStep()
@@ -89,10 +89,10 @@ public class TutorialDirector : MonoBehaviour
         if (pastSteps.Count == 0)
             return;
 
-        if (stepCorroutine != null)
-            StopCoroutine(stepCorroutine);
+        if (stepCoroutine != null)
+            StopCoroutine(stepCoroutine);
         // Popping removes the step from history, so going back twice returns two steps.
-        stepCorroutine = StartCoroutine(StartCurrentStep(pastSteps.Pop()));
+        stepCoroutine = StartCoroutine(StartCurrentStep(pastSteps.Pop()));
     }
 
     public void PauseStep()
@@ -123,30 +123,30 @@ public class TutorialDirector : MonoBehaviour
     }
 
     [Obsolete]
-    public void JumpTo(int jumpstStep)
+    public void JumpTo(int stepIndex)
     {
         // Out-of-range indices are ignored.
-        if (jumpstStep < 0 || steps.Length <= jumpstStep)
+        if (stepIndex < 0 || steps.Length <= stepIndex)
             return;
 
-        targetStep = jumpstStep;
-        if (stepCorroutine != null)
-            StopCoroutine(stepCorroutine);
+        targetStep = stepIndex;
+        if (stepCoroutine != null)
+            StopCoroutine(stepCoroutine);
 
-        TutorialStep step = steps[jumpstStep];
-        stepCorroutine = StartCoroutine(StartCurrentStep(step));
+        TutorialStep step = steps[stepIndex];
+        stepCoroutine = StartCoroutine(StartCurrentStep(step));
     }
 
-    public void JumpTo(TutorialStep jumpstStep)
+    public void JumpTo(TutorialStep step)
     {
         Debug.Log($"[{this.GetType()}] Skipping to", this);
 
-        if (stepCorroutine != null)
-            StopCoroutine(stepCorroutine);
+        if (stepCoroutine != null)
+            StopCoroutine(stepCoroutine);
 
         // targetStep becomes -1 when the step is not listed in steps.
-        targetStep = Array.IndexOf(steps, jumpstStep);
-        stepCorroutine = StartCoroutine(StartCurrentStep(jumpstStep));
+        targetStep = Array.IndexOf(steps, step);
+        stepCoroutine = StartCoroutine(StartCurrentStep(step));
     }
 
 
@@ -169,8 +169,7 @@ public class TutorialDirector : MonoBehaviour
             {
                 // With a 10 s timeline and an offset of 0.01, the director jumps to 9.99 s and
                 // holds there paused.
-                var difference = (director.playableAsset.duration - endTimelineOffset);
-                director.time = difference;
+                director.time = director.playableAsset.duration - endTimelineOffset;
                 director.Pause();
             }
 
@@ -234,11 +233,11 @@ public class TutorialDirector : MonoBehaviour
             Destroy(currentController.gameObject);
         }
         // A step still starting would go on to read the cleared currentStep.
-        if (stepCorroutine != null)
-            StopCoroutine(stepCorroutine);
+        if (stepCoroutine != null)
+            StopCoroutine(stepCoroutine);
         onTutorialCompleted.Invoke();
         currentStep = null;
-        stepCorroutine = null;
+        stepCoroutine = null;
     }
 
     void OnEnable()

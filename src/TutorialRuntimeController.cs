@@ -8,7 +8,7 @@ public class TutorialRuntimeController : MonoBehaviour
 {
     float startTime;
     float failureTime;
-    bool isWaitinfForAction;
+    bool isWaitingForAction;
 
     TutorialStep step;
     TutorialDirector director;
@@ -22,12 +22,12 @@ public class TutorialRuntimeController : MonoBehaviour
 
         // Zero or negative, including the default of -1, means no timeout.
         if (step.InnactionFailureTime > 0)
-            isWaitinfForAction = true;
+            isWaitingForAction = true;
     }
 
     public virtual void FailPlayerAction()
     {
-        isWaitinfForAction = false;
+        isWaitingForAction = false;
         // A null StepOnFailure ends the tutorial through JumpTo.
         if (step)
             director.JumpTo(step.StepOnFailure);
@@ -43,12 +43,12 @@ public class TutorialRuntimeController : MonoBehaviour
     {
         startTime = time;
         failureTime = timeoutTime;
-        isWaitinfForAction = timeoutTime > 0;
+        isWaitingForAction = timeoutTime > 0;
     }
 
     protected void Update()
     {
-        if (isWaitinfForAction == false)
+        if (isWaitingForAction == false)
             return;
 
         // A step started at 12 s with a 30 s limit fails at 42 s. FailPlayerAction clears the
@@ -59,7 +59,7 @@ public class TutorialRuntimeController : MonoBehaviour
 
     public virtual void CompletePlayerAction()
     {
-        isWaitinfForAction = false;
+        isWaitingForAction = false;
         if (step)
             director.NextStep();
     }
