@@ -23,14 +23,14 @@ public class Interactive_Tutorial_LensExchange : TutorialRuntimeController
         handheldCamera = FindFirstObjectByType<HandheldCamera>();
         handheldCamera.OnNewLensEquipped.AddListener(CheckLensData);
     }
-    void CheckLensData(LensModifierData equipedLens)
+    void CheckLensData(LensModifierData equippedLens)
     {
         // A null lens is ignored.
-        if (equipedLens == null)
+        if (equippedLens == null)
             return;
-        Debug.Log($"[{this.GetType()}] Checking lens data {equipedLens.DebugDisplayName}", this);
+        Debug.Log($"[{this.GetType()}] Checking lens data {equippedLens.DebugDisplayName}", this);
         // Compared by reference with the lens data on targetLens's gameplay object.
-        if (equipedLens == targetLens.GameplayTarget.GetComponent<CameraModifier_Lens>().lensUpgrade.cameraModifierData)
+        if (equippedLens == targetLens.GameplayTarget.GetComponent<CameraModifier_Lens>().lensUpgrade.cameraModifierData)
         {
             Debug.Log($"[{this.GetType()}] Right Lens eqipped", this);
             CompletePlayerAction();

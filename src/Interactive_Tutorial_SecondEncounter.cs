@@ -18,8 +18,8 @@ public class Interactive_Tutorial_SecondEncounter : TutorialRuntimeController
         inventory.GetCallbackManager().OnPhotoTaken.AddListener(EvaluatePhoto);
 
         // If no Other behaviour exists, splineGroup keeps its serialized value.
-        if(BirdBehaviourManager.GetBirdBehaviorOfType(BirdBehaviorType.Other, out var beh))
-            splineGroup = beh.GetComponent<SplineGroup>();
+        if(BirdBehaviourManager.GetBirdBehaviorOfType(BirdBehaviorType.Other, out var behaviour))
+            splineGroup = behaviour.GetComponent<SplineGroup>();
 
         // Not awaited, so Initialize returns before the bird exists.
         SpawnBird();

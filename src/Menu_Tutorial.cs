@@ -37,17 +37,17 @@ public class Menu_Tutorial : MonoBehaviour
             display.Value.SetActive(false);
         }
 
-        StepDisplay tutorialScreen;
+        StepDisplay stepDisplay;
         // Types with no display fall back to Screen; if Screen has no entry either, the lookup
         // throws KeyNotFoundException.
         if (!tutorialStepDisplays.ContainsKey(step.stepType))
         {
-            tutorialScreen = tutorialStepDisplays[TutorialStepType.Screen];
+            stepDisplay = tutorialStepDisplays[TutorialStepType.Screen];
         }
         else
-            tutorialScreen = tutorialStepDisplays[step.stepType];
+            stepDisplay = tutorialStepDisplays[step.stepType];
 
-        tutorialScreen.SetData(step);
-        tutorialScreen.SetActive(true);
+        stepDisplay.SetData(step);
+        stepDisplay.SetActive(true);
     }
 }
