@@ -68,13 +68,13 @@ public class MilestoneManager : MonoBehaviour
                 trackedProgression.Add(milestone);
         }
 
-        var asyncGetUserData = SaveManager.Instance.GetMissionCreationDate();
-        while (!asyncGetUserData.IsCompleted)
+        var getCreationDateTask = SaveManager.Instance.GetMissionCreationDate();
+        while (!getCreationDateTask.IsCompleted)
         {
             yield return null;
         }
 
-        DateTime lastLogin = asyncGetUserData.Result;
+        DateTime lastLogin = getCreationDateTask.Result;
         
         var getTask = SaveManager.Instance.GetMilestoneIDsOfType(MilestoneType.Mission);
         while (!getTask.IsCompleted)
@@ -180,7 +180,7 @@ public class MilestoneManager : MonoBehaviour
     public List<Milestone> GenerateNewDailyMilestones(int amount = 3)
     {
         // Copy the pool over to provide new references
-        var milestonesToReturn = new List<Milestone>(MissionsPool.MilestoneList);
+        var remainingMissions = new List<Milestone>(MissionsPool.MilestoneList);
         var returnList = new List<Milestone>();
 
         // Stops early when the pool runs out, so fewer than amount may be returned, for example 2
@@ -188,15 +188,15 @@ public class MilestoneManager : MonoBehaviour
         while (returnList.Count < amount)
         {
             // If we run out of pool stop generating
-            if (milestonesToReturn.Count <= 0)
+            if (remainingMissions.Count <= 0)
             {
                 Debug.LogError($"[{GetType()}] Milestone manager ran out of milestone copies",this);
                 break;
             }
 
             // Add a random valid milestone
-            var randomIndex = UnityEngine.Random.Range(0, milestonesToReturn.Count);
-            var currentMilestone = milestonesToReturn[randomIndex];
+            var randomIndex = UnityEngine.Random.Range(0, remainingMissions.Count);
+            var currentMilestone = remainingMissions[randomIndex];
             var ConfigureCondition = false;
             // Each target is rolled first and then saved through GetAdditionalData further down.
             if (currentMilestone.MilestoneCondition is MilestoneCondition_PhotographSpecificBird photoSpecific)
@@ -243,12 +243,12 @@ public class MilestoneManager : MonoBehaviour
                 // one condition, so the second roll overwrites the first.
                 if (!allowRepeatedMissionTypes)
                 {
-                    milestonesToReturn.Remove(currentMilestone);
+                    remainingMissions.Remove(currentMilestone);
                 }
             }
             else
             {
-                milestonesToReturn.Remove(currentMilestone);
+                remainingMissions.Remove(currentMilestone);
             }
         }
         
@@ -297,9 +297,9 @@ public class MilestoneManager : MonoBehaviour
         return await GetProgressForMilestone(milestone.ID_Milestone);
     }
 
-    private async Task<int> GetProgressForMilestone(string MilestoneID)
+    private async Task<int> GetProgressForMilestone(string milestoneID)
     {
-        return await SaveManager.Instance.GetProgressForMilestone(MilestoneID);
+        return await SaveManager.Instance.GetProgressForMilestone(milestoneID);
     }
     
     public void AddProgressToMilestone(Milestone milestone, int addProgress = 1,MilestoneType milestoneType = MilestoneType.Progression, int delay = 0)
@@ -319,9 +319,9 @@ public class MilestoneManager : MonoBehaviour
 
     IEnumerator SetProgressRoutine(Milestone milestone, int target = 1, MilestoneType milestoneType = MilestoneType.Progression)
     {
-        var addRoutine = SetProgressForMilestoneAsync(milestone, target, milestoneType);
+        var setTask = SetProgressForMilestoneAsync(milestone, target, milestoneType);
 
-        while (!addRoutine.IsCompleted)
+        while (!setTask.IsCompleted)
         {
             yield return null;
         }
@@ -346,7 +346,7 @@ public class MilestoneManager : MonoBehaviour
     private IEnumerator AddProgressRoutine(Milestone milestone, int addProgress = 1,MilestoneType milestoneType = MilestoneType.Progression, int delay = 0)
     {
         // Waits the given number of frames first; zero or a negative number runs immediately.
-        if (delay != 0&& delay > 0)
+        if (delay > 0)
         {
             for (var i = 0; i < delay; i++)
             {
@@ -476,9 +476,9 @@ public class MilestoneManager : MonoBehaviour
         return MissionsPool.GetMilestoneWithID(milestoneID);
     }
 
-    public void AddMilestone(Milestone addMilestone, MilestoneType MilestoneType)
+    public void AddMilestone(Milestone addMilestone, MilestoneType milestoneType)
     {
-        switch (MilestoneType)
+        switch (milestoneType)
         {
             case MilestoneType.Progression:
                 PlayerProgressionPool.AddMilestone(addMilestone);
