@@ -71,15 +71,15 @@ public class ButtonDailyMilestone : MonoBehaviour, IUIListElement<Milestone>
 
     private IEnumerator SetVisualsRoutine()
     {
-        Task<int> waitRoutine = MilestoneManager.Instance.GetProgressForMilestone(milestone);
+        Task<int> progressTask = MilestoneManager.Instance.GetProgressForMilestone(milestone);
 
         // Polls the task once per frame so the main thread is never blocked.
-        while (waitRoutine.IsCompleted == false)
+        while (progressTask.IsCompleted == false)
         {
             yield return null;
         }
         
-        int progress = waitRoutine.Result;
+        int progress = progressTask.Result;
 
         _progressText?.SetText($"{progress}/{milestone.ProgressNeeded}");
 

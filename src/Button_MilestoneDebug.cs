@@ -55,14 +55,14 @@ public class Button_MilestoneDebug : MonoBehaviour, IUIListElement<Milestone>
 
     private IEnumerator UpdateVisualsRoutine()
     {
-        Task<int> WaitRoutine = MilestoneManager.Instance.GetProgressForMilestone(target);
+        Task<int> progressTask = MilestoneManager.Instance.GetProgressForMilestone(target);
 
-        while (WaitRoutine.IsCompleted == false)
+        while (progressTask.IsCompleted == false)
         {
             yield return null;
         }
 
-        int progressData = WaitRoutine.Result;
+        int progressData = progressTask.Result;
 
         // Already completed milestones cannot be pressed again.
         button.interactable = progressData < target.ProgressNeeded;

@@ -52,8 +52,8 @@ public class MilestoneCondition_PhotographBehaviour : MilestoneCondition
 
     public override bool HasDescriptionOverride(string original, out string result)
     {
-        string bahviourString = BirdseedLocalizedStrings.GetLocalizedStringForBehaviour(TargetBehaviour);
-        result = string.Format(original, bahviourString);
+        string behaviourString = BirdseedLocalizedStrings.GetLocalizedStringForBehaviour(TargetBehaviour);
+        result = string.Format(original, behaviourString);
         return true;
     }
 

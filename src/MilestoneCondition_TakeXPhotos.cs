@@ -13,7 +13,7 @@ public class MilestoneCondition_TakeXPhotos : MilestoneCondition
     /// <summary>
     /// Every photo counts, with no check of score or main bird.
     /// </summary>
-    private void HandlePictureTaken(PhotoData arg0)
+    private void HandlePictureTaken(PhotoData photoData)
     {
         Debug.Log($"[{GetType()}] Checking condition photo",this);
         TriggerProgress();
