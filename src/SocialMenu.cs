@@ -33,7 +33,7 @@ public class SocialMenu : MonoBehaviour
 
         foreach (var friend in friends)
         {
-            AddFriendDisplayInviteButtton(friend);
+            AddFriendDisplayInviteButton(friend);
         }
     }
 
@@ -44,11 +44,11 @@ public class SocialMenu : MonoBehaviour
 
         foreach (var friend in friends)
         {
-            AddFriendDisplayInviteButtton(friend);
+            AddFriendDisplayInviteButton(friend);
         }
     }
 
-    public void AddFriendDisplayInviteButtton(FriendDisplayData friendData)
+    public void AddFriendDisplayInviteButton(FriendDisplayData friendData)
     {
         // Buttons are never removed, so friends missing from a later list keep their old button.
         if (mInviteButtons.ContainsKey(friendData.ULongID))
@@ -57,10 +57,10 @@ public class SocialMenu : MonoBehaviour
             return;
         }
 
-        GameObject fddGo = Instantiate(FriendDisplayInviteButtonPrefab, FriendDisplayInvitesContainer.transform);
-        FriendDisplayInviteButton fdd = fddGo.GetComponent<FriendDisplayInviteButton>();
-        fdd.Init(friendData, this);
-        mInviteButtons.Add(friendData.ULongID, fdd);
+        GameObject buttonGo = Instantiate(FriendDisplayInviteButtonPrefab, FriendDisplayInvitesContainer.transform);
+        FriendDisplayInviteButton inviteButton = buttonGo.GetComponent<FriendDisplayInviteButton>();
+        inviteButton.Init(friendData, this);
+        mInviteButtons.Add(friendData.ULongID, inviteButton);
     }
 
     public void ShowJoinMenu(FriendDisplayData data)
