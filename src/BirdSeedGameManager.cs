@@ -286,7 +286,7 @@ public class BirdSeedGameManager : MonoBehaviour
         Debug.Log($"[{GetType()}]Bird Pool finished loading: {Time.time}", this);
     }
     #region Network
-    private void HandleSessionReady(BirdseedConnectionService.Mode current, BirdseedConnectionService.Mode previous, NetworkRunner runner, string arg3)
+    private void HandleSessionReady(BirdseedConnectionService.Mode current, BirdseedConnectionService.Mode previous, NetworkRunner runner, string roomCode)
     {
         activeRunner = runner;
         StartCoroutine(JoinedRoomRoutine(runner));
@@ -338,9 +338,9 @@ public class BirdSeedGameManager : MonoBehaviour
 
     private IEnumerator JoinedRoomRoutine(NetworkRunner runner)
     {
-        var spawnOb = SpawnNetObjects(runner);
+        var spawnTask = SpawnNetObjects(runner);
 
-        while (!spawnOb.IsCompleted)
+        while (!spawnTask.IsCompleted)
         {
             yield return null;
         }
@@ -437,8 +437,8 @@ public class BirdSeedGameManager : MonoBehaviour
 
         var lens = lensTask.Result;
 
-        PlayerInventory le_ls = PlayerDataManager.Instance.GetLocalPlayer();
-        handheldCamera.GetComponent<HandheldCamera>().SetPlayerRefence(le_ls);
+        PlayerInventory le_localPlayer = PlayerDataManager.Instance.GetLocalPlayer();
+        handheldCamera.GetComponent<HandheldCamera>().SetPlayerRefence(le_localPlayer);
 
         yield return null;
 
@@ -454,7 +454,7 @@ public class BirdSeedGameManager : MonoBehaviour
         lens.GetComponent<CustomGrabbable>().CanBeGrabbed(false);
     }
 
-    public void MoveCameraTo(TutorialStepType interactive)
+    public void MoveCameraTo(TutorialStepType stepType)
     {
         if (handheldCamera == null)
         {
@@ -471,8 +471,8 @@ public class BirdSeedGameManager : MonoBehaviour
         }
 
         le_handheldCamera.OnCameraDataUpdated.Invoke();
-        handheldCamera.transform.position = tutorial.GetSpawnPointOf(interactive).position;
-        handheldCamera.transform.rotation = tutorial.GetSpawnPointOf(interactive).rotation;
+        handheldCamera.transform.position = tutorial.GetSpawnPointOf(stepType).position;
+        handheldCamera.transform.rotation = tutorial.GetSpawnPointOf(stepType).rotation;
     }
     [System.Obsolete]
     public void SpawnAvatarIfMissing()

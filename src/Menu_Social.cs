@@ -85,9 +85,9 @@ public class Menu_Social : MenuBase
 
     [SerializeField] Toggle nat_toggle;
     [SerializeField] bool _natPunchTrough = true;
-    private void SetNatValue(bool arg0)
+    private void SetNatValue(bool natPunchThrough)
     {
-        _natPunchTrough = arg0;
+        _natPunchTrough = natPunchThrough;
     }
 
     protected void Start()
@@ -95,9 +95,9 @@ public class Menu_Social : MenuBase
         joinRoomInputField.onValueChanged.AddListener(CheckValueForJoinRoom);
     }
 
-    private void CheckValueForJoinRoom(string arg0)
+    private void CheckValueForJoinRoom(string roomCode)
     {
-        b_joinButton.interactable = (arg0.Length == roomCodeLenght);
+        b_joinButton.interactable = (roomCode.Length == roomCodeLenght);
     }
 
     protected override void OnEnable()

@@ -49,9 +49,9 @@ public class NetworkStatusVisual : MonoBehaviour
 
     }
 
-    private void HandleDisconnect(NetworkRunner arg0, ShutdownReason arg1)
+    private void HandleDisconnect(NetworkRunner runner, ShutdownReason reason)
     {
-        UpdateText("Disconnect " + arg1.ToString());
+        UpdateText("Disconnect " + reason.ToString());
     }
 
     public void HandleStatusUpdated(NetworkRunner runner)

@@ -29,9 +29,9 @@ public class UI_ConnectionMenu : MonoBehaviour
         networkManager.OnStatusChanged.AddListener(UpdateStatus);
     }
 
-    private void SetTestRoomToggle(bool arg0)
+    private void SetTestRoomToggle(bool joinTestRoom)
     {
-        networkManager?.SetTestRoomValue(arg0);
+        networkManager?.SetTestRoomValue(joinTestRoom);
     }
 
     /// <summary>
