@@ -44,7 +44,7 @@ public class Menu_Journal_DetailView : MenuBase
         tabGroup.onTabMenuSelected.AddListener(HideViewOnNavigation);
     }
 
-    private void HideViewOnNavigation(MenuBase arg0)
+    private void HideViewOnNavigation(MenuBase selectedMenu)
     {
         HideAllDetailViews();
         Hide();

@@ -44,7 +44,7 @@ public class View_BirdDefinition : MonoBehaviour, IView<BirdDefinition>
     public void DoCall()
     {
         // Nothing to play until UpdateVisuals has set a definition, or after ClearData.
-        if ((bool)displayDefinition)
+        if (displayDefinition)
         {
             // Stopping first keeps calls from overlapping when the button is pressed repeatedly.
             audioSource.Stop();

@@ -17,7 +17,7 @@ public class View_Credits : UI_View, IView
     public override void UpdateVisuals()
     {
         // Without a CSV asset the list is left as it was.
-        if (!(creditsCsv == null))
+        if (creditsCsv != null)
         {
             // The CSV is parsed again on every refresh.
             creditsData = CreditsCsvParser.Parse(creditsCsv.text);
