@@ -438,7 +438,7 @@ public class BirdSeedGameManager : MonoBehaviour
         var lens = lensTask.Result;
 
         PlayerInventory le_localPlayer = PlayerDataManager.Instance.GetLocalPlayer();
-        handheldCamera.GetComponent<HandheldCamera>().SetPlayerRefence(le_localPlayer);
+        handheldCamera.GetComponent<HandheldCamera>().SetPlayerReference(le_localPlayer);
 
         yield return null;
 

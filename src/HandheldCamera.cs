@@ -207,17 +207,17 @@ public class HandheldCamera : PhotoCamera
     {
         OnCameraDataUpdated.Invoke();
         
-        HandleSuscribeToInput(true);
+        HandleSubscribeToInput(true);
     }
 
     private void OnDisable() {
-        HandleSuscribeToInput(false);
+        HandleSubscribeToInput(false);
     }
 
-    public void SetPlayerRefence(PlayerInventory inventory)
+    public void SetPlayerReference(PlayerInventory inventory)
     {
         playerOwner = inventory;
-        HandleSuscribeToInput(true);
+        HandleSubscribeToInput(true);
     }
     
     public void HandleGrab(PointerEvent arg0)
@@ -689,12 +689,12 @@ public class HandheldCamera : PhotoCamera
         photoObject.GetComponent<PhotoObject>().PhotoPrintAnimate();
     }
     
-    public void HandleSuscribeToInput(bool value)
+    public void HandleSubscribeToInput(bool value)
     {
         if (value)
         {
             // Whatever was bound before is unbound first, so each handler is bound once.
-            HandleSuscribeToInput(false);
+            HandleSubscribeToInput(false);
             // Input actions are bound only once an owner is known. The grab listeners are bound
             // regardless.
             if (playerOwner)

@@ -158,7 +158,7 @@ public class RuntimeInventoryManager : NetworkBehaviour
                 rb.angularVelocity = Vector3.zero;
             }
 
-            newCamera.SetPlayerRefence(PlayerDataManager.Instance.GetLocalPlayer());
+            newCamera.SetPlayerReference(PlayerDataManager.Instance.GetLocalPlayer());
             if (lens) newCamera.ApplyLensUpgrade(lens.lensUpgrade.cameraModifierData);
 
             // Gives the new camera one buffer interval, 0.25 s by default, before the lens
