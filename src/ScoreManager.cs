@@ -41,8 +41,6 @@ public class ScoreManager : MonoBehaviour
     [System.Obsolete]
     public int GetStarsForScoreValue(int scoreValue)
     {
-        // Integer division happens before the ceiling, so any fractional part of the quotient is
-        // lost.
         return Mathf.CeilToInt(scoreValue / scoringParameterData.pointsToStarRatio);
     }
 
